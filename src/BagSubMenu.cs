@@ -359,7 +359,7 @@ public class BagSubMenu : SubMenuBase
 			}
 			return;
 		}
-		if (itemInfoByType.MainType == BagManager.ItemMainType.Speed)
+		if (itemInfoByType.MainType == BagManager.ItemMainType.SpeedUp)
 		{
 			GVar.SpeedUp subType2 = (GVar.SpeedUp)itemInfoByType.SubType;
 			if (subType2 == GVar.SpeedUp.TimeSpeed)
@@ -537,7 +537,7 @@ public class BagSubMenu : SubMenuBase
 				curItemTime0.text = string.Empty + itemInfoByType.Param;
 			}
 		}
-		else if (itemInfoByType.MainType == BagManager.ItemMainType.Speed)
+		else if (itemInfoByType.MainType == BagManager.ItemMainType.SpeedUp)
 		{
 			GVar.SpeedUp subType2 = (GVar.SpeedUp)itemInfoByType.SubType;
 			if (subType2 == GVar.SpeedUp.TimeSpeed)
@@ -695,7 +695,7 @@ public class BagSubMenu : SubMenuBase
 				return string.Format(TextManager.GetText("BAGITEM_NAME_Supplies"), iteminfo.Param);
 			}
 		}
-		else if (iteminfo.MainType == BagManager.ItemMainType.Speed)
+		else if (iteminfo.MainType == BagManager.ItemMainType.SpeedUp)
 		{
 			GVar.SpeedUp subType = (GVar.SpeedUp)iteminfo.SubType;
 			if (subType == GVar.SpeedUp.TimeSpeed)
@@ -737,7 +737,7 @@ public class BagSubMenu : SubMenuBase
 				return string.Format(TextManager.GetText("BAGITEM_DES_Supplies"), iteminfo.Param);
 			}
 		}
-		else if (iteminfo.MainType == BagManager.ItemMainType.Speed)
+		else if (iteminfo.MainType == BagManager.ItemMainType.SpeedUp)
 		{
 			GVar.SpeedUp subType = (GVar.SpeedUp)iteminfo.SubType;
 			if (subType == GVar.SpeedUp.TimeSpeed)

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public class Base
+namespace Base.Core { public class Base
 {
 	//used for storing the first position that a unit can spawn in the training building if the player doesn't specify one as he clicks
 	private readonly int requestSlotMagicNumber = 8;
@@ -3147,7 +3147,7 @@ public class Base
 		}
 	}
 	#endregion
-	
+} } namespace Base {
 	#region Secondary Classes and Enums
 	[System.Serializable]
 	public enum ObjectClassType

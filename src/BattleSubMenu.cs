@@ -1247,7 +1247,7 @@ public class BattleSubMenu : SubMenuBase
 			}
 		}
 		
-		WarAllianceWithScoreAndLastAttackTime[] tl = GVar.Instance.GenerateWarAllianceWithScoreAndLastAttackTimeFromWarInfo(ServerGUIBridge.warInfo);
+		GVar.WarAllianceWithScoreAndLastAttackTime[] tl = GVar.Instance.GenerateWarAllianceWithScoreAndLastAttackTimeFromWarInfo(ServerGUIBridge.warInfo);
 		GVar.Instance.SortWarAllianceWithScoreAndLastAttackTime(ref tl);
 		
 		for(int i=0; i<tl.Length; i++)

@@ -262,56 +262,8 @@ public partial class InGameGUIController : MonoBehaviour
     /// <summary>
     /// The GUI begins in the basic HUD state.
     /// </summary>
-    private InGameGUIState currentState = InGameGUIState.BasicUi;
+    private InGameGUIState currentState = InGameGUIState.Basic;
 
-    public enum InGameGUIState
-    {
-        BasicUi,
-        Editor,
-        Shop,
-        Train,
-        ContextMenuBuilding,
-        ContextMenuConstructionSite,
-        ContextMenuObstacle,
-        ContextMenuIdle,
-        Battle,
-        Message,
-        VisitOther,
-        InfoBuilding,
-        BuildingUpgrade,
-        FindMatch,
-        SelectDefenceUnits,
-        TechCenter,
-        Alliance,
-        AllianceWar,
-        Achievements,
-        TutorialMenu,
-        TutorialFull,
-        FinishBuildingWithMedals,
-        Chat,
-        AttackersVictoryProtocol,
-        WarStartedEndedSubMenu,
-        Settings,
-        Replay,
-        Credits,
-        RankTimerSubMenu,
-        AllianceInfoSubMenu,
-		LevelUpMenu,
-        Debugging,
-        Discount,
-        Announcement,
-        AttackLog,
-        BuildingReinforcement,
-        ResearchCenter,
-        DailyTasks,
-        BagMenu,
-        SpItemMenu,
-        MergeRes,
-        EventTimeLimit,
-        EventTimeout,
-        MissionsCombineMenu,
-        VipTimeoutMenu,
-    }
 
     /// <summary>
     /// Dialog references stay null when their objects are not found in Start, so code using them

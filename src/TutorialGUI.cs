@@ -1368,7 +1368,7 @@ public class TutorialGUI : SubMenuBase
 				
 				// Both unit slots empty means training was taken back to the basic slot view
 				// before the player picked a unit.
-				if (GVar.Instance.playerBase.unitSlots[0].unitType == Base.UnitType.none && GVar.Instance.playerBase.unitSlots[1].unitType == Base.UnitType.none) //only works when pressing close menu icon instead of clicking on the unit
+				if (GVar.Instance.playerBase.unitSlots[0].unitType == UnitBase.UnitType.NONE && GVar.Instance.playerBase.unitSlots[1].unitType == UnitBase.UnitType.NONE) //only works when pressing close menu icon instead of clicking on the unit
 				{
 					GVar.Instance.user.tutorial.GoToNextPhase();
 				}

@@ -767,7 +767,7 @@ public class User
 			return;
 		}
 		
-		WarAllianceWithScoreAndLastAttackTime[] warAllianceScores = GVar.Instance.GenerateWarAllianceWithScoreAndLastAttackTimeFromWarInfo(warEndedInfo);
+		GVar.WarAllianceWithScoreAndLastAttackTime[] warAllianceScores = GVar.Instance.GenerateWarAllianceWithScoreAndLastAttackTimeFromWarInfo(warEndedInfo);
 		GVar.Instance.SortWarAllianceWithScoreAndLastAttackTime(ref warAllianceScores);
 		
 		int myAllianceRank = 5;
@@ -1961,7 +1961,7 @@ public class User
 				break;
 			}
 		}
-		else if(itemInfo.MainType==BagManager.ItemMainType.Boost)
+		else if(itemInfo.MainType==BagManager.ItemMainType.SpeedUp)
 		{
 			GVar.SpeedUp boostType=(GVar.SpeedUp)itemInfo.SubType;
 			BuildingBase building=GVar.Instance.GetPlayerBase().GetBuildingWithId(buildingId);

@@ -296,7 +296,7 @@ namespace Base
 			return (this.destructEndTime != DateTime.MinValue);	
 		}
 		
-		public void CheckIfDestructIsCompleted (DateTime destructTimestamp, Base thisBase)
+		public void CheckIfDestructIsCompleted (DateTime destructTimestamp, Core.Base thisBase)
 		{
 			// The comparison is strict, so completion happens only after the end time, not at it.
 			if (this.destructEndTime > DateTime.MinValue && destructTimestamp > this.destructEndTime) {

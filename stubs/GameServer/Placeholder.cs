@@ -1,0 +1,1 @@
+class GameServerMain { static void Main() { } }
