@@ -88,7 +88,7 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Instantiate(original, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Instantiate(original, position, rotation);
 
-		public static Object[] FindObjectsOfType(Type type) => Engine.SceneObjects(false).SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c)).ToArray<Object>();
+		public static Object[] FindObjectsOfType(Type type) => Engine.SceneObjects(g => true, false).SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c)).ToArray<Object>();
 		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
@@ -120,7 +120,16 @@ namespace UnityEngine
 		public Transform transform { get; }
 		public GameObject gameObject => this;
 		public int layer { get; set; }
-		public string tag { get => tagName; set => tagName = value ?? "Untagged"; }
+		public string tag
+		{
+			get => tagName;
+			set
+			{
+				Engine.Tagged(tagName).Remove(this);
+				tagName = value ?? "Untagged";
+				Engine.Tagged(tagName).Add(this);
+			}
+		}
 		public bool CompareTag(string t) => tagName == t;
 
 		public bool activeSelf => self;
@@ -152,7 +161,8 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
-			Component c = Engine.Tree(this, includeInactive).Select(g => g.Get(type)).FirstOrDefault(x => !(x is null));
+			Component c = Engine.Tree(this, includeInactive).Select(g => g.Get(type)).FirstOrDefault(x => !(x is null))
+				?? Engine.Tree(this, true).Select(g => g.Get(type)).FirstOrDefault(x => !(x is null));
 			return c ?? (Engine.Creatable(type) ? AddComponent(type) : null);
 		}
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -187,7 +197,7 @@ namespace UnityEngine
 		public static GameObject Find(string name) => Engine.FindObject(name);
 		public static GameObject FindGameObjectWithTag(string tag) => Engine.FindTag(tag);
 		public static GameObject FindWithTag(string tag) => Engine.FindTag(tag);
-		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects(false).Where(g => g.tagName == tag).ToArray();
+		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Tagged(tag).Where(g => g.InScene && g.activeInHierarchy).ToArray();
 	}
 
 	public class Component : Object

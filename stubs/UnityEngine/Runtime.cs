@@ -27,6 +27,7 @@ namespace UnityEngine
 		internal static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
 		internal static string loadedScene = "";
 		internal static bool quit;
+		static readonly Dictionary<string, List<GameObject>> tags = new Dictionary<string, List<GameObject>>();
 		static readonly List<(Object obj, double at)> doomed = new List<(Object, double)>();
 		static readonly List<Component> pendingFill = new List<Component>();
 		static readonly List<GameObject> pendingTrees = new List<GameObject>();
@@ -40,6 +41,7 @@ namespace UnityEngine
 				if (g.transform.parentT is null)
 					DestroyNow(g);
 			objects.Clear();
+			tags.Clear();
 			behaviours.Clear();
 			coroutines.Clear();
 			invokes.Clear();
@@ -54,7 +56,7 @@ namespace UnityEngine
 
 		// ---- look-ups ----
 
-		internal static IEnumerable<GameObject> SceneObjects(bool inactiveToo) => objects.Where(g => g.InScene && (inactiveToo || g.activeInHierarchy)).ToList();
+		internal static List<GameObject> SceneObjects(Func<GameObject, bool> match, bool inactiveToo) => objects.Where(g => match(g) && g.InScene && (inactiveToo || g.activeInHierarchy)).ToList();
 		internal static IEnumerable<GameObject> Roots() => objects.Where(g => g.transform.parentT is null && g.InScene).ToList();
 
 		internal static IEnumerable<GameObject> Tree(GameObject g, bool inactiveToo)
@@ -66,6 +68,8 @@ namespace UnityEngine
 				foreach (GameObject x in Tree(c.go, inactiveToo))
 					yield return x;
 		}
+
+		internal static List<GameObject> Tagged(string tag) => tags.TryGetValue(tag, out List<GameObject> l) ? l : tags[tag] = new List<GameObject>();
 
 		internal static Transform NewChild(Transform parent, string name)
 		{
@@ -98,8 +102,9 @@ namespace UnityEngine
 			string trimmed = path.TrimStart('/');
 			int slash = trimmed.IndexOf('/');
 			string first = slash < 0 ? trimmed : trimmed.Substring(0, slash);
-			IEnumerable<GameObject> pool = path.StartsWith("/") || slash >= 0 ? Roots() : SceneObjects(true);
-			GameObject g = pool.FirstOrDefault(x => x.name == first && x.activeInHierarchy) ?? pool.FirstOrDefault(x => x.name == first);
+			bool rootOnly = slash >= 0 || path.StartsWith("/");
+			List<GameObject> pool = SceneObjects(x => x.name == first && (!rootOnly || x.transform.parentT is null), true);
+			GameObject g = pool.FirstOrDefault(x => x.activeInHierarchy) ?? pool.FirstOrDefault();
 			if (g is null && !create)
 				return null;
 			g ??= new GameObject(first);
@@ -108,7 +113,7 @@ namespace UnityEngine
 
 		internal static GameObject FindTag(string tag, bool create = true)
 		{
-			List<GameObject> all = SceneObjects(true).Where(g => g.tag == tag).ToList();
+			List<GameObject> all = Tagged(tag).Where(g => g.InScene).ToList();
 			GameObject found = all.FirstOrDefault(g => g.activeInHierarchy) ?? all.FirstOrDefault();
 			return found ?? (create ? new GameObject(tag) { tag = tag } : null);
 		}
@@ -226,7 +231,7 @@ namespace UnityEngine
 				StopCoroutines(b, c => true);
 		}
 
-		// As the scene's references would: null public fields of an object or component type get a child named after the field.
+		// As the scene's references would: null public fields of an object or component type get an object (a child named after the field).
 		static void Fill(Component c)
 		{
 			if (c.destroyed || !IsGameType(c.GetType()))
@@ -247,9 +252,12 @@ namespace UnityEngine
 					continue;
 				else
 				{
+					// A game's own component is the one the scene already holds (nearest parent first); others are the field's own child.
 					Component up = null;
 					for (Transform p = c.transform.parentT; p != null && up is null && IsGameType(t); p = p.parentT)
 						up = p.go.Get(t);
+					if (up is null && IsGameType(t) && c.go.InScene)
+						up = objects.Where(x => x.InScene).Select(x => x.Get(t)).FirstOrDefault(x => !(x is null) && !ReferenceEquals(x, c));
 					if (up is null)
 					{
 						Transform child = NewChild(c.transform, f.Name);
@@ -387,13 +395,14 @@ namespace UnityEngine
 				}
 				foreach (MonoBehaviour b in bs.Where(b => b.awoken && !b.destroyed))
 					Call(b, "OnDestroy");
+				g.transform.parentT?.children.Remove(g.transform);
 				foreach (GameObject x in all)
 				{
 					foreach (Component c in x.components)
 						Kill(c);
+					Tagged(x.tag).Remove(x);
 					x.destroyed = true;
 				}
-				g.transform.parentT?.children.Remove(g.transform);
 				objects.RemoveAll(x => x.destroyed);
 			}
 			else if (o is Component c)
@@ -410,8 +419,8 @@ namespace UnityEngine
 					if (b.awoken)
 						Call(b, "OnDestroy");
 				}
-				Kill(c);
 				c.go.components.Remove(c);
+				Kill(c);
 			}
 			else
 				o.destroyed = true;
@@ -631,11 +640,10 @@ namespace UnityEngine
 			Each("OnGUI");
 			GUI.EndPass();
 			RunCoroutines(2);
-			foreach ((Object obj, double at) d in doomed.Where(d => d.at <= Time.timeDouble + 1e-9).ToList())
-			{
-				doomed.Remove(d);
+			List<(Object obj, double at)> due = doomed.FindAll(d => d.at <= Time.timeDouble + 1e-9);
+			doomed.RemoveAll(d => d.at <= Time.timeDouble + 1e-9);
+			foreach ((Object obj, double at) d in due)
 				DestroyNow(d.obj);
-			}
 			foreach (AsyncOperation op in loads.ToList())
 			{
 				if (op.progress < 0.9f)

@@ -254,6 +254,7 @@ namespace UnityEngine
 		}
 
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+		internal static void Clear() => loaded.Clear();
 		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true, progress = 1f };
 	}
 
