@@ -34,9 +34,10 @@ namespace UnityEngine.Headless
 				Engine.scenes.Add((name, build));
 		}
 
-		/// <summary>Destroys every object and clears time, input, loads and loaded resources; the scene table stays.</summary>
+		/// <summary>Destroys every object, clears time, input, loads and loaded resources, and reads PlayerPrefs from their file again; the scene table stays.</summary>
 		public static void Reset()
 		{
+			PlayerPrefs.Reload();
 			Engine.Reset();
 			Time.Reset();
 			Input.EndFrame();

@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine (headless), written from the game's calls: time, input, screen, IMGUI, logs, preferences, application, resources and the engine's components.
+// PlayerPrefs file: the environment variable UNITY_PLAYERPREFS names it (default: playerprefs.json in the current directory).
 using System;
 using System.Collections;
 using System.Collections.Generic;
