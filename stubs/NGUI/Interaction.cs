@@ -2,13 +2,31 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>The UI's event camera: the touch being handled and the object under it.</summary>
+/// <summary>
+/// The UI's event camera: the touch being handled and the object under it. Once one is awake,
+/// the headless player's clicks come through it: the clicked object becomes the hovered one and
+/// gets OnPress(true), OnPress(false) and OnClick, as from the left mouse button.
+/// </summary>
 public class UICamera : MonoBehaviour
 {
 	/// <summary>-1 the left mouse button or no touch, 0 and up a finger.</summary>
 	public static int currentTouchID = -1;
 
 	public static GameObject hoveredObject;
+
+	protected void Awake()
+	{
+		UnityEngine.Headless.Player.ClickHandler = Click;
+	}
+
+	private static void Click(GameObject go)
+	{
+		currentTouchID = -1;
+		hoveredObject = go;
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
 }
 
 /// <summary>
