@@ -14,7 +14,7 @@ public class iTween : MonoBehaviour
 	private Kind kind;
 	private Vector3 from, to;
 	private float time, elapsed;
-	private bool isLocal, easeInOut;
+	private bool launched, isLocal, easeInOut;
 	private LoopType loopType;
 	private string onComplete;
 	private GameObject onCompleteTarget;
@@ -50,6 +50,7 @@ public class iTween : MonoBehaviour
 	private static void Launch(GameObject target, Hashtable args, Kind kind, Vector3 value)
 	{
 		iTween tween = target.AddComponent<iTween>();
+		tween.launched = true;
 		tween.kind = kind;
 		tween.to = value;
 		tween.time = args.ContainsKey("time") ? Convert.ToSingle(args["time"]) : 1f;
@@ -75,6 +76,12 @@ public class iTween : MonoBehaviour
 
 	void Update()
 	{
+		// One that no tween call started (the engine adds a component GetComponent asks for) goes away untouched.
+		if (!launched)
+		{
+			Destroy(this);
+			return;
+		}
 		elapsed += Time.deltaTime;
 		float p = time > 0f ? elapsed / time : 1f;
 		if (loopType == LoopType.pingPong)
