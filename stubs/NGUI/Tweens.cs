@@ -7,6 +7,7 @@ using UnityEngine;
 /// A Once tween ends by disabling itself and running onFinished (one-shot entries are removed)
 /// and then eventReceiver.SendMessage(callWhenFinished); Loop restarts, PingPong turns back.
 /// </summary>
+[UnityEngine.Headless.AddedAtRuntime]
 public abstract class UITweener : MonoBehaviour
 {
 	public enum Style
@@ -284,6 +285,7 @@ public class TweenRotation : UITweener
 /// Springs its object's local position to target (the panel's clipOffset follows so that the
 /// clip region stays in place), then disables itself and calls onFinished.
 /// </summary>
+[UnityEngine.Headless.AddedAtRuntime]
 public class SpringPanel : MonoBehaviour
 {
 	public delegate void OnFinished();
@@ -336,6 +338,7 @@ public class SpringPanel : MonoBehaviour
 /// whole text, and the effect removes itself once the typing time is over. Destroying it early
 /// is how the game skips the typing.
 /// </summary>
+[UnityEngine.Headless.AddedAtRuntime]
 public class TypewriterEffect : MonoBehaviour
 {
 	public int charsPerSecond = 20;

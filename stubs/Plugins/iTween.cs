@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 
+[UnityEngine.Headless.AddedAtRuntime]
 public class iTween : MonoBehaviour
 {
 	public enum LoopType { none, pingPong }

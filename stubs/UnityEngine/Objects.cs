@@ -151,7 +151,9 @@ namespace UnityEngine
 
 		internal Component Get(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(Type type) => Get(type) ?? (Engine.Creatable(type) && !destroyed ? AddComponent(type) : null);
+		public Component GetComponent(Type type) => Get(type) ?? MakeUp(type);
+		// The component a prefab would have held; none for types that code adds at run time.
+		Component MakeUp(Type type) => Engine.Creatable(type) && !type.IsDefined(typeof(Headless.AddedAtRuntimeAttribute), true) && !destroyed ? AddComponent(type) : null;
 		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed);
 		public bool TryGetComponent<T>(out T component) { component = (T)(object)Get(typeof(T)); return component != null; }
 		public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
@@ -163,7 +165,7 @@ namespace UnityEngine
 		{
 			Component c = Engine.Tree(this, includeInactive).Select(g => g.Get(type)).FirstOrDefault(x => !(x is null))
 				?? Engine.Tree(this, true).Select(g => g.Get(type)).FirstOrDefault(x => !(x is null));
-			return c ?? (Engine.Creatable(type) && !destroyed ? AddComponent(type) : null);
+			return c ?? MakeUp(type);
 		}
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => Engine.Tree(this, includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();

@@ -10,6 +10,13 @@ using System.Text;
 namespace UnityEngine.Headless
 {
 	/// <summary>
+	/// Marks a component type that code adds at run time (tweens, effects) rather than one a prefab holds:
+	/// GetComponent does not make one up where there is none.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class, Inherited = true)]
+	public sealed class AddedAtRuntimeAttribute : Attribute { }
+
+	/// <summary>
 	/// The headless player. The game's start file registers its scenes (<see cref="AddScene"/>) and calls <see cref="Run"/>;
 	/// tests call <see cref="Reset"/>, <see cref="Start"/>, <see cref="Command"/>, <see cref="Frames"/> and <see cref="ScreenText"/>.
 	/// </summary>
