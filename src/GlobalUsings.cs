@@ -1,2 +1,3 @@
-// The building, unit and bag types live in namespace Base; some files use them without their own using.
+// The building, unit and bag types live in namespace Base, the server messages in MyProtoBuffer; some files use them without their own using.
 global using Base;
+global using MyProtoBuffer;

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+namespace Base
+{
+	public enum ActionResult
+	{
+	}
+}

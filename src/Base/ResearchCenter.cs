@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+namespace Base
+{
+	[Serializable]
+	public class ResearchCenter : BuildingBase
+	{
+	}
+}

@@ -1,0 +1,6 @@
+using System;
+using MyProtoBuffer;
+
+public class ChatMessageContents
+{
+}

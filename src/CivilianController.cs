@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+public class CivilianController : MonoBehaviour
+{
+	public enum CivilianType
+	{
+	}
+}

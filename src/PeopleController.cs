@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+public class PeopleController : MonoBehaviour
+{
+	public enum Direction
+	{
+	}
+}

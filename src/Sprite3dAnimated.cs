@@ -1,0 +1,13 @@
+using System;
+using UnityEngine;
+
+public class Sprite3dAnimated : MonoBehaviour
+{
+	public enum AnimationPrefixPart
+	{
+	}
+
+	public enum AnimationLevelPart
+	{
+	}
+}

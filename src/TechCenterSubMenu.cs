@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+public class TechCenterSubMenu : SubMenuBase
+{
+	public class CardSlotContents
+	{
+	}
+}
