@@ -1,16 +1,54 @@
 using System;
+using System.Collections.Generic;
 using ProtoBuf;
 
+// The game's server messages (protobuf-net contracts), shared by the game and the server stand-in.
+// They depend on no game class: users and bases travel as opaque bytes (see Packet).
 namespace MyProtoBuffer
 {
+	/// <summary>
+	/// A player as the server knows them: what the player's own game last reported.
+	/// </summary>
 	[ProtoContract]
 	public class UserInfo
 	{
+		[ProtoMember(1)]
+		public long userId;
+		[ProtoMember(2)]
+		public string name;
+		[ProtoMember(3)]
+		public long allianceId;
+		[ProtoMember(4)]
+		public string allianceName;
+		[ProtoMember(5)]
+		public bool isWarMaster;
 	}
 
+	/// <summary>
+	/// An alliance war: per alliance (same index) its id, name, score, banner and frame; lastAttacks
+	/// "allianceId,ticks"; playerScores "userId,hqLevel,lastAttackTicks,score,name".
+	/// </summary>
 	[ProtoContract]
 	public class GetWarInfo
 	{
+		[ProtoMember(1)]
+		public int warId;
+		[ProtoMember(2)]
+		public int league;
+		[ProtoMember(3)]
+		public long[] allianceIds = new long[0];
+		[ProtoMember(4)]
+		public string[] allianceNames = new string[0];
+		[ProtoMember(5)]
+		public int[] allianceScores = new int[0];
+		[ProtoMember(6)]
+		public short[] allianceFlagBanners = new short[0];
+		[ProtoMember(7)]
+		public short[] allianceFlagFrames = new short[0];
+		[ProtoMember(8)]
+		public string[] lastAttacks = new string[0];
+		[ProtoMember(9)]
+		public string[] playerScores = new string[0];
 	}
 
 	[ProtoContract]
@@ -18,9 +56,11 @@ namespace MyProtoBuffer
 	{
 	}
 
-	[ProtoContract]
-	public class WarAttackResult
+	public enum WarAttackResult
 	{
+		Undefined,
+		Won,
+		Lost
 	}
 
 	[ProtoContract]
@@ -53,9 +93,20 @@ namespace MyProtoBuffer
 	{
 	}
 
+	/// <summary>
+	/// A unit donation: the donor's unit slot (1-based) and unit type go to the receiver.
+	/// </summary>
 	[ProtoContract]
 	public class DonateTroopsAction
 	{
+		[ProtoMember(1)]
+		public int slot;
+		[ProtoMember(2)]
+		public int unitType;
+		[ProtoMember(3)]
+		public long donorId;
+		[ProtoMember(4)]
+		public long receiverId;
 	}
 
 	[ProtoContract]
@@ -63,23 +114,78 @@ namespace MyProtoBuffer
 	{
 	}
 
+	/// <summary>
+	/// News: topics, texts and bonus texts (index 0 the latest) and the medals given for the latest.
+	/// </summary>
 	[ProtoContract]
 	public class AnnouncementsMessage
 	{
+		[ProtoMember(1)]
+		public string[] mainTopics = new string[0];
+		[ProtoMember(2)]
+		public string[] mainContents = new string[0];
+		[ProtoMember(3)]
+		public string[] secondaryContents = new string[0];
+		[ProtoMember(4)]
+		public int giftMedalsForLatest;
 	}
 
+	/// <summary>
+	/// A chat line. specialMessageType: 0 text, 1 unit request, 2 join request, 3 donation info (message holds the
+	/// donor's name), 4 board post.
+	/// </summary>
 	[ProtoContract]
 	public class ChatMessage
 	{
+		[ProtoMember(1)]
+		public string name;
+		[ProtoMember(2)]
+		public long id;
+		[ProtoMember(3)]
+		public string status;
+		[ProtoMember(4)]
+		public long allianceId;
+		[ProtoMember(5)]
+		public string message;
+		[ProtoMember(6)]
+		public int specialMessageType;
+
+		public ChatMessage()
+		{
+		}
+
+		public ChatMessage(string name, long id, string status, long allianceId, string message)
+		{
+			this.name = name;
+			this.id = id;
+			this.status = status;
+			this.allianceId = allianceId;
+			this.message = message;
+		}
 	}
 
+	/// <summary>
+	/// A store purchase sent for validation: the item, the store's purchase data (JSON with "orderId") and signature.
+	/// </summary>
 	[ProtoContract]
 	public class InAppPurchaseAndroid
 	{
+		[ProtoMember(1)]
+		public string itemID;
+		[ProtoMember(2)]
+		public string purchaseData;
+		[ProtoMember(3)]
+		public string signature;
+		[ProtoMember(4)]
+		public bool isSpecialOfferPurchase;
 	}
 
 	[ProtoContract]
 	public class AllianceChatMessageItem
 	{
+		[ProtoMember(1)]
+		public ChatMessage message;
+		[ProtoMember(2)]
+		public DateTime timeStamp;
 	}
 }

@@ -1,1 +1,0 @@
-class GameServerMain { static void Main() { } }
