@@ -18,10 +18,9 @@ using MyProtoBuffer;
 /// InGameGUIController.Start calls SendRequestUserInfo: NetClient connects, signs the game in with
 /// GVar.Instance.userId/additionalId (a new account when useNewUserId or unknown ids; the ids then go
 /// to GVar and saveUserId is set), loads the player's user and base once per start (a new account has
-/// none: GVar.Instance.doCleanStart is set, and the game's new-game code builds the starting base) and,
-/// when going to a battle or a visit, the enemy's. It sets GVar.Instance.netLoaded and the scene's
-/// SceneChangeCircleAnimation.netLoaded within that call; the ServerGUIBridge events follow on the
-/// next Update. Once the scene has started, the player's user and base are sent to the server to keep
+/// none, and ResourceGUI builds the game's starting base) and, in a battle (EnemyHq) or a visit
+/// (visitPlayerId), the enemy's into GVar.enemyUser/enemyBase. It sets GVar.Instance.netLoaded within
+/// that call; the ServerGUIBridge events follow on the next Update. Once the scene has started, the player's user and base are sent to the server to keep
 /// every few seconds of game time, when they changed, and at Disconnect.
 ///
 /// Commands are numbered, queued in the container lists, sent, kept in the backup lists until the
@@ -308,12 +307,9 @@ public static class NetClient
 		}
 		if (!playerLoaded)
 		{
-			if (player.user == null || player.playerBase == null)
-			{
-				// A new account: the game's new-game code builds the starting base, which is then sent to be kept.
-				gVar.doCleanStart = true;
-			}
-			else
+			// A new account has no base on the server: ResourceGUI then builds the game's starting base, which is
+			// sent to be kept once the scene has started.
+			if (player.user != null && player.playerBase != null)
 			{
 				gVar.user = SaveSystem.FromBytes<User>(player.user);
 				gVar.playerBase = SaveSystem.FromBytes<Base.Core.Base>(player.playerBase);
@@ -329,30 +325,26 @@ public static class NetClient
 		SetServerTime(player);
 		sceneLoadPending = false;
 		gVar.netLoaded = true;
-		SceneChangeCircleAnimation sceneChange = UnityEngine.Object.FindObjectOfType<SceneChangeCircleAnimation>();
-		if (sceneChange != null)
-		{
-			sceneChange.netLoaded = true;
-		}
 		ServerGUIBridge.playerAndAllianceInfo = player.info;
 		pendingCalls.Add(ServerGUIBridge.CallPlayerAndAllianceInfoReceived);
 		nextSaveTime = Time.time + saveIntervalSeconds;
 	}
 
 	/// <summary>
-	/// Loads the enemy of a battle (a revenge's attacker, in a war one of another alliance, else anyone's) or of a
-	/// visit. None found: noEnemiesFound (revengeEnemyNotAvailable for a revenge). False when the server did not answer.
+	/// Loads the enemy of a battle (EnemyHq, not a campaign: a revenge's attacker, in a war one of another alliance,
+	/// else the next player in turn) or the player of a visit (visitPlayerId, used up here) into GVar.enemyUser and
+	/// enemyBase. None found: both null (and revengeEnemyNotAvailable for a revenge). False when the server did not answer.
 	/// </summary>
 	private static bool LoadEnemyIfNeeded()
 	{
 		GVar gVar = GVar.Instance;
-		bool battle = (gVar.goingToBattle || gVar.goingToWarBattle) && !gVar.singlePlayerBattle && !gVar.returningToOwnBase;
+		bool battle = gVar.playerMap.GetCurrentMapMode() == PlayerMap.MapMode.EnemyHq && !gVar.singlePlayerBattle;
 		if (!battle && visitPlayerId <= 0)
 		{
 			return true;
 		}
 		Packet request = new Packet { type = PacketType.EnemyData };
-		if (visitPlayerId > 0)
+		if (!battle)
 		{
 			request.userId = visitPlayerId;
 		}
@@ -360,7 +352,7 @@ public static class NetClient
 		{
 			request.userId = gVar.revengeEnemyId;
 		}
-		else if (gVar.goingToWarBattle)
+		else if (gVar.warBattle)
 		{
 			request.allianceId = gVar.user.allianceId;
 		}
@@ -369,29 +361,24 @@ public static class NetClient
 		{
 			return false;
 		}
+		visitPlayerId = 0;
 		enemyBuildingResourcesServer = string.Empty;
 		if (enemy.user == null || enemy.playerBase == null)
 		{
 			enemyAccountId = 0;
-			if (request.userId > 0 && visitPlayerId <= 0)
+			gVar.enemyUser = null;
+			gVar.enemyBase = null;
+			if (battle && gVar.revengeBattle)
 			{
 				gVar.revengeEnemyNotAvailable = true;
 			}
-			else
-			{
-				gVar.noEnemiesFound = true;
-			}
+			return true;
 		}
-		else
-		{
-			enemyAccountId = enemy.info.userId;
-			gVar.enemyUser = SaveSystem.FromBytes<User>(enemy.user);
-			gVar.enemyBase = SaveSystem.FromBytes<Base.Core.Base>(enemy.playerBase);
-			gVar.initEnemyTime = new DateTime(enemy.serverTime, DateTimeKind.Utc);
-			gVar.enemyLoadedFromServer = true;
-			ServerGUIBridge.enemyOrVisitPlayerInfo = enemy.info;
-		}
-		visitPlayerId = 0;
+		enemyAccountId = battle ? enemy.info.userId : 0;
+		gVar.enemyUser = SaveSystem.FromBytes<User>(enemy.user);
+		gVar.enemyBase = SaveSystem.FromBytes<Base.Core.Base>(enemy.playerBase);
+		gVar.initEnemyTime = new DateTime(enemy.serverTime, DateTimeKind.Utc);
+		ServerGUIBridge.enemyOrVisitPlayerInfo = enemy.info;
 		return true;
 	}
 
