@@ -1,3 +1,7 @@
 public enum BlueprintType
 {
+	Gold,
+	Green,
+	Red,
+	Blue
 }

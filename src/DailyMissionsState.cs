@@ -1,3 +1,6 @@
 public enum DailyMissionsState
 {
+	MissionsStarted,
+	MissionsTimeEndedButClaimable,
+	CooldownOn
 }

@@ -1,3 +1,6 @@
 public enum DeviceOS
 {
+	Unknown,
+	Android,
+	iOS
 }

@@ -1,5 +1,11 @@
 public enum GameEventType
 {
+	Training,
+	Development,
+	BoostEnded,
+	BuildingUpgrade,
+	BuildingBuild,
+	DestroyableRemoved
 }
 
 public delegate void BuildingLevelIncreaseHandler(int id);

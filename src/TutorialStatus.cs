@@ -1,0 +1,6 @@
+public enum TutorialStatus
+{
+	NotStarted,
+	Started,
+	Finished
+}
