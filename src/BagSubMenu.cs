@@ -362,7 +362,7 @@ public class BagSubMenu : SubMenuBase
 		if (itemInfoByType.MainType == BagManager.ItemMainType.SpeedUp)
 		{
 			GVar.SpeedUp subType2 = (GVar.SpeedUp)itemInfoByType.SubType;
-			if (subType2 == GVar.SpeedUp.TimeSpeed)
+			if (subType2 == GVar.SpeedUp.BuildSpeed)
 			{
 				Item.Find("Icon").GetComponent<UISprite>().spriteName = "HD_battletime_icon_medium";
 				Item.Find("Icon").GetComponent<UISprite>().SetDimensions(50, 61);
@@ -540,7 +540,7 @@ public class BagSubMenu : SubMenuBase
 		else if (itemInfoByType.MainType == BagManager.ItemMainType.SpeedUp)
 		{
 			GVar.SpeedUp subType2 = (GVar.SpeedUp)itemInfoByType.SubType;
-			if (subType2 == GVar.SpeedUp.TimeSpeed)
+			if (subType2 == GVar.SpeedUp.BuildSpeed)
 			{
 				curItemIcon.spriteName = "BagItem_Clock";
 				curItemIcon.SetDimensions(126, 146);
@@ -698,7 +698,7 @@ public class BagSubMenu : SubMenuBase
 		else if (iteminfo.MainType == BagManager.ItemMainType.SpeedUp)
 		{
 			GVar.SpeedUp subType = (GVar.SpeedUp)iteminfo.SubType;
-			if (subType == GVar.SpeedUp.TimeSpeed)
+			if (subType == GVar.SpeedUp.BuildSpeed)
 			{
 				return string.Format(TextManager.GetText("BAGITEM_NAME_BuildSpeed"), GetTimeString(iteminfo.time));
 			}
@@ -740,7 +740,7 @@ public class BagSubMenu : SubMenuBase
 		else if (iteminfo.MainType == BagManager.ItemMainType.SpeedUp)
 		{
 			GVar.SpeedUp subType = (GVar.SpeedUp)iteminfo.SubType;
-			if (subType == GVar.SpeedUp.TimeSpeed)
+			if (subType == GVar.SpeedUp.BuildSpeed)
 			{
 				return string.Format(TextManager.GetText("BAGITEM_DES_BuildSpeed"), GetTimeString(iteminfo.time));
 			}
