@@ -165,7 +165,7 @@ public class AttackDefenceLogSubMenu : ScreenSubMenu
 		}
 		hasSceneLoadStarted = true;
 		GVar.Instance.playerBase.playReplayId = entry.replayId;
-		GVar.Instance.goingToReplay = true;
+		SceneHelper.goingToReplay = true;
 		parentScript.FadeInBlackClouds(true);
 		Invoke("GoToReplay", parentScript.GetSceneChangeFadeInTime());
 	}

@@ -243,7 +243,7 @@ public class TrainSubMenu : ScreenSubMenu
 		playerBase.gameEventSystem.AddEvent(new GameEvent(GameEventType.Training, playerBase.GetCompletionTimeOfSlot(slot), building.id));
 		if (GVar.Instance.loadFromNet)
 		{
-			NetClient.SendAddUnitCommand(ut, amount, slot, true);
+			NetClient.SendAddUnitCommand(ut, amount, slot, false);
 		}
 		UpdateUnitPrices();
 		SetupUnitSlots();
