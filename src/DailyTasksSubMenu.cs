@@ -30,9 +30,17 @@ public class DailyTasksSubMenu : ScreenSubMenu
 		User user = GVar.Instance.user;
 		user.CheckIfDailyMissionsTimeHasEndedAndSetNewMode(GVar.Instance.timestamp);
 		user.CheckIfWeShouldEndClaimableState(GVar.Instance.timestamp);
-		if (user.currentDailyMissionState == DailyMissionsState.CooldownOn && user.dailyMissionsCurrentStateEndTime < GVar.Instance.timestamp && HasUnclaimedTask())
+		// After the cooldown come new missions: made here off the net, sent by the server on it.
+		if (user.currentDailyMissionState == DailyMissionsState.CooldownOn && user.dailyMissionsCurrentStateEndTime < GVar.Instance.timestamp)
 		{
-			user.SetNewDailyMissionsStarted();
+			if (!GVar.Instance.loadFromNet)
+			{
+				GVar.Instance.dailyMissionAgent.CreateNewDailyMissions(user, GVar.Instance.timestamp);
+			}
+			else if (HasUnclaimedTask())
+			{
+				user.SetNewDailyMissionsStarted();
+			}
 		}
 		RefreshWhileShown();
 	}
