@@ -44,15 +44,22 @@ public static class LocalizationHelper
 		return TextManager.GetText("BUILDING_NAME_" + buildingType.ToString());
 	}
 
+	/// <summary>The building's description; decorations without their own share one.</summary>
 	public static string GetLocalizedBuildingDescription(BuildingType buildingType)
 	{
-		return TextManager.GetText("BUILDING_DESC_" + buildingType.ToString());
+		string key = "BUILDING_DESC_" + buildingType.ToString();
+		if (!TextManager.HasText(key) && buildingType.ToString().StartsWith("Decoration"))
+		{
+			key = "BUILDING_DESC_DECORATION";
+		}
+		return TextManager.GetText(key);
 	}
 
-	/// <summary>What a building's speech bubble says.</summary>
+	/// <summary>What a building's speech bubble says (BUBBLE_DEFAULT for buildings without their own).</summary>
 	public static string GetBuildingBubbleString(BuildingType buildingType)
 	{
-		return TextManager.GetText("BUBBLE_" + buildingType.ToString());
+		string key = "BUBBLE_" + buildingType.ToString();
+		return TextManager.GetText(TextManager.HasText(key) ? key : "BUBBLE_DEFAULT");
 	}
 
 	/// <summary>The bubble of a Tesla tower whose charge is running out.</summary>
