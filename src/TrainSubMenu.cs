@@ -182,6 +182,10 @@ public class TrainSubMenu : ScreenSubMenu
 	/// </summary>
 	public void ShowFinishNowButtonIfNeeded()
 	{
+		if (building == null)
+		{
+			return;
+		}
 		bool training = GVar.Instance.playerBase.IsThereAtLeastOneUnitSlotInTrainingInBuilding(building.id);
 		Find("Button - FinishNow").gameObject.SetActive(training);
 		if (training)
