@@ -30,9 +30,32 @@ public class AchievementAgent
 
 	private static readonly int[] xpLevelTargets = { 5, 10, 20 };
 
-	public static int[] GetTargets(AchievementType type)
+	// Medals for completing each tier.
+	private static readonly int[] rewardMedals = { 10, 50, 200 };
+
+	/// <summary>
+	/// The counter the achievement's level needs; 0 past its last level.
+	/// </summary>
+	public int GetAchievementGoal(AchievementType type, byte level)
 	{
-		return targets[(int)type];
+		int[] tiers = targets[(int)type];
+		if (level < 1 || level > tiers.Length)
+		{
+			return 0;
+		}
+		return tiers[level - 1];
+	}
+
+	/// <summary>
+	/// The medals for completing the achievement's level (1-based).
+	/// </summary>
+	public int GetAchievementRewardMedals(AchievementType type, byte level)
+	{
+		if (level < 1)
+		{
+			return 0;
+		}
+		return rewardMedals[Math.Min((int)level, rewardMedals.Length) - 1];
 	}
 
 	public void AddOneToAchievement(AchievementType type)

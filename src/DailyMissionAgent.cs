@@ -9,6 +9,8 @@ public class DailyMissionAgent
 {
 	public static readonly int tasksPerDay = 3;
 
+	private readonly Random random = new Random();
+
 	public void RemoveOneCounterFromTask(DailyMissionType type, bool attackTab)
 	{
 		RemoveCounter(attackTab ? GVar.Instance.enemyUser : GVar.Instance.user, type, 1);
@@ -28,7 +30,7 @@ public class DailyMissionAgent
 		for (int i = 0; i < user.currentDailyMissionTasks.Count; i++)
 		{
 			DailyMissionTask task = user.currentDailyMissionTasks[i];
-			if (task.type == type && !task.IsTaskCompleted())
+			if (task.missionType == type && !task.IsTaskCompleted())
 			{
 				task.counter = Math.Max(task.counter - amount, 0);
 			}
@@ -36,47 +38,24 @@ public class DailyMissionAgent
 	}
 
 	/// <summary>
-	/// Gives the player a new set of tasks, with the blueprint for finishing all of them, and starts them.
+	/// Gives the user a new set of tasks, each of a different kind, with a blueprint for finishing
+	/// all of them, and starts them (the server sends its own set to a player on the net).
 	/// </summary>
-	public void CreateNewDailyMissions(User user, DateTime actionTime, Random random)
+	public void CreateNewDailyMissions(User user, DateTime actionTime)
 	{
 		user.currentDailyMissionTasks.Clear();
 		Array types = Enum.GetValues(typeof(DailyMissionType));
 		while (user.currentDailyMissionTasks.Count < tasksPerDay)
 		{
 			DailyMissionType type = (DailyMissionType)types.GetValue(random.Next(types.Length));
-			if (user.currentDailyMissionTasks.Exists(t => t.type == type))
+			if (user.currentDailyMissionTasks.Exists(t => t.missionType == type))
 			{
 				continue;
 			}
 			int amount = type == DailyMissionType.GainBullets ? 6 : type == DailyMissionType.BuildBattleCards ? 2 : 3;
-			BlueprintType reward = (BlueprintType)(1 + random.Next(3));
-			user.currentDailyMissionTasks.Add(new DailyMissionTask(type, amount, reward, 1));
+			user.currentDailyMissionTasks.Add(new DailyMissionTask(type, amount));
 		}
-		user.allDailyMissionsCompletedBlueprintReward = BlueprintType.Gold;
+		user.allDailyMissionsCompletedBlueprintReward = (BlueprintType)random.Next(Enum.GetValues(typeof(BlueprintType)).Length);
 		user.SetNewDailyMissionsStarted(actionTime);
-	}
-
-	/// <summary>
-	/// Gives the reward of a completed task once; false when it is not done or already claimed.
-	/// </summary>
-	public bool ClaimTask(User user, int index)
-	{
-		if (index < 0 || index >= user.currentDailyMissionTasks.Count)
-		{
-			return false;
-		}
-		DailyMissionTask task = user.currentDailyMissionTasks[index];
-		if (!task.IsTaskCompleted() || task.isClaimed || user.currentDailyMissionState == DailyMissionsState.CooldownOn)
-		{
-			return false;
-		}
-		task.isClaimed = true;
-		user.AddBlueprint(task.rewardType, task.rewardAmount, true);
-		if (GVar.Instance.loadFromNet)
-		{
-			NetClient.SendCommand("ClaimDailyMissionTask", index);
-		}
-		return true;
 	}
 }

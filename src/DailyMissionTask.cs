@@ -1,29 +1,25 @@
 using System;
 
 /// <summary>
-/// One task of the daily missions: do something amount times. counter counts down the part still to do.
+/// One task of the daily missions: do something targetAmount times. counter counts down the part still to do.
 /// </summary>
 [Serializable]
 public class DailyMissionTask
 {
-	public DailyMissionType type;
-	public int amount;
+	public DailyMissionType missionType;
+	public int targetAmount;
 	public int counter;
-	public BlueprintType rewardType;
-	public int rewardAmount;
 	public bool isClaimed;
 
 	public DailyMissionTask()
 	{
 	}
 
-	public DailyMissionTask(DailyMissionType type, int amount, BlueprintType rewardType, int rewardAmount)
+	public DailyMissionTask(DailyMissionType missionType, int targetAmount)
 	{
-		this.type = type;
-		this.amount = amount;
-		this.counter = amount;
-		this.rewardType = rewardType;
-		this.rewardAmount = rewardAmount;
+		this.missionType = missionType;
+		this.targetAmount = targetAmount;
+		this.counter = targetAmount;
 	}
 
 	public bool IsTaskCompleted()
