@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
@@ -144,7 +145,8 @@ public static class GUIHelper
 
 	/// <summary>
 	/// Adds a button to a context menu: a copy of clonableButton beside it, named buttonName, which
-	/// sends functionName (to the template's target) and shows text.
+	/// sends functionName (to the template's target, else to the nearest parent that handles it) and
+	/// shows text.
 	/// </summary>
 	public static GameObject CreateButtonForContextMenu(GameObject clonableButton, string buttonName, string functionName, string text, UIFont asianFont)
 	{
@@ -154,10 +156,29 @@ public static class GUIHelper
 		UIButtonMessage message = button.GetComponent<UIButtonMessage>();
 		message.functionName = functionName;
 		message.target = clonableButton.GetComponent<UIButtonMessage>().target;
+		if (message.target == null)
+		{
+			message.target = FindReceiver(clonableButton.transform.parent, functionName);
+		}
 		UILabel label = button.transform.Find("Label").GetComponent<UILabel>();
 		ChangeToAsianFontIfNeeded(label, asianFont);
 		label.text = text;
 		return button;
+	}
+
+	private static GameObject FindReceiver(Transform start, string functionName)
+	{
+		for (Transform t = start; t != null; t = t.parent)
+		{
+			foreach (MonoBehaviour behaviour in t.GetComponents<MonoBehaviour>())
+			{
+				if (behaviour.GetType().GetMethod(functionName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null)
+				{
+					return t.gameObject;
+				}
+			}
+		}
+		return null;
 	}
 
 	private static int GetFullSize(UISprite middle, int currentSize)
