@@ -26,7 +26,7 @@ public class DlgMonthCard : SubMenuBase
     private float closeDlgMonthCardSallLastClickTime = 0f;
 
     //========================================================================
-    public virtual void Init()
+    public override void Init()
     {
         StoreStartPosition();
         parentScript = GetComponent<InGameGUIController>();

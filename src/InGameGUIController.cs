@@ -451,7 +451,7 @@ public partial class InGameGUIController : MonoBehaviour
         buildingTextLabel.transform.parent.rotation = worldCamRotation;
         
         // one time setup
-        if (contextButtons != null && contextButtons[0] != null)
+        if (contextButtons != null && contextButtons.Length > 0 && contextButtons[0] != null)
         {
             // Only the first context button's sprite position is stored. This assumes every
             // context button shares the same sprite layout.
