@@ -160,7 +160,7 @@ public class SaveSystem
 
 	private static bool IsSaved(FieldInfo field)
 	{
-		if (field.IsNotSerialized)
+		if ((field.Attributes & FieldAttributes.NotSerialized) != 0)
 		{
 			return false;
 		}
