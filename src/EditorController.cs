@@ -1,6 +1,50 @@
-using System;
 using UnityEngine;
 
+/// <summary>
+/// The map editor (tag "MapEditor"): while it is open the buildings' hint bubbles are hidden so the
+/// layout can be rearranged by moving buildings with the touch clicker.
+/// </summary>
 public class EditorController : MonoBehaviour
 {
+	private bool isOpen;
+
+	public void OpenEditor()
+	{
+		isOpen = true;
+		SetBubblesHidden(true);
+		if (ControllerHelper.touchClicker != null)
+		{
+			ControllerHelper.touchClicker.UnSelect();
+		}
+	}
+
+	public void CloseEditor()
+	{
+		if (ControllerHelper.touchClicker != null)
+		{
+			ControllerHelper.touchClicker.ResetBuildingPositionIfBuildingIsSelected();
+		}
+		isOpen = false;
+		SetBubblesHidden(false);
+	}
+
+	public bool IsEditorOpen()
+	{
+		return isOpen;
+	}
+
+	private static void SetBubblesHidden(bool hidden)
+	{
+		foreach (BuildingBubbleHandler bubble in FindObjectsOfType<BuildingBubbleHandler>())
+		{
+			if (hidden)
+			{
+				bubble.HideForMapEditor();
+			}
+			else
+			{
+				bubble.ShowForMapEditor();
+			}
+		}
+	}
 }
