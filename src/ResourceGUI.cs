@@ -311,12 +311,17 @@ public class ResourceGUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A campaign level from Resources/Levels/&lt;campaign&gt;/&lt;level&gt;.txt: one object a line,
-	/// "Name x y [level]" where Name is a building type or a destroyable type and (x, y) its
-	/// bottom-left cell; '#' starts a comment.
+	/// A campaign level ("campaign/level", as FindMatchSubMenu names it) from
+	/// Resources/Levels/&lt;level&gt;.txt: one object a line, "Name x y [level]" where Name is a
+	/// building type or a destroyable type and (x, y) its bottom-left cell; '#' starts a comment.
 	/// </summary>
 	public static bool LoadCampaignLevel(string levelName)
 	{
+		if (string.IsNullOrEmpty(levelName))
+		{
+			return false;
+		}
+		levelName = levelName.Substring(levelName.LastIndexOf('/') + 1);
 		TextAsset level = Resources.Load("Levels/" + levelName) as TextAsset;
 		if (level == null)
 		{
