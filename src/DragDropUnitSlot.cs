@@ -67,7 +67,7 @@ public class DragDropUnitSlot : MonoBehaviour
 		RaycastHit hit;
 		if (Physics.Raycast(ray.origin, ray.direction, out hit, 1000f, 1 << LayerMask.NameToLayer("Ground")))
 		{
-			isDeployed = ControllerHelper.peopleController.DeployUnitSlot(slotNumber, hit.point);
+			isDeployed = ControllerHelper.touchClicker.DeployUnitSlot(slotNumber, hit.point);
 		}
 	}
 

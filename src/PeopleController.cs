@@ -8,7 +8,7 @@ using UnityEngine;
 /// nearest enemy building still standing and fires at it until it falls, then picks the next.
 /// A tap on the map sends the selected troops there first. Defences hit them through DamageUnit;
 /// a troop that dies leaves its slot. In the tutorial's fake defence, enemy troops walk at the
-/// player's tower and fall to it.
+/// player's tower and fall to it. On the own base the trained troops stand by their buildings.
 /// In a battle scene this controller also makes GVar.battleController, starts its planning once
 /// the enemy base is shown, steps the replay and updates the battle controller every frame.
 /// </summary>
@@ -92,6 +92,7 @@ public class PeopleController : MonoBehaviour
 	private static System.Random enemyUnitsBattleRandom = new System.Random(0);
 	private System.Random battleRandom = new System.Random(0);
 	private bool isBattlePlanningStarted;
+	private bool areHomeTroopsShown;
 
 	/// <summary>Spacing of the troops of one slot when they land, in map cells.</summary>
 	private static readonly float formationSpacing = 0.6f;
@@ -115,6 +116,7 @@ public class PeopleController : MonoBehaviour
 	void Update()
 	{
 		RunBattle();
+		ShowHomeTroopsIfNeeded();
 
 		for (int i = 0; i < unitList.Count; i++)
 		{
@@ -333,6 +335,82 @@ public class PeopleController : MonoBehaviour
 	}
 	#endregion
 
+	#region troops at home
+	private static bool IsHome()
+	{
+		return GVar.Instance.playerMap.GetCurrentMapMode() == PlayerMap.MapMode.Home;
+	}
+
+	/// <summary>On the own base the trained troops stand by the buildings that trained them.</summary>
+	private void ShowHomeTroopsIfNeeded()
+	{
+		if (areHomeTroopsShown || !IsHome() || GVar.Instance.playerBase == null || ControllerHelper.resourceGUI == null || !ControllerHelper.resourceGUI.isDelayedStartRun())
+		{
+			return;
+		}
+
+		areHomeTroopsShown = true;
+		foreach (UnitBase unitBase in GVar.Instance.playerBase.GetUnitsArray())
+		{
+			AddMovingUnitToBarrack(unitBase);
+		}
+	}
+
+	/// <summary>A message from GVar: a trained unit joins the troops at its training building.</summary>
+	void AddMovingUnitToBarrack(UnitBase unitBase)
+	{
+		if (!IsHome() || ControllerHelper.buildingController == null || ControllerHelper.buildingController.GetBuildingGameObject(unitBase.buildingId) == null)
+		{
+			return;
+		}
+
+		int index = 0;
+		for (int i = 0; i < unitList.Count; i++)
+		{
+			if (unitList[i].unitUnitBase.buildingId == unitBase.buildingId)
+			{
+				index++;
+			}
+		}
+
+		UnitBase.UnitType unitType = unitBase.unitType;
+		Base.Core.Base playerBase = GVar.Instance.playerBase;
+		SpawnUnit(unitBase, playerBase.GetUnitSlotIdFromUnitId(unitBase.id), false, GetPlaceByBuilding(unitBase.buildingId, index),
+		          playerBase.GetDamageLevelOfUnit(unitType, 1), playerBase.GetHealthLevelOfUnit(unitType, 1), playerBase.GetSpeedLevelOfUnit(unitType));
+	}
+
+	/// <summary>A message from GVar: the unit left the base.</summary>
+	void RemoveUnitFromBarrack(int unitId)
+	{
+		for (int i = 0; i < unitList.Count; i++)
+		{
+			if (unitList[i].unitUnitBase.id == unitId)
+			{
+				Destroy(unitList[i].unitGameObject);
+				unitList.RemoveAt(i);
+				return;
+			}
+		}
+	}
+
+	/// <summary>
+	/// The index-th place around a building: a ring a cell outside its area, 14 troops a ring.
+	/// </summary>
+	private static Vector3 GetPlaceByBuilding(int buildingId, int index)
+	{
+		GameObject building = ControllerHelper.buildingController.GetBuildingGameObject(buildingId);
+		BuildingBase buildingBase = ControllerHelper.buildingController.GetBuildingBase(buildingId);
+		if (building == null || buildingBase == null)
+		{
+			return Vector3.zero;
+		}
+
+		float radius = (GVar.Instance.GetBuildingSize(buildingBase.buildingType) * 0.5f + 1f + index / 14 * formationSpacing) * Positioner.cellSize;
+		double angle = (index % 14) * Math.PI * 2.0 / 14.0;
+		return building.transform.position + new Vector3((float)Math.Sin(angle) * radius, 0f, (float)Math.Cos(angle) * radius);
+	}
+	#endregion
+
 	#region orders and selection
 	/// <summary>
 	/// Sends the selected troops to a point on the ground; once there they go back to fighting
@@ -353,12 +431,28 @@ public class PeopleController : MonoBehaviour
 		}
 	}
 
-	/// <summary>Drops every troop's walk order (the slots changed).</summary>
+	/// <summary>
+	/// The slots changed: walk orders are dropped, and at home the troops walk to their places
+	/// by their buildings anew.
+	/// </summary>
 	public void ResetTroopsFollowToPoints()
 	{
 		for (int i = 0; i < unitList.Count; i++)
 		{
 			unitList[i].hasFollowPoint = false;
+		}
+		if (IsHome())
+		{
+			Dictionary<int, int> troopsAtBuilding = new Dictionary<int, int>();
+			for (int i = 0; i < unitList.Count; i++)
+			{
+				UnitObject unit = unitList[i];
+				int index;
+				troopsAtBuilding.TryGetValue(unit.unitUnitBase.buildingId, out index);
+				troopsAtBuilding[unit.unitUnitBase.buildingId] = index + 1;
+				unit.hasFollowPoint = true;
+				unit.followPoint = GetPlaceByBuilding(unit.unitUnitBase.buildingId, index);
+			}
 		}
 	}
 
@@ -504,6 +598,12 @@ public class PeopleController : MonoBehaviour
 				unit.hasFollowPoint = false;
 				unit.state = UnitObject.UnitState.Idle;
 			}
+			return;
+		}
+		// At home the player's troops only walk to their places.
+		if (IsHome() && !unit.isOwnBaseAttacker)
+		{
+			unit.state = UnitObject.UnitState.Idle;
 			return;
 		}
 
