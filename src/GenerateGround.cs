@@ -27,6 +27,14 @@ public class GenerateGround : MonoBehaviour
 		BoxCollider box = GetComponent<BoxCollider>();
 		box.size = new Vector3(Mathf.Abs(last.x - first.x) + 1f, 0f, Mathf.Abs(last.z - first.z) + 1f);
 
+		// A touch on the ground reaches the touch clicker as NGUI delivers clicks on world colliders.
+		UIButtonMessage message = GetComponent<UIButtonMessage>();
+		message.functionName = "GroundClicked";
+		if (ControllerHelper.touchClicker != null)
+		{
+			message.target = ControllerHelper.touchClicker.gameObject;
+		}
+
 		ChangeTerrain(terrain);
 	}
 

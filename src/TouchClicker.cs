@@ -494,7 +494,7 @@ public class TouchClicker : MonoBehaviour
 	/// </summary>
 	private void TouchBattle(Vector3 worldPoint)
 	{
-		if (GVar.Instance.battleController == null || ControllerHelper.battleSubMenu.isBattleEndPopulated)
+		if (GVar.Instance.battleController == null || (ControllerHelper.battleSubMenu != null && ControllerHelper.battleSubMenu.isBattleEndPopulated))
 		{
 			return;
 		}
