@@ -70,9 +70,7 @@ public class TouchClicker : MonoBehaviour
 	/// <summary>A touch on a building's object.</summary>
 	public void BuildingObjectClicked(GameObject buildingObject)
 	{
-		potentialBuilding = buildingObject;
-		BuildingBase building = ControllerHelper.buildingController.GetBuildingOfObject(buildingObject);
-		if (building != null)
+		if (ControllerHelper.buildingController.GetBuildingOfObject(buildingObject) != null)
 		{
 			TouchAt(buildingObject.transform.position);
 		}
@@ -81,7 +79,6 @@ public class TouchClicker : MonoBehaviour
 	/// <summary>A touch on an obstacle's object.</summary>
 	public void DestroyableObjectClicked(GameObject destroyableObject)
 	{
-		potentialBuilding = null;
 		TouchAt(destroyableObject.transform.position);
 	}
 
@@ -91,7 +88,6 @@ public class TouchClicker : MonoBehaviour
 		Vector3 point;
 		if (GetGroundPoint(Input.mousePosition, out point))
 		{
-			potentialBuilding = null;
 			TouchAt(point);
 		}
 	}
@@ -102,7 +98,6 @@ public class TouchClicker : MonoBehaviour
 		Vector2i pos;
 		if (ParseCell(cell, out pos))
 		{
-			potentialBuilding = ControllerHelper.buildingController.GetBuildingGameObject(GVar.Instance.playerMap.GetCurrentMap().GetIdAt(pos));
 			TouchAt(Positioner.GetWorldCoordinateFromMapPosition(pos));
 		}
 	}
@@ -244,6 +239,7 @@ public class TouchClicker : MonoBehaviour
 		ResetBuildingPositionIfBuildingIsSelected();
 		currentSelectMode = SelectMode.UnitGroupMultiPlanning;
 		selectedBuildingId = -1;
+		potentialBuilding = null;
 		lastHitType = SelectedType.Nothing;
 		SetLastToNull();
 		StopTween();
