@@ -966,7 +966,7 @@ public partial class InGameGUIController : MonoBehaviour
 		}
 		if (maxLabel != null)
 		{
-			maxLabel.text = TextManager.GetText("MAX_COLON") + " " + StringHelper.GetSpaceToResourceAmount(max);
+			maxLabel.text = TextManager.GetText("MAX_COLON") + StringHelper.GetSpaceToResourceAmount(max);
 		}
 		if (sliderParent != null)
 		{

@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The player's battle rank: the rank, how it changed since this screen was last seen, the place
-/// in the top list and the time to the next alliance war.
+/// The player's battle rank: the rank, the place in the top list and the time to the next
+/// alliance war.
 /// </summary>
 public class RankTimerSubMenu : ScreenSubMenu
 {
@@ -22,12 +22,8 @@ public class RankTimerSubMenu : ScreenSubMenu
 
 	protected override void PopulateSubMenu()
 	{
-		User user = GVar.Instance.user;
-		int change = user.battleRank - user.lastSeenBattleRankViewRank;
-		string changeText = change == 0 ? string.Empty : ColorHelper.ColorToNguiHex(change > 0 ? ColorHelper.positiveGreen : ColorHelper.negativeRed) + (change > 0 ? " +" : " ") + change;
-		SetText("Label - Rank", TextManager.GetText("SCORE_COLON") + " " + user.battleRank + changeText);
+		SetText("Label - Rank", TextManager.GetText("SCORE_COLON") + " " + GVar.Instance.user.battleRank);
 		SetText("Label - Position", ServerGUIBridge.myPosition > 0 ? TextManager.GetText("POSITION_COLON") + " " + ServerGUIBridge.myPosition : string.Empty);
-		user.lastSeenBattleRankViewRank = user.battleRank;
 		RefreshWhileShown();
 	}
 
