@@ -318,6 +318,7 @@ public static class NetClient
 			}
 			playerLoaded = true;
 		}
+		ApplyAlliance(player.info, false);
 		if (!LoadEnemyIfNeeded())
 		{
 			return;
@@ -418,7 +419,30 @@ public static class NetClient
 
 	private static UserInfo GetUserInfo(User user)
 	{
-		return new UserInfo { userId = GVar.Instance.userId, name = user.name, allianceId = user.allianceId, allianceName = user.allianceName };
+		return new UserInfo { userId = GVar.Instance.userId, name = user.name, battleRank = user.battleRank };
+	}
+
+	/// <summary>
+	/// The player's alliance as the server keeps it. An answer to a join request (joined, rejected) or a kick ends
+	/// the pending request.
+	/// </summary>
+	private static void ApplyAlliance(UserInfo info, bool answered)
+	{
+		User user = GVar.Instance.user;
+		if (user == null || info == null)
+		{
+			return;
+		}
+		user.allianceId = info.allianceId;
+		user.allianceName = info.allianceName ?? string.Empty;
+		user.allianceStatus = info.allianceStatus;
+		user.allianceMemberCount = info.allianceMemberCount;
+		user.allianceBannerNumber = info.allianceBanner;
+		user.allianceFrameNumber = info.allianceFrame;
+		if (answered || info.allianceId > 0)
+		{
+			user.hasActiveAllianceJoinRequest = false;
+		}
 	}
 
 	// ---- commands ----
@@ -551,11 +575,47 @@ public static class NetClient
 	}
 
 	/// <summary>
-	/// An answer to an alliance join request (action 3 accept, 5 reject) of a player, at the request's time.
+	/// An alliance action on id at a time: 1 join request (id: the alliance), 2 leave (id: the player), 3 accept and
+	/// 5 reject a join request (id: the requesting player), 4 kick (id: the member).
 	/// </summary>
-	public static void SendAllianceAction(long playerId, byte action, DateTime requestTime)
+	public static void SendAllianceAction(long id, byte action, DateTime time)
 	{
-		QueueCommand("AllianceAction", playerId + "," + action + "," + requestTime.Ticks);
+		QueueCommand("AllianceAction", id + "," + action + "," + time.Ticks);
+	}
+
+	/// <summary>
+	/// Founds an alliance led by the player; the server's answer sets the player's alliance (playerAllianceChanged).
+	/// </summary>
+	public static void SendCreateAllianceCommand(string name, short banner, short frame)
+	{
+		if (EnsureSession())
+		{
+			Send(new Packet { type = PacketType.CreateAlliance, text = name, banner = banner, frame = frame });
+		}
+	}
+
+	public static void SendSearchAllianceCommand(string text)
+	{
+		if (EnsureSession())
+		{
+			Send(new Packet { type = PacketType.AllianceSearch, text = text });
+		}
+	}
+
+	public static void SendGetAllianceDataCommand(long allianceId)
+	{
+		if (EnsureSession())
+		{
+			Send(new Packet { type = PacketType.AllianceData, allianceId = allianceId });
+		}
+	}
+
+	public static void SendAllianceBoardMessage(string text)
+	{
+		if (EnsureSession())
+		{
+			Send(new Packet { type = PacketType.BoardMessage, text = text });
+		}
 	}
 
 	public static void SendReportPlayer(long reporterId, string reporterName, long reportedId, string reportedName, string reportedMessage)
@@ -761,6 +821,42 @@ public static class NetClient
 			break;
 		case PacketType.SaveState:
 			SetServerTime(packet);
+			break;
+		case PacketType.AllianceChanged:
+			ApplyAlliance(packet.info, true);
+			pendingCalls.Add(ServerGUIBridge.CallPlayerAllianceChanged);
+			break;
+		case PacketType.AllianceList:
+			ServerGUIBridge.allianceListMessage = packet.allianceList;
+			pendingCalls.Add(ServerGUIBridge.CallJoinableAllianceListUpdated);
+			break;
+		case PacketType.AllianceSearch:
+			ServerGUIBridge.searchAllianceListMessage = packet.allianceList;
+			pendingCalls.Add(ServerGUIBridge.CallSearchAllianceListUpdated);
+			break;
+		case PacketType.AllianceUsers:
+			ServerGUIBridge.allianceUsers = packet.allianceUsers;
+			pendingCalls.Add(ServerGUIBridge.CallAllianceListPlayersUpdated);
+			break;
+		case PacketType.AllianceBoard:
+			ServerGUIBridge.allianceBoardMessages = packet.board.ToArray();
+			pendingCalls.Add(ServerGUIBridge.CallBoardMessagesReceived);
+			break;
+		case PacketType.AllianceData:
+			ServerGUIBridge.allianceData = packet.allianceData;
+			pendingCalls.Add(ServerGUIBridge.CallPlayerAllianceDataUpdated);
+			break;
+		case PacketType.TopList:
+			ServerGUIBridge.topList = packet.topList.ToArray();
+			if (packet.ok)
+			{
+				ServerGUIBridge.myPosition = packet.orderNumber;
+				pendingCalls.Add(ServerGUIBridge.CallPlayersTopListUpdated);
+			}
+			else
+			{
+				pendingCalls.Add(ServerGUIBridge.CallAlliancesTopListUpdated);
+			}
 			break;
 		}
 	}

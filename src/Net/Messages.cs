@@ -7,7 +7,8 @@ using ProtoBuf;
 namespace MyProtoBuffer
 {
 	/// <summary>
-	/// A player as the server knows them: what the player's own game last reported.
+	/// A player as the server knows them: name and battle rank as the player's own game last reported them, the
+	/// alliance (status 1 leader, 3 member) as the server keeps it.
 	/// </summary>
 	[ProtoContract]
 	public class UserInfo
@@ -22,6 +23,16 @@ namespace MyProtoBuffer
 		public string allianceName;
 		[ProtoMember(5)]
 		public bool isWarMaster;
+		[ProtoMember(6)]
+		public int battleRank;
+		[ProtoMember(7)]
+		public byte allianceStatus;
+		[ProtoMember(8)]
+		public short allianceBanner;
+		[ProtoMember(9)]
+		public short allianceFrame;
+		[ProtoMember(10)]
+		public int allianceMemberCount;
 	}
 
 	/// <summary>
@@ -63,24 +74,74 @@ namespace MyProtoBuffer
 		Lost
 	}
 
+	/// <summary>
+	/// Alliances, one per index.
+	/// </summary>
 	[ProtoContract]
 	public class AllianceListMessage
 	{
+		[ProtoMember(1)]
+		public long[] allianceIds = new long[0];
+		[ProtoMember(2)]
+		public string[] allianceNames = new string[0];
+		[ProtoMember(3)]
+		public int[] memberCounts = new int[0];
+		[ProtoMember(4)]
+		public short[] banners = new short[0];
+		[ProtoMember(5)]
+		public short[] frames = new short[0];
 	}
 
+	/// <summary>
+	/// The members of the player's alliance, one per index (status 1 leader, 3 member).
+	/// </summary>
 	[ProtoContract]
 	public class AllianceUsersUpdate7
 	{
+		[ProtoMember(1)]
+		public long[] userIds = new long[0];
+		[ProtoMember(2)]
+		public string[] names = new string[0];
+		[ProtoMember(3)]
+		public int[] battleRanks = new int[0];
+		[ProtoMember(4)]
+		public int[] statuses = new int[0];
 	}
 
+	/// <summary>
+	/// One alliance with its members' names and battle ranks.
+	/// </summary>
 	[ProtoContract]
 	public class GetAllianceData
 	{
+		[ProtoMember(1)]
+		public long allianceId;
+		[ProtoMember(2)]
+		public string allianceName;
+		[ProtoMember(3)]
+		public int memberCount;
+		[ProtoMember(4)]
+		public short banner;
+		[ProtoMember(5)]
+		public short frame;
+		[ProtoMember(6)]
+		public string[] memberNames = new string[0];
+		[ProtoMember(7)]
+		public int[] memberRanks = new int[0];
 	}
 
+	/// <summary>
+	/// A post on the alliance board; timeStamp in ticks.
+	/// </summary>
 	[ProtoContract]
 	public class AllianceBoardMessageItem
 	{
+		[ProtoMember(1)]
+		public string senderName;
+		[ProtoMember(2)]
+		public string message;
+		[ProtoMember(3)]
+		public long timeStamp;
 	}
 
 	[ProtoContract]
@@ -88,9 +149,20 @@ namespace MyProtoBuffer
 	{
 	}
 
+	/// <summary>
+	/// A line of a top list: a player (score: battle rank) or an alliance (score: its members' ranks).
+	/// </summary>
 	[ProtoContract]
 	public class TopListItem
 	{
+		[ProtoMember(1)]
+		public long id;
+		[ProtoMember(2)]
+		public string name;
+		[ProtoMember(3)]
+		public int score;
+		[ProtoMember(4)]
+		public string allianceName;
 	}
 
 	/// <summary>

@@ -37,7 +37,24 @@ namespace MyProtoBuffer
 		/// <summary>A store purchase to validate. Reply: purchase, ok.</summary>
 		Purchase,
 		/// <summary>After an attack: the defender (userId) with its user and base as the battle left them. No reply.</summary>
-		BattleEnd
+		BattleEnd,
+		/// <summary>Found an alliance: text (name), banner, frame. Reply: AllianceChanged.</summary>
+		CreateAlliance,
+		/// <summary>A post on the player's alliance board: text. Reply: AllianceBoard.</summary>
+		BoardMessage,
+		/// <summary>Alliances whose name holds text. Reply: AllianceSearch (allianceList).</summary>
+		AllianceSearch,
+		/// <summary>Alliance allianceId's data. Reply: allianceData.</summary>
+		AllianceData,
+		/// <summary>Answers to the commands GetJoinableAlliances (allianceList), GetAllianceUsers (allianceUsers),
+		/// GetAllianceBoard (board), GetPlayersTopList / GetAlliancesTopList (topList, ok: players; orderNumber: the
+		/// player's position).</summary>
+		AllianceList,
+		AllianceUsers,
+		AllianceBoard,
+		TopList,
+		/// <summary>The player's alliance as the server keeps it (info); pushed when it changed.</summary>
+		AllianceChanged
 	}
 
 	[ProtoContract]
@@ -91,6 +108,22 @@ namespace MyProtoBuffer
 		public InAppPurchaseAndroid purchase;
 		[ProtoMember(22)]
 		public bool ok;
+		[ProtoMember(23)]
+		public string text;
+		[ProtoMember(24)]
+		public short banner;
+		[ProtoMember(25)]
+		public short frame;
+		[ProtoMember(26)]
+		public AllianceListMessage allianceList;
+		[ProtoMember(27)]
+		public AllianceUsersUpdate7 allianceUsers;
+		[ProtoMember(28)]
+		public List<AllianceBoardMessageItem> board = new List<AllianceBoardMessageItem>();
+		[ProtoMember(29)]
+		public GetAllianceData allianceData;
+		[ProtoMember(30)]
+		public List<TopListItem> topList = new List<TopListItem>();
 
 		public void WriteTo(Stream stream)
 		{
