@@ -20,8 +20,9 @@ using MyProtoBuffer;
 /// to GVar and saveUserId is set), loads the player's user and base once per start (a new account has
 /// none, and ResourceGUI builds the game's starting base) and, in a battle (EnemyHq) or a visit
 /// (visitPlayerId), the enemy's into GVar.enemyUser/enemyBase. It sets GVar.Instance.netLoaded within
-/// that call; the ServerGUIBridge events follow on the next Update. Once the scene has started, the player's user and base are sent to the server to keep
-/// every few seconds of game time, when they changed, and at Disconnect.
+/// that call; the ServerGUIBridge events follow on the next Update. Once the scene has started, the
+/// player's user and base are sent to the server to keep every few seconds of game time when they
+/// changed, and at Disconnect.
 ///
 /// Commands are numbered, queued in the container lists, sent, kept in the backup lists until the
 /// server acknowledges their number, and sent again after a reconnect.
@@ -317,6 +318,10 @@ public static class NetClient
 				lastSavedBase = player.playerBase;
 			}
 			playerLoaded = true;
+		}
+		if (gVar.user != null)
+		{
+			gVar.user.userID = gVar.userId;
 		}
 		ApplyAlliance(player.info, false);
 		if (!LoadEnemyIfNeeded())
