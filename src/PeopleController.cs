@@ -711,7 +711,7 @@ public class PeopleController : MonoBehaviour
 	}
 
 	/// <summary>The facing of a move on the ground (north is +z, east +x); no move keeps the old one.</summary>
-	private static Direction DirectionOf(Vector3 move, Direction current)
+	public static Direction DirectionOf(Vector3 move, Direction current)
 	{
 		if (move.x == 0f && move.z == 0f)
 		{

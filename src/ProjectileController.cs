@@ -34,7 +34,7 @@ public class ProjectileController : MonoBehaviour
 	void Update()
 	{
 		PeopleController peopleController = ControllerHelper.peopleController;
-		if (peopleController == null)
+		if (peopleController == null || ControllerHelper.buildingController == null)
 		{
 			return;
 		}
@@ -117,7 +117,25 @@ public class ProjectileController : MonoBehaviour
 			}
 			reloadLeft[building.id] = left + reloadTime;
 			Shoot(buildingObject.transform.position, target, damage);
+			ShowShooting(buildingObject, building.level, target);
 		}
+	}
+
+	/// <summary>
+	/// A turret sprite (the building's Part_02) turns to the troop and plays its shooting
+	/// animation of the building's level.
+	/// </summary>
+	private static void ShowShooting(GameObject buildingObject, byte level, PeopleController.UnitObject target)
+	{
+		Sprite3dAnimated turret;
+		if (!buildingObject.transform.Find("MovingPlane/Wrapper/Part_02").TryGetComponent(out turret))
+		{
+			return;
+		}
+
+		PeopleController.Direction direction = PeopleController.DirectionOf(target.GetUnitGameObject().transform.position - buildingObject.transform.position, turret.animationDirection);
+		Sprite3dAnimated.AnimationLevelPart levelPart = (Sprite3dAnimated.AnimationLevelPart)Mathf.Clamp(level - 1, 0, (int)Sprite3dAnimated.AnimationLevelPart.Level10);
+		turret.ChangeDictionaryIndex(Sprite3dAnimated.AnimationPrefixPart.Shoot, levelPart, direction, turret.playbackFPS, false, (int)direction);
 	}
 
 	private static bool IsMine(Base.BuildingType buildingType)
