@@ -55,7 +55,7 @@ public class AllianceInfoSubMenu : ScreenSubMenu
 		if (data != null && data.allianceId == allianceIdToShow)
 		{
 			SetText("Label - Title", data.allianceName);
-			SetText("Label - Members", TextManager.GetText("MEMBERS_COLON") + " " + data.memberCount);
+			SetText("Label - Members", TextManager.GetText("MEMBERS_COLON") + data.memberCount);
 			GUIHelper.SetBannerAndFrame(Find("Banner").GetComponent<UISprite>(), Find("Frame").GetComponent<UISprite>(), data.banner, data.frame);
 			count = data.memberNames == null ? 0 : data.memberNames.Length;
 			for (int i = 0; i < count; i++)
@@ -65,10 +65,10 @@ public class AllianceInfoSubMenu : ScreenSubMenu
 				SetText(row, "Label - Rank", data.memberRanks[i].ToString());
 			}
 		}
-		else if (allianceIdToShow == user.allianceId)
+		else if (allianceIdToShow > 0 && allianceIdToShow == user.allianceId)
 		{
 			SetText("Label - Title", user.allianceName);
-			SetText("Label - Members", TextManager.GetText("MEMBERS_COLON") + " " + user.allianceMemberCount);
+			SetText("Label - Members", TextManager.GetText("MEMBERS_COLON") + user.allianceMemberCount);
 			GUIHelper.SetBannerAndFrame(Find("Banner").GetComponent<UISprite>(), Find("Frame").GetComponent<UISprite>(), user.allianceBannerNumber, user.allianceFrameNumber);
 		}
 		else
@@ -77,7 +77,7 @@ public class AllianceInfoSubMenu : ScreenSubMenu
 			SetText("Label - Members", string.Empty);
 		}
 		HideRowsFrom(memberRows, count);
-		Find("Button - Join").gameObject.SetActive(user.allianceId <= 0 && !user.hasActiveAllianceJoinRequest);
+		Find("Button - Join").gameObject.SetActive(allianceIdToShow > 0 && user.allianceId <= 0 && !user.hasActiveAllianceJoinRequest);
 	}
 
 	public void AllianceInfoJoinButtonClicked()

@@ -46,6 +46,10 @@ public class AllianceSubMenu : ScreenSubMenu
 		Wire("InAlliance/Button - Leave", "AllianceLeaveButtonClicked");
 		Wire("InAlliance/Members/Member/Button - Kick", "AllianceKickButtonClicked");
 		Wire("InAlliance/Board/Button - Post", "AllianceBoardPostButtonClicked");
+		// The text fields the player types the new alliance's name, a search and a board message into.
+		Find("NoAlliance/Input - Name").GetComponent<UIInput>();
+		Find("NoAlliance/Input - Search").GetComponent<UIInput>();
+		Find("InAlliance/Board/Input - Message").GetComponent<UIInput>();
 		Find("NoAlliance/Alliances/Alliance").gameObject.SetActive(false);
 		Find("InAlliance/Members/Member").gameObject.SetActive(false);
 		Find("InAlliance/Board/Messages/Message").gameObject.SetActive(false);
@@ -151,7 +155,7 @@ public class AllianceSubMenu : ScreenSubMenu
 		{
 			Transform row = Row("NoAlliance/Alliances/Alliance", allianceRows, i);
 			SetText(row, "Label - Name", list.allianceNames[i]);
-			SetText(row, "Label - Members", TextManager.GetText("MEMBERS_COLON") + " " + list.memberCounts[i]);
+			SetText(row, "Label - Members", TextManager.GetText("MEMBERS_COLON") + list.memberCounts[i]);
 			GUIHelper.SetBannerAndFrame(row.Find("Banner").GetComponent<UISprite>(), row.Find("Frame").GetComponent<UISprite>(), list.banners[i], list.frames[i]);
 			row.Find("Button - Join").gameObject.SetActive(!(user.hasActiveAllianceJoinRequest && user.allianceJoinRequestAlliance == list.allianceIds[i]));
 		}
@@ -170,7 +174,7 @@ public class AllianceSubMenu : ScreenSubMenu
 	{
 		User user = GVar.Instance.user;
 		SetText("Label - Title", user.allianceName);
-		SetText("InAlliance/Label - Members", TextManager.GetText("MEMBERS_COLON") + " " + user.allianceMemberCount);
+		SetText("InAlliance/Label - Members", TextManager.GetText("MEMBERS_COLON") + user.allianceMemberCount);
 		GUIHelper.SetBannerAndFrame(Find("InAlliance/Banner").GetComponent<UISprite>(), Find("InAlliance/Frame").GetComponent<UISprite>(), user.allianceBannerNumber, user.allianceFrameNumber);
 		Find("InAlliance/Members").gameObject.SetActive(!showBoard);
 		Find("InAlliance/Board").gameObject.SetActive(showBoard);

@@ -49,11 +49,11 @@ public class AllianceWarSubMenu : ScreenSubMenu
 		string status = TextManager.GetText("NO_SCHEDULED_WARS");
 		if (IsWarOn())
 		{
-			status = TextManager.GetText("WAR_ENDS_IN_COLON") + " " + TimerHandler.GetStringFromTimeSpan(user.GetCurrentWarEndTime() - GVar.Instance.timestamp, 2);
+			status = TextManager.GetText("WAR_ENDS_IN_COLON") + TimerHandler.GetStringFromTimeSpan(user.GetCurrentWarEndTime() - GVar.Instance.timestamp, 2);
 		}
 		else if (user.nextWarStartTime > GVar.Instance.timestamp)
 		{
-			status = TextManager.GetText("NEXT_WAR_STARTS_IN") + " " + TimerHandler.GetStringFromTimeSpan(user.nextWarStartTime - GVar.Instance.timestamp, 2);
+			status = TextManager.GetText("NEXT_WAR_STARTS_IN") + TimerHandler.GetStringFromTimeSpan(user.nextWarStartTime - GVar.Instance.timestamp, 2);
 		}
 		SetText("Label - Status", status);
 		SetText("Label - League", TextManager.GetText("WAR_LEAGUE_COLON") + " " + user.currentWarLeague);

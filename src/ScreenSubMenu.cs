@@ -15,11 +15,12 @@ public class ScreenSubMenu : SubMenuBase
 	private float nextRefreshTime;
 
 	/// <summary>
-	/// Once a second while the panel is shown, so timers and prices follow the game's state.
+	/// Once a second while the panel is shown (after Init), so timers and prices follow the game's
+	/// state.
 	/// </summary>
 	private void Update()
 	{
-		if (targetParent != null && targetParent.activeSelf && Time.time >= nextRefreshTime)
+		if (parentScript != null && targetParent != null && targetParent.activeSelf && Time.time >= nextRefreshTime)
 		{
 			nextRefreshTime = Time.time + 1f;
 			RefreshWhileShown();
