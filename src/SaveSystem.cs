@@ -160,7 +160,7 @@ public class SaveSystem
 
 	private static bool IsSaved(FieldInfo field)
 	{
-		if ((field.Attributes & FieldAttributes.NotSerialized) != 0)
+		if (field.IsDefined(typeof(NonSerializedAttribute), false))
 		{
 			return false;
 		}
