@@ -16,12 +16,14 @@ public class AchievementsSubMenu : ScreenSubMenu
 		base.Init();
 		Wire("Button - Close", "AchievementsCloseButtonClicked");
 		Wire("Achievements/Achievement/Button - Claim", "AchievementClaimButtonClicked");
+		Wire("Button - DailyTasks", "AchievementsDailyTasksButtonClicked");
 		Find("Achievements/Achievement").gameObject.SetActive(false);
 	}
 
 	protected override void LocalizeNeededSubMenuElements()
 	{
 		SetText("Label - Title", TextManager.GetText("ACHIEVEMENTS"));
+		SetText("Button - DailyTasks/Label", TextManager.GetText("DAILY_MISSIONS"));
 	}
 
 	protected override void PopulateSubMenu()
@@ -77,6 +79,17 @@ public class AchievementsSubMenu : ScreenSubMenu
 			NetClient.SendCommand("ClaimAchievement", i);
 		}
 		RefreshWhileShown();
+	}
+
+	/// <summary>
+	/// The daily missions are the missions' other page.
+	/// </summary>
+	public void AchievementsDailyTasksButtonClicked()
+	{
+		if (IsGoodClick())
+		{
+			parentScript.ChangeStateTo(InGameGUIController.InGameGUIState.DailyTasks);
+		}
 	}
 
 	public void AchievementsCloseButtonClicked()

@@ -16,6 +16,7 @@ public class DailyTasksSubMenu : ScreenSubMenu
 		Wire("Button - Close", "DailyTasksCloseButtonClicked");
 		Wire("Button - ClaimAll", "DailyTasksClaimAllButtonClicked");
 		Wire("Tasks/Task/Button - Claim", "DailyTasksClaimButtonClicked");
+		Wire("Button - Achievements", "DailyTasksAchievementsButtonClicked");
 		Find("Tasks/Task").gameObject.SetActive(false);
 	}
 
@@ -23,6 +24,7 @@ public class DailyTasksSubMenu : ScreenSubMenu
 	{
 		SetText("Label - Title", TextManager.GetText("DAILY_MISSIONS"));
 		SetText("Button - ClaimAll/Label", TextManager.GetText("BUTTON_CLAIM_REWARD"));
+		SetText("Button - Achievements/Label", TextManager.GetText("ACHIEVEMENT_MISSIONS"));
 	}
 
 	protected override void PopulateSubMenu()
@@ -117,6 +119,17 @@ public class DailyTasksSubMenu : ScreenSubMenu
 			parentScript.ShowPositiveNotificationText(string.Format(TextManager.GetText("DAILY_MISSIONS_REWARD"), TextManager.GetText("BLUEPRINT_" + reward)), typeof(DailyTasksSubMenu).Name, ColorHelper.positivePopupText);
 		}
 		RefreshWhileShown();
+	}
+
+	/// <summary>
+	/// The achievements are the missions' other page.
+	/// </summary>
+	public void DailyTasksAchievementsButtonClicked()
+	{
+		if (IsGoodClick())
+		{
+			parentScript.ChangeStateTo(InGameGUIController.InGameGUIState.Achievements);
+		}
 	}
 
 	public void DailyTasksCloseButtonClicked()
