@@ -434,12 +434,6 @@ public class BuildingController : MonoBehaviour
 		return true;
 	}
 
-	public bool IsBuildingDestroyed(int id)
-	{
-		BuildingBase building = GetBuildingBase(id);
-		return building == null || building.GetBuildingState() == BuildingBase.BuildingState.Destroyed;
-	}
-
 	/// <summary>True while an EMP card keeps this defence from firing.</summary>
 	public bool IsBuildingDisabledByEmp(int id)
 	{

@@ -6,11 +6,8 @@ using UnityEngine;
 /// </summary>
 public class EditorController : MonoBehaviour
 {
-	private bool isOpen;
-
 	public void OpenEditor()
 	{
-		isOpen = true;
 		SetBubblesHidden(true);
 		if (ControllerHelper.touchClicker != null)
 		{
@@ -24,13 +21,7 @@ public class EditorController : MonoBehaviour
 		{
 			ControllerHelper.touchClicker.ResetBuildingPositionIfBuildingIsSelected();
 		}
-		isOpen = false;
 		SetBubblesHidden(false);
-	}
-
-	public bool IsEditorOpen()
-	{
-		return isOpen;
 	}
 
 	private static void SetBubblesHidden(bool hidden)

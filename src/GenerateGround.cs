@@ -59,8 +59,4 @@ public class GenerateGround : MonoBehaviour
 		terrainLook = look.transform;
 	}
 
-	public Base.TerrainType GetTerrain()
-	{
-		return currentTerrain;
-	}
 }

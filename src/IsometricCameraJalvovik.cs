@@ -181,8 +181,4 @@ public class IsometricCameraJalvovik : MonoBehaviour
 		isDragging = false;
 	}
 
-	public bool IsCameraInputEnabled()
-	{
-		return isInputEnabled;
-	}
 }

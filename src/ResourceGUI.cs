@@ -208,7 +208,7 @@ public class ResourceGUI : MonoBehaviour
 	/// (so the shop's first building gets id 103), a few obstacles, and the starting resources. A
 	/// developer start skips the tutorial. The server's id and name of the user are kept.
 	/// </summary>
-	public static void CreateNewGame(bool devStart)
+	private static void CreateNewGame(bool devStart)
 	{
 		GVar gv = GVar.Instance;
 		User user = new User();
@@ -315,7 +315,7 @@ public class ResourceGUI : MonoBehaviour
 	/// Resources/Levels/&lt;level&gt;.txt: one object a line, "Name x y [level]" where Name is a
 	/// building type or a destroyable type and (x, y) its bottom-left cell; '#' starts a comment.
 	/// </summary>
-	public static bool LoadCampaignLevel(string levelName)
+	private static bool LoadCampaignLevel(string levelName)
 	{
 		if (string.IsNullOrEmpty(levelName))
 		{
@@ -395,12 +395,6 @@ public class ResourceGUI : MonoBehaviour
 		{
 			ControllerHelper.civilianController.CreateCivilians();
 		}
-	}
-
-	/// <summary>True while the scene shows another player's base on a visit.</summary>
-	public bool IsVisiting()
-	{
-		return isVisiting;
 	}
 
 	/// <summary>

@@ -31,11 +31,6 @@ public class SelectedBuilding : MonoBehaviour
 		gameObject.SetActive(false);
 	}
 
-	public bool IsShown()
-	{
-		return isTweening;
-	}
-
 	void Update()
 	{
 		if (!isTweening)

@@ -408,12 +408,6 @@ public class TouchClicker : MonoBehaviour
 		potentialBuilding.transform.position = BuildingController.GetAreaCentre(pos, newBuildingSize);
 	}
 
-	/// <summary>The bottom-left cell where the building being placed stands now.</summary>
-	public Vector2i GetNewBuildingPosition()
-	{
-		return newBuildingPos;
-	}
-
 	/// <summary>
 	/// Builds the building being placed where it stands: it must fit there, an engineer must be
 	/// free for a building that takes time, and the price is paid. The building then stands in the
