@@ -126,17 +126,17 @@ public class PeopleController : MonoBehaviour
 
 	#region battle run
 	/// <summary>
-	/// Starts the battle's planning once per battle scene, as soon as the enemy base (or the
-	/// replayed one) is shown; ResourceGUI may call it right after it has loaded that base.
+	/// Starts the battle's planning once per battle scene, as soon as ResourceGUI has shown the
+	/// attacked base (enemyLoadedFromServer) or the replayed one.
 	/// </summary>
-	public void StartBattlePlanningIfNeeded()
+	private void StartBattlePlanningIfNeeded()
 	{
 		PlayerMap.MapMode mode = GVar.Instance.playerMap.GetCurrentMapMode();
-		if (isBattlePlanningStarted || (mode != PlayerMap.MapMode.EnemyHq && mode != PlayerMap.MapMode.ReplayHq))
+		if (isBattlePlanningStarted || ControllerHelper.resourceGUI == null || !ControllerHelper.resourceGUI.isDelayedStartRun())
 		{
 			return;
 		}
-		if (GVar.Instance.enemyBase == null || GVar.Instance.enemyBase.GetHQ() == null || ControllerHelper.resourceGUI == null || !ControllerHelper.resourceGUI.isDelayedStartRun())
+		if (!(mode == PlayerMap.MapMode.EnemyHq && GVar.Instance.enemyLoadedFromServer) && !(mode == PlayerMap.MapMode.ReplayHq && GVar.Instance.enemyBase != null))
 		{
 			return;
 		}
