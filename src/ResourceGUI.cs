@@ -94,7 +94,8 @@ public class ResourceGUI : MonoBehaviour
 	#region scene and base loading
 	/// <summary>
 	/// The scene shows the enemy when going to a battle, the replayed base when a replay was asked
-	/// for, else the player's own base. The going-to flags are used up here.
+	/// for (SceneHelper.goingToReplay), a visited player's base on a visit (NetClient.visitPlayerId),
+	/// else the player's own base. The going-to flags are used up here.
 	/// </summary>
 	private void ChooseMapMode()
 	{
@@ -105,7 +106,7 @@ public class ResourceGUI : MonoBehaviour
 		{
 			mode = PlayerMap.MapMode.EnemyHq;
 		}
-		else if (gv.playerMap.GetCurrentMapMode() == PlayerMap.MapMode.ReplayHq && !gv.returningToOwnBase)
+		else if (SceneHelper.goingToReplay)
 		{
 			mode = PlayerMap.MapMode.ReplayHq;
 		}
@@ -118,6 +119,7 @@ public class ResourceGUI : MonoBehaviour
 		gv.goingToBattle = false;
 		gv.goingToWarBattle = false;
 		gv.returningToOwnBase = false;
+		SceneHelper.goingToReplay = false;
 		gv.playerMap.SetCurrentMapMode(mode);
 	}
 
