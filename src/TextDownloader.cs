@@ -17,7 +17,7 @@ public class TextDownloader : MonoBehaviour
 
 	private static readonly HttpClient http = new HttpClient();
 
-	public static string GetSource()
+	private static string GetSource()
 	{
 		string source = Environment.GetEnvironmentVariable(sourceSetting);
 		if (string.IsNullOrEmpty(source))

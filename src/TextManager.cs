@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public static class TextManager
 {
-	public const LocalizationLanguages defaultLanguage = LocalizationLanguages.English;
+	private const LocalizationLanguages defaultLanguage = LocalizationLanguages.English;
 
 	private static bool isLoaded;
 	private static LocalizationLanguages language = defaultLanguage;
