@@ -11,8 +11,7 @@ public static class TimerHandler
 	public enum TimerMode
 	{
 		Build,
-		Upgrade,
-		Destruct
+		Upgrade
 	}
 
 	public static string GetStringFromTimeSpan(TimeSpan timeSpan)
