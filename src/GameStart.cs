@@ -108,27 +108,45 @@ public static class GameStart
 			menu.targetParent.SetActive(false);
 		}
 
-		// What the screens point at outside their panels, and the lists the engine can't size.
+		// What the screens point at outside their panels, the lists the engine can't size, and the objects whose
+		// name or place the code depends on.
 		TutorialGUI tutorial = gui.GetComponent<TutorialGUI>();
-		tutorial.shopButtonObject = Button("shopButton", gui.transform, gui.GetComponent<ShopSubMenu>(), "ShopButtonClicked");
+		tutorial.shopButtonObject = Button("shopButton", gui.transform, gui, "ShopButtonClicked");
 		tutorial.contextMenuButton1Object = gui.contextButtons[0];
 		tutorial.contextMenuButton2Object = gui.contextButtons[1];
 		tutorial.contextMenuButton3Object = gui.contextButtons[2];
 		tutorial.contextMenuButton4Object = gui.contextButtons[3];
 		tutorial.contextMenuButton5Object = gui.contextButtons[4];
+		tutorial.nameInputPopup = Child("nameInputPopup", tutorial.targetParent.transform).gameObject;
+		tutorial.nameInput = Add<UIInput>("Input", tutorial.nameInputPopup.transform);
+		tutorial.nameInput.eventReceiver = gui.gameObject;
+		tutorial.nameInput.functionName = "OnNameEnter";
 		BattleSubMenu battle = gui.GetComponent<BattleSubMenu>();
 		Transform battlePanel = battle.targetParent.transform;
 		battle.unitSlotPositions = Children("UnitSlotPosition ", 8, battlePanel);
 		battle.cardSlotPositions = Children("CardSlotPosition ", 3, battlePanel);
 		battle.bulletBgs = Children("BulletBg ", 3, battlePanel);
 		battle.visibleBullets = Children("Bullet ", 3, battlePanel);
-		battle.fullBullets = Children("FullBullet ", 3, battlePanel);
-		battle.fullWarBullets = Children("FullWarBullet ", 3, battlePanel);
 		foreach (GameObject bullet in battle.visibleBullets)
 		{
 			Child("ShowParticle", bullet.transform);
 		}
 		battle.endBattleButtonLabel = Add<UILabel>("Label", Button("Button - End battle", battlePanel, battle, "EndBattleButtonClicked").transform);
+		// The battle's end window (hidden until the end) holds the results; at the end the battle hides all beside it.
+		Transform end = Child("BattleEndWindow", battlePanel);
+		end.gameObject.SetActive(false);
+		battle.battleEndWindow = end.gameObject;
+		battle.btnContinue = Button("Button - Continue", Child("BottomParent", end), battle, "BattleEndOkClicked");
+		battle.btnExpression = Button("Button - Expression", end.Find("BottomParent"), battle, "ExpressionBtnClicked");
+		battle.winTopBar = Child("Sprite - Top blue", Child("TopParent", end)).gameObject;
+		battle.loseTopBar = Child("Sprite - Top red", end.Find("TopParent")).gameObject;
+		battle.winBottomBar = Child("Sprite - Bot blue", end.Find("BottomParent")).gameObject;
+		battle.loseBottomBar = Child("Sprite - Bot red", end.Find("BottomParent")).gameObject;
+		battle.fullBullets = Children("FullBullet ", 3, end);
+		battle.fullWarBullets = Children("FullWarBullet ", 3, end);
+		WidgetsIn(battle, end, "battleEndWindowLabel", "battleEndWarAddition", "rankChangeLabel", "coinsStolenLabel", "suppliesStolenLabel",
+			"totalDamageLabel", "lootGainedLabel", "warSteelLabel", "warBulletsLabel", "winSprite", "winResultFrames", "loseSprite", "loseResultFrames",
+			"battleEndEffectWin", "battleEndEffectLose", "expressionDialog", "expressionShow", "expressionClone");
 		ShopSubMenu shop = gui.GetComponent<ShopSubMenu>();
 		// Not named after the fields: the shop clears its list of every object whose name holds "Shop".
 		shop.tabletShopScroll = Child("Scroll - Tablet items", shop.targetParent.transform).gameObject;
@@ -136,9 +154,12 @@ public static class GameStart
 		SpItemSubMenu spItem = gui.GetComponent<SpItemSubMenu>();
 		spItem.ItemObjList = Children("item_", 5, spItem.targetParent.transform, 0);
 		BagSubMenu bag = gui.GetComponent<BagSubMenu>();
-		bag.ItemList = Children("Item ", 8, bag.targetParent.transform);
+		bag.ItemList = Children("Item_", 8, bag.targetParent.transform, 0);
 		ChatSubMenu chat = gui.GetComponent<ChatSubMenu>();
 		chat.unitSlotPositions = Array.ConvertAll(Children("UnitSlotPosition ", 7, chat.targetParent.transform), g => g.transform);
+		chat.inputField = Add<UIInput>("Chat Input", chat.targetParent.transform);
+		chat.inputField.eventReceiver = gui.gameObject;
+		chat.inputField.functionName = "SubmitChatMessageClicked";
 		SelectDefenceUnitSubMenu defence = gui.GetComponent<SelectDefenceUnitSubMenu>();
 		defence.unitSelectionPositions = Array.ConvertAll(Children("UnitSelectionPosition ", 3, defence.targetParent.transform), g => g.transform);
 
@@ -146,19 +167,71 @@ public static class GameStart
 		{
 			WidgetsIn(menu, menu.targetParent.transform);
 		}
-		Wire(shop.targetParent.transform, "Button - X", shop, "ShopCloseButtonClicked");
-		Wire(shop.backButton.gameObject, shop, "ShopBackButtonClicked");
-		Wire(shop.tabletCategoriesScroll.transform, "UIGrid/Item 0/Top/Select", shop, "ShopCategoryClicked");
-		Wire(shop.tabletCategoriesScroll.transform, "UIGrid/Item 0/Bot/Select", shop, "ShopCategoryClicked");
+		spItem.slider_Time.foregroundWidget = Add<UISprite>("Foreground", spItem.slider_Time.transform);
+		Buttons(gui, shop.targetParent, "Button - X=ShopCloseButtonClicked", "backButton=ShopBackButtonClicked",
+			"tabletCategoriesScroll/UIGrid/Item 0/Top/Select=ShopCategoryClicked", "tabletCategoriesScroll/UIGrid/Item 0/Bot/Select=ShopCategoryClicked");
 		foreach (string card in new[] { "Scroll - Tablet items/UIGrid/Item 0/Top/", "Scroll - Tablet items/UIGrid/Item 0/Bot/", "Scroll - Phone items/UIGrid/Item 0/" })
 		{
-			Wire(shop.targetParent.transform, card + "front/Buy", shop, "ShopSelectBuildingButtonClicked");
-			Wire(shop.targetParent.transform, card + "front/InfoButton", shop, "BuildingInfoButtonClicked");
-			Wire(shop.targetParent.transform, card + "back/BackButton", shop, "BuildingInfoBackButtonClicked");
+			Buttons(gui, shop.targetParent, card + "front/Buy=ShopSelectBuildingButtonClicked", card + "front/InfoButton=BuildingInfoButtonClicked",
+				card + "back/BackButton=BuildingInfoBackButtonClicked");
 		}
-		Wire(battle.nextEnemyButton, battle, "BattleNextEnemyClicked");
-		Wire(Child("Button - OK", battle.battleEndWindow.transform).gameObject, battle, "BattleEndOkClicked");
-		Wire(battle.btnExpression, battle, "ExpressionBtnClicked");
+		Buttons(gui, battle.targetParent, "nextEnemyButton=BattleNextEnemyClicked", "clonableBattleSlotItem/Button=BattleUnitSlotClicked",
+			"clonableCardSlotItem/Button=BattleCardSlotClicked");
+		battle.clonableBattleSlotItem.transform.Find("Button").gameObject.AddComponent<DragDropUnitSlot>();
+		FindMatchSubMenu findMatch = gui.GetComponent<FindMatchSubMenu>();
+		Buttons(gui, findMatch.targetParent, "Button - X=FindMatchCloseButtonClicked", "BackButton=FindMatchBackButtonClicked",
+			"campaignMissionButton=SinglePlayerEnemyButtonClicked", "randomOpponentButton=RandomEnemyButtonClicked",
+			"allianceAttackButton=WarEnenyButtonClicked", "clonableCampaignListItem/Button - Select=CampaignSelected");
+		for (int i = 1; i <= 10; i++)
+		{
+			Buttons(gui, findMatch.singlePlayerMapItem, "Mission " + i + "/AttackButton=SinglePlayerAttack", "Mission " + i + "/Unlocked=MissionSelected",
+				"Mission " + i + "/Locked=LockedMissionSelected");
+		}
+		Buttons(gui, chat.targetParent, "Button - Close=CloseChatSubMenu", "Button - Send=SubmitChatMessageClicked",
+			"GlobalTabButton=ChatGlobalTabClicked", "AllianceTabButton=ChatAllianceTabClicked", "previousArrow=PreviousAllianceChatPage",
+			"nextArrow=NextAllianceChatPage", "allianceInfoParent=ChatAllianceInfoClicked", "clonableMessageItem/Label - PlayerName=ChatPlayerInfoClicked",
+			"clonableMessageItem/SeparateLine/Button - Donate=ChatDonateButtonClicked", "donateParent/Button - Close=CloseDonate",
+			"actualDonateButton=DonateWindowDonateButtonClicked", "clonableUnitSlotItem/Button - Select=DonateSelectButtonClicked");
+		SettingsSubMenu settings = gui.GetComponent<SettingsSubMenu>();
+		Buttons(gui, settings.targetParent, "Button - Close=CloseSettingsButtonClicked", "tabButton1=SettingsTabButtonClicked",
+			"tabButton2=SettingsTabButtonClicked", "musicMuteButton=MusicMuteButtonClicked", "soundsMuteButton=SoundMuteButtonClicked",
+			"returnToDefaultViewButton=ReturnToDefaultViewButtonClicked", "defaultView/Button - CopyID=CopyUserIDButtonClicked",
+			"defaultView/Button - ChangeCode=ChangeCodeButtonClicked", "Button - Language=SelectLanguageButtonClicked",
+			"Button - Help=HelpSupportButtonClicked", "Button - Credits=CreditsButtonClicked");
+		Add<UIInput>("Input", settings.defaultView.transform.Find("ChangeCodeBg"));
+		foreach (LocalizationLanguages language in Enum.GetValues(typeof(LocalizationLanguages)))
+		{
+			Buttons(gui, settings.targetParent, "Languages/Flag " + (int)language + "=LanguageButtonClicked");
+		}
+		Buttons(gui, bag.targetParent, "Button - Close=BagCloseButtonClicked", "btnPrePage=BagPrepageClicked", "btnNextpage=BagNextpageClicked",
+			"btnUseItem=BagUseItemClicked", "dlg_useItem/Button - Use=UseItem", "dlg_useItem/Button - Close=CloseDlgUseItem");
+		foreach (GameObject item in bag.ItemList)
+		{
+			Wire(item, gui, "onItemClick");
+		}
+		// The bag and the speed-up popup both have ItemPlus and ItemReduce: these buttons call their own menu's.
+		EventDelegate.Add(bag.Item_plus.onClick, bag.ItemPlus);
+		EventDelegate.Add(bag.Item_reduce.onClick, bag.ItemReduce);
+		EventDelegate.Add(spItem.Item_plus.onClick, spItem.ItemPlus);
+		EventDelegate.Add(spItem.Item_reduce.onClick, spItem.ItemReduce);
+		Buttons(gui, spItem.targetParent, "Button - Close=SpItemCloseButtonClicked", "BtnUseItem=onSpItemUseClicked");
+		foreach (GameObject item in spItem.ItemObjList)
+		{
+			Wire(item, gui, "onItemSelected");
+		}
+		Buttons(gui, gui.GetComponent<DlgMonthCard>().targetParent, "Button - Close=closeDlgMonthCardSall", "Btn_Buy=buyVIP", "Btn_Buy_vip2=buyVIP2",
+			"Btn_Reward_Right=getVipReward", "Btn_Reward_Right_vip2=getVip2Reward");
+		FinishWithMedalsPopup popup = gui.GetComponent<FinishWithMedalsPopup>();
+		Buttons(gui, popup.targetParent, "Button - Close=FinishWithMedalsCloseButtonClicked", "buttonTextLabel=FinishWithMedalsOkClicked",
+			"okCancelParent/Button - OK=FinishWithMedalsOkClicked", "okCancelParent/Button - Cancel=FinishWithMedalsCloseButtonClicked");
+		Buttons(gui, defence.targetParent, "Button - Close=SelectDefenceUnitCloseButtonClicked", "clonableUnitSelectionObject/Button=SelectionButtonClicked");
+		Buttons(gui, gui.GetComponent<MissionsCombineSubMenu>().targetParent, "Button - Close=CloseMissionsCombineButtonClicked",
+			"Button - Tab1=MissionsCombineTabButtonClicked", "Button - Tab2=MissionsCombineTabButtonClicked", "Button - Tab3=MissionsCombineTabButtonClicked");
+		Buttons(gui, gui.GetComponent<AnnouncementSubMenu>().targetParent, "Button - X=CloseAndClaimIfNeeded", "Outside - X=CloseAndClaimIfNeeded",
+			"GiftParent/Button - Claim=CloseAndClaimIfNeeded");
+		Buttons(gui, gui.GetComponent<NoActionTipsSubMenu>().targetParent, "NoActionTips/Button - Claim=BuildOnNoActionTips",
+			"NoActionTips/Button - No more=NoMoreShowNoActionTips");
+		Buttons(gui, tutorial.nameInputPopup, "ConfirmButton=NameConfirmClicked", "ChangeButton=NameChangeClicked");
 	}
 
 	// ---- small shapes ----
@@ -196,9 +269,14 @@ public static class GameStart
 		return Wire(Child(name, parent).gameObject, target, functionName);
 	}
 
-	static GameObject Wire(Transform parent, string path, Component target, string functionName)
+	/// <summary>Buttons under an object, each "path=Handler": a click sends Handler to the target's object.</summary>
+	static void Buttons(Component target, GameObject parent, params string[] wiring)
 	{
-		return Wire(parent.Find(path).gameObject, target, functionName);
+		foreach (string button in wiring)
+		{
+			string[] pathAndHandler = button.Split('=');
+			Wire(parent.transform.Find(pathAndHandler[0]).gameObject, target, pathAndHandler[1]);
+		}
 	}
 
 	static GameObject Wire(GameObject button, Component target, string functionName)
@@ -210,15 +288,15 @@ public static class GameStart
 	}
 
 	/// <summary>
-	/// A screen's widgets (its public object and UI fields) lie in its panel, as the scene holds them; the
-	/// engine would make them beside the controller. Fields of the game's own components are left to it.
+	/// A screen's widgets (its public object and UI fields, or only those named) lie in its panel, as the scene
+	/// holds them; the engine would make them beside the controller. Fields of the game's own components are left to it.
 	/// </summary>
-	static void WidgetsIn(Component menu, Transform panel)
+	static void WidgetsIn(Component menu, Transform panel, params string[] only)
 	{
 		foreach (FieldInfo field in menu.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 		{
 			Type type = field.FieldType;
-			if (field.GetValue(menu) != null || field.IsDefined(typeof(HideInInspector)) || type.Assembly == typeof(GameStart).Assembly
+			if (field.GetValue(menu) != null || (only.Length > 0 && Array.IndexOf(only, field.Name) < 0) || field.IsDefined(typeof(HideInInspector)) || type.Assembly == typeof(GameStart).Assembly
 				|| !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) || type.IsAbstract)
 			{
 				continue;
