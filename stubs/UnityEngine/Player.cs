@@ -70,7 +70,7 @@ namespace UnityEngine.Headless
 		/// <summary>Runs frames for that much game time.</summary>
 		public static void Wait(float seconds) => Frames(Math.Max(1, (int)Math.Ceiling(seconds / Time.Frame - 1e-4)));
 
-		/// <summary>Starts the first scene and runs the commands read, one a line, until `quit`, Application.Quit or the end of input. Returns the exit code.</summary>
+		/// <summary>Starts the first scene and runs the commands read, one a line, until `quit`, Application.Quit or the end of input; then the behaviours get OnApplicationQuit. Returns the exit code.</summary>
 		public static int Run(string firstScene, TextReader commands)
 		{
 			Start(firstScene);
@@ -78,6 +78,7 @@ namespace UnityEngine.Headless
 			string line;
 			while (!Engine.quit && (line = commands.ReadLine()) != null)
 				Command(line);
+			Engine.Quit();
 			PlayerPrefs.Save();
 			return 0;
 		}

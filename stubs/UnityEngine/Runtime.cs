@@ -659,6 +659,13 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
+		// As the application quits: every enabled behaviour of an active object gets OnApplicationQuit.
+		internal static void Quit()
+		{
+			quit = true;
+			Each("OnApplicationQuit", false);
+		}
+
 		internal static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);
 
 		internal static AsyncOperation Load(string name, bool additive, bool async)

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (headless), written from the game's calls: time, input, screen, IMGUI, logs, preferences, application, resources and the engine's components.
-// PlayerPrefs file: the environment variable UNITY_PLAYERPREFS names it (default: playerprefs.json in the current directory).
+// PlayerPrefs file: the environment variable UNITY_PLAYERPREFS names it (default: playerprefs.json beside the program).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -135,12 +135,12 @@ namespace UnityEngine
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}
 
-	// PlayerPrefs are kept in the file named by the environment variable UNITY_PLAYERPREFS (default: playerprefs.json in the current directory).
+	// PlayerPrefs are kept in the file named by the environment variable UNITY_PLAYERPREFS (default: playerprefs.json beside the program).
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, string> prefs;
 
-		static string FilePath => Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS") is string p && p.Length > 0 ? p : "playerprefs.json";
+		static string FilePath => Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS") is string p && p.Length > 0 ? p : Path.Combine(AppContext.BaseDirectory, "playerprefs.json");
 
 		static Dictionary<string, string> All
 		{
