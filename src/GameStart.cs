@@ -94,6 +94,15 @@ public static class GameStart
 			Child("Label", button.transform);
 			Child("Sprite", button.transform);
 		}
+		ScreensIn(gui, root);
+	}
+
+	/// <summary>
+	/// Every screen is a component on the GUI controller's object with its own panel (hidden at the start) under
+	/// the UI root; its widgets lie in the panel, and its buttons send to the controller's object.
+	/// </summary>
+	static void ScreensIn(InGameGUIController gui, Transform root)
+	{
 		foreach (Type type in new[] { typeof(ShopSubMenu), typeof(TrainSubMenu), typeof(BattleSubMenu), typeof(MessageDialog), typeof(InfoBuildingSubMenu),
 			typeof(BuildingUpgradeSubmenu), typeof(FindMatchSubMenu), typeof(SelectDefenceUnitSubMenu), typeof(TechCenterSubMenu), typeof(AllianceSubMenu),
 			typeof(AllianceWarSubMenu), typeof(AchievementsSubMenu), typeof(TutorialGUI), typeof(FinishWithMedalsPopup), typeof(ChatSubMenu),
@@ -168,6 +177,17 @@ public static class GameStart
 			WidgetsIn(menu, menu.targetParent.transform);
 		}
 		spItem.slider_Time.foregroundWidget = Add<UISprite>("Foreground", spItem.slider_Time.transform);
+		ButtonsOfScreens(gui);
+	}
+
+	/// <summary>The buttons of the first commit's screens (the other screens wire their own).</summary>
+	static void ButtonsOfScreens(InGameGUIController gui)
+	{
+		ShopSubMenu shop = gui.GetComponent<ShopSubMenu>();
+		BattleSubMenu battle = gui.GetComponent<BattleSubMenu>();
+		ChatSubMenu chat = gui.GetComponent<ChatSubMenu>();
+		BagSubMenu bag = gui.GetComponent<BagSubMenu>();
+		SpItemSubMenu spItem = gui.GetComponent<SpItemSubMenu>();
 		Buttons(gui, shop.targetParent, "Button - X=ShopCloseButtonClicked", "backButton=ShopBackButtonClicked",
 			"tabletCategoriesScroll/UIGrid/Item 0/Top/Select=ShopCategoryClicked", "tabletCategoriesScroll/UIGrid/Item 0/Bot/Select=ShopCategoryClicked");
 		foreach (string card in new[] { "Scroll - Tablet items/UIGrid/Item 0/Top/", "Scroll - Tablet items/UIGrid/Item 0/Bot/", "Scroll - Phone items/UIGrid/Item 0/" })
@@ -224,14 +244,14 @@ public static class GameStart
 		FinishWithMedalsPopup popup = gui.GetComponent<FinishWithMedalsPopup>();
 		Buttons(gui, popup.targetParent, "Button - Close=FinishWithMedalsCloseButtonClicked", "buttonTextLabel=FinishWithMedalsOkClicked",
 			"okCancelParent/Button - OK=FinishWithMedalsOkClicked", "okCancelParent/Button - Cancel=FinishWithMedalsCloseButtonClicked");
-		Buttons(gui, defence.targetParent, "Button - Close=SelectDefenceUnitCloseButtonClicked", "clonableUnitSelectionObject/Button=SelectionButtonClicked");
+		Buttons(gui, gui.GetComponent<SelectDefenceUnitSubMenu>().targetParent, "Button - Close=SelectDefenceUnitCloseButtonClicked", "clonableUnitSelectionObject/Button=SelectionButtonClicked");
 		Buttons(gui, gui.GetComponent<MissionsCombineSubMenu>().targetParent, "Button - Close=CloseMissionsCombineButtonClicked",
 			"Button - Tab1=MissionsCombineTabButtonClicked", "Button - Tab2=MissionsCombineTabButtonClicked", "Button - Tab3=MissionsCombineTabButtonClicked");
 		Buttons(gui, gui.GetComponent<AnnouncementSubMenu>().targetParent, "Button - X=CloseAndClaimIfNeeded", "Outside - X=CloseAndClaimIfNeeded",
 			"GiftParent/Button - Claim=CloseAndClaimIfNeeded");
 		Buttons(gui, gui.GetComponent<NoActionTipsSubMenu>().targetParent, "NoActionTips/Button - Claim=BuildOnNoActionTips",
 			"NoActionTips/Button - No more=NoMoreShowNoActionTips");
-		Buttons(gui, tutorial.nameInputPopup, "ConfirmButton=NameConfirmClicked", "ChangeButton=NameChangeClicked");
+		Buttons(gui, gui.GetComponent<TutorialGUI>().nameInputPopup, "ConfirmButton=NameConfirmClicked", "ChangeButton=NameChangeClicked");
 	}
 
 	// ---- small shapes ----
@@ -296,8 +316,8 @@ public static class GameStart
 		foreach (FieldInfo field in menu.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 		{
 			Type type = field.FieldType;
-			if (field.GetValue(menu) != null || (only.Length > 0 && Array.IndexOf(only, field.Name) < 0) || field.IsDefined(typeof(HideInInspector)) || type.Assembly == typeof(GameStart).Assembly
-				|| !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) || type.IsAbstract)
+			if (field.GetValue(menu) != null || (only.Length > 0 && Array.IndexOf(only, field.Name) < 0) || field.IsDefined(typeof(HideInInspector))
+				|| type.Assembly == typeof(GameStart).Assembly || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) || type.IsAbstract)
 			{
 				continue;
 			}
