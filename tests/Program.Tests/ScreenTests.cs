@@ -1,0 +1,90 @@
+using UnityEngine.Headless;
+using Xunit;
+using State = InGameGUIController.InGameGUIState;
+
+public class ScreenTests
+{
+	/// <summary>The developer scene's new game without the tutorial: the base at the basic HUD.</summary>
+	private static InGameGUIController StartDevGame(Game game)
+	{
+		game.Start("Main");
+		game.Run("gui New local dev game", "wait 3");
+		return ControllerHelper.inGameGUIController;
+	}
+
+	private static bool Shown(string panel)
+	{
+		return Player.Find("UIRoot/Panel - " + panel).activeSelf;
+	}
+
+	[Fact]
+	public void EachHudButtonOpensItsScreenAndItsCloseGoesBackToBasic()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			InGameGUIController gui = StartDevGame(game);
+			string[][] buttons =
+			{
+				new[] { "shopButton", "Shop", "Shop", "Button - X" },
+				new[] { "bagButton", "BagMenu", "Bag", "Button - Close" },
+				new[] { "settingsButton", "Settings", "Settings", "Button - Close" },
+				new[] { "logsButton", "BattleLog", "AttackDefenceLog", "Button - Close" },
+				new[] { "leaderBoardButton", "TopList", "TopList", "Button - Close" },
+				new[] { "dailyTasksButton", "DailyTasks", "DailyTasks", "Button - Close" },
+				new[] { "eventButton", "EventMenu", "Event", "Button - Close" },
+				new[] { "vipButton", "MothCardSell", "DlgMonthCard", "Button - Close" },
+				new[] { "allianceParent", "Alliance", "Alliance", "Button - Close" },
+				new[] { "battleRankParent", "RankTimer", "RankTimer", "Button - Close" },
+				new[] { "chatButton", "Basic", "Chat", "Button - Close" },
+			};
+			Assert.Equal(State.Basic, gui.GetCurrentState());
+			foreach (string[] button in buttons)
+			{
+				game.Run("click UIRoot/GUIController/" + button[0], "wait 0.5");
+				Assert.Equal(button[1], gui.GetCurrentState().ToString());
+				Assert.True(Shown(button[2]), button[2]);
+				Assert.NotEmpty(game.Screen("UIRoot/Panel - " + button[2]));
+
+				game.Run("click \"UIRoot/Panel - " + button[2] + "/" + button[3] + "\"", "wait 1");
+				Assert.Equal(State.Basic, gui.GetCurrentState());
+				Assert.False(Shown(button[2]), button[2]);
+			}
+
+			game.Run("click UIRoot/GUIController/editorButton", "wait 0.5");
+			Assert.Equal(State.Editor, gui.GetCurrentState());
+			game.Run("click UIRoot/GUIController/editorButton", "wait 0.5");
+			Assert.Equal(State.Basic, gui.GetCurrentState());
+		}
+	}
+
+	private const string Shop = "UIRoot/Panel - Shop/";
+	private const string Cards = Shop + "Scroll - Tablet items/UIGrid/";
+	private const string Popup = "UIRoot/Panel - FinishWithMedalsPopup/";
+	private const string Notices = "UIRoot/GUIController/notificationParent";
+
+	[Fact]
+	public void TheShopSellsADecorationFromItsXpLevelOnAndBuysTheMissingCoinsWithMedals()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			User user = GVar.Instance.user;
+			user.GiveXp(GVar.Instance.GetExperienceLevelAmount(2));
+			game.Run("wait 0.5", "click \"UIRoot/Panel - LevelUp/Button - OK\"", "wait 0.5", "click UIRoot/GUIController/shopButton", "wait 0.5",
+				"click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 3/Top/Select 5\"", "wait 0.5", "click \"" + Cards + "Shop 02/Top/front/Buy 55\"");
+			Assert.Contains("Notification ShopSubMenu: Your XP level is too low for this.", game.Screen(Notices));
+			Assert.Equal(State.Shop, ControllerHelper.inGameGUIController.GetCurrentState());
+
+			game.Run("wait 0.5", "click \"" + Cards + "Shop 02/Bot/front/Buy 64\"", "wait 0.5", "send TouchClicker TouchMapCell 20,20",
+				"click \"UIRoot/BuildingSprites/OkAndCancel/Button - OK\"", "wait 0.5");
+			Assert.Equal(0, GVar.Instance.playerBase.CountBuildingsOfType(Base.BuildingType.DecorationTorch));
+			Assert.Contains("You need 250 more coins.", game.Screen(Popup));
+			Assert.Contains("buttonTextLabel: 3[medals]", game.Screen(Popup));
+
+			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			Assert.Equal(1, GVar.Instance.playerBase.CountBuildingsOfType(Base.BuildingType.DecorationTorch));
+			Assert.Equal(0, user.coins);
+			Assert.Equal(297, user.medals);
+		}
+	}
+}
