@@ -1,3 +1,4 @@
+using Base;
 using UnityEngine.Headless;
 using Xunit;
 using State = InGameGUIController.InGameGUIState;
@@ -85,6 +86,91 @@ public class ScreenTests
 			Assert.Equal(1, GVar.Instance.playerBase.CountBuildingsOfType(Base.BuildingType.DecorationTorch));
 			Assert.Equal(0, user.coins);
 			Assert.Equal(297, user.medals);
+		}
+	}
+
+	[Fact]
+	public void TheShopBuysCoinsAndAShieldWithMedalsAndRefusesPastTheStorageAndTheCooldown()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			User user = GVar.Instance.user;
+			game.Run("click UIRoot/GUIController/shopButton", "wait 0.5", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 1/Top/Select 1\"", "wait 0.5",
+				"click \"" + Cards + "Shop 15 16/Top/front/Buy 15\"", "wait 0.5");
+			Assert.Contains("bodyTextLabel: Spend 1 medals for 100 coins?", game.Screen(Popup));
+			game.Run("click \"" + Popup + "buttonTextLabel\"");
+			Assert.Equal(850, user.coins);
+			Assert.Equal(299, user.medals);
+			Assert.Contains("Notification ShopSubMenu: You got 100 coins!", game.Screen(Notices));
+
+			game.Run("wait 0.5", "click \"" + Cards + "Shop 15 16/Bot/front/Buy 17\"", "wait 0.5", "click \"" + Popup + "buttonTextLabel\"", "wait 0.5",
+				"click \"" + Cards + "Shop 15 16/Top/front/Buy 15\"", "wait 0.5");
+			Assert.Equal(1000, user.coins);
+			Assert.Equal(297, user.medals);
+			Assert.Contains("Notification ShopSubMenu: Not enough storage space!", game.Screen(Notices));
+			Assert.False(Shown("FinishWithMedalsPopup"));
+
+			game.Run("click \"" + Shop + "backButton\"", "wait 0.5", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 3/Bot/Select 6\"", "wait 0.5",
+				"click \"" + Cards + "Shop 02 03/Bot/front/Buy 3\"", "wait 0.5");
+			Assert.Contains("bodyTextLabel: Spend 100 medals for a shield that protects your base for 1 days?", game.Screen(Popup));
+			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			Assert.Equal(197, user.medals);
+			Assert.InRange(user.shieldEndTime - GVar.Instance.timestamp, System.TimeSpan.FromHours(23.9), System.TimeSpan.FromDays(1));
+			Assert.Contains("Notification ShopSubMenu: Your base is shielded for 1 days!", game.Screen(Notices));
+
+			game.Run("click \"" + Cards + "Shop 02 03/Bot/front/Buy 3\"", "wait 0.5");
+			Assert.False(Shown("FinishWithMedalsPopup"));
+			Assert.Equal(197, user.medals);
+		}
+	}
+
+	[Fact]
+	public void AMedalPackTheBillingAnswersUnpaidAddsNoMedalsAndEndsTheWait()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			PluginLog.entries.Clear();
+			game.Run("click UIRoot/GUIController/shopButton", "wait 0.5", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 1/Top/Select 1\"", "wait 0.5",
+				"click \"" + Cards + "Shop 03 04/Top/front/Buy 3\"", "wait 0.5");
+
+			Assert.Contains("PaySDK.Pay Medal1", PluginLog.entries);
+			Assert.Equal(300, GVar.Instance.user.medals);
+			Assert.False(IAPAgent.IsPurchaseHappening());
+			Assert.False(NetClient.waitingForInAppPurchase);
+			Assert.Contains("UIRoot/GUIController/medalLabel: 300", game.Screen());
+		}
+	}
+
+	private const string MonthCard = "UIRoot/Panel - DlgMonthCard/";
+
+	[Fact]
+	public void TheMonthCardsPurchaseIsAnsweredUnpaidAndItsDailyRewardIsClaimedOncePerDay()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			User user = GVar.Instance.user;
+			PluginLog.entries.Clear();
+			game.Run("click UIRoot/GUIController/vipButton", "wait 0.5", "click \"" + MonthCard + "Btn_Buy\"", "wait 0.5");
+			Assert.Contains("PaySDK.Pay vip", PluginLog.entries);
+			Assert.False(user.avalableVip());
+			Assert.False(IAPAgent.IsPurchaseHappening());
+			Assert.Contains("labelVipTime: VIP for 30 days", game.Screen(MonthCard));
+
+			user.BuyVip();
+			game.Run("wait 0.5");
+			Assert.Contains("Btn_Reward_Right/Label: Claim today", game.Screen(MonthCard));
+			game.Run("click \"" + MonthCard + "Btn_Reward_Right\"", "wait 0.5", "click \"" + MonthCard + "Btn_Reward_Right\"", "wait 0.5");
+			Assert.Equal(12, user.GetBagItemAmount(BagManager.BagItemType.BuildSpeed_5m));
+			Assert.Equal(1, user.GetBagItemAmount(BagManager.BagItemType.Res_Coins_2k));
+			Assert.Contains("Btn_Reward_Right/Label: Claimed today", game.Screen(MonthCard));
+
+			user.timeMonthCardRecent = GVar.Instance.timestamp.AddDays(-1);
+			game.Run("click \"" + MonthCard + "Button - Close\"", "wait 0.5", "click UIRoot/GUIController/vipButton", "wait 0.5",
+				"click \"" + MonthCard + "Btn_Reward_Right\"", "wait 0.5");
+			Assert.Equal(24, user.GetBagItemAmount(BagManager.BagItemType.BuildSpeed_5m));
 		}
 	}
 }
