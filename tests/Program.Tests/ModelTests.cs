@@ -17,6 +17,7 @@ public class ModelTests
 	private const string Shop = "UIRoot/Panel - Shop/";
 	private const string Popup = "UIRoot/Panel - FinishWithMedalsPopup/";
 	private const string Train = "UIRoot/Panel - Train/";
+	private const string Tech = "UIRoot/Panel - TechCenter/";
 	private const string Context = "UIRoot/GUIController/ContextMenu/Button - Context ";
 
 	[Fact]
@@ -173,8 +174,8 @@ public class ModelTests
 			Assert.Equal(700, user.coins);
 			Assert.Equal(1, playerBase.GetFreeEngineers());
 
-			game.Run("send TouchClicker TouchMapCell 8,8", "wait 0.5", "click " + Context + "1", "wait 0.5");
 			user.firstGiftBag = new byte[] { 2 };
+			game.Run("send TouchClicker TouchMapCell 8,8", "wait 0.5", "click " + Context + "1", "wait 0.5");
 			log.WriteLine(game.Run("send TouchClicker TouchMapCell 8,8", "wait 0.5", "click " + Context + "1", "wait 0.5", "click UIRoot/Panel - SpItem/BtnUseItem", "wait 0.5", "screen " + Popup, "click " + Popup + "buttonTextLabel", "wait 0.5"));
 
 			Assert.Null(playerBase.GetDestroyableWithId(1));
@@ -263,6 +264,61 @@ public class ModelTests
 		}
 	}
 
+	[Fact]
+	public void ResearchRaisesAUnitsLevelForCoins()
+	{
+		using (Game game = DevGame())
+		{
+			Built(game, 2, "Shop 01/Top", 5, "20,20");
+			Base.Core.Base playerBase = GVar.Instance.playerBase;
+			User user = GVar.Instance.user;
+			log.WriteLine(game.Run("send TouchClicker TouchMapCell 22,22", "wait 0.5", "click " + Context + "2", "wait 0.5", "click " + Train + "Units/Unit 0/Button - Upgrade", "wait 0.5",
+				"screen " + Train + "Upgrade", "click " + Train + "Upgrade/Research 0/Button - Upgrade", "wait 0.5", "click " + Train + "Upgrade/Research 1/Button - Upgrade", "wait 0.5", "screen " + Popup));
+
+			Assert.Equal(2, playerBase.GetDamageLevelOfUnit(UnitBase.UnitType.Rifleman, 1));
+			Assert.Equal(1, playerBase.GetHealthLevelOfUnit(UnitBase.UnitType.Rifleman, 1));
+			Assert.Equal(50, user.coins);
+			Assert.Equal(ActionResult.NotEnoughCoins, playerBase.UpgradeUnitSize(UnitBase.UnitType.Rifleman));
+			Assert.Equal(1, playerBase.GetUnitSizeLevelOfUnit(UnitBase.UnitType.Rifleman, 1));
+			Assert.Equal(50, user.coins);
+		}
+	}
+
+	[Fact]
+	public void ABattleCardIsDevelopedFinishedNowAndUpgradedUpToTheHqLevel()
+	{
+		using (Game game = DevGame())
+		{
+			RaiseHq(game, 3);
+			User user = GVar.Instance.user;
+			Base.Core.Base playerBase = GVar.Instance.playerBase;
+			user.coins = 1000;
+			Built(game, 2, "Shop 01/Bot", 21, "20,20");
+			log.WriteLine(game.Run("send TouchClicker TouchMapCell 22,22", "wait 0.5", "screen UIRoot/GUIController/ContextMenu", "click " + Context + "2", "wait 0.5",
+				"click " + Tech + "Cards/Card 0/Button - Develop", "wait 0.5", "screen " + Tech));
+
+			Assert.Equal(BattleCardBase.CardType.ArtilleryStrike, playerBase.GetBattleCardTypeInSlot(1));
+			Assert.False(playerBase.IsBattleCardOfSlotCompleted(1));
+			Assert.Equal(450, user.supplies);
+
+			log.WriteLine(game.Run("click " + Tech + "Button - FinishNow", "wait 0.5"));
+
+			Assert.True(playerBase.IsBattleCardOfSlotCompleted(1));
+			Assert.Equal(298, user.medals);
+
+			user.coins = 6000;
+			game.Run("click " + Tech + "Cards/Card 0/Button - Upgrade", "wait 0.5", "click " + Tech + "Cards/Card 0/Button - Upgrade", "wait 0.5",
+				"click " + Tech + "Cards/Card 0/Button - Upgrade");
+
+			Assert.Equal(3, playerBase.GetBattleCardLevel(BattleCardBase.CardType.ArtilleryStrike));
+			Assert.Equal(1000, user.coins);
+			Assert.Contains("Level 3/3", game.Screen(Tech + "Cards/Card 0"));
+			user.coins = 799;
+			Assert.Equal(ActionResult.NotEnoughCoins, playerBase.UpgradeBattleCard(BattleCardBase.CardType.Assault));
+			Assert.Equal(1, playerBase.GetBattleCardLevel(BattleCardBase.CardType.Assault));
+		}
+	}
+
 	private static Game DevGame()
 	{
 		Game game = new Game(withServer: false);
@@ -277,6 +333,18 @@ public class ModelTests
 		BuildingBase building = GVar.Instance.playerBase.GetLatestAddedBuilding();
 		TimeIsOver(game, building);
 		return building;
+	}
+
+	private static void RaiseHq(Game game, int level)
+	{
+		BuildingBase hq = GVar.Instance.playerBase.GetHQ();
+		while (hq.level < level)
+		{
+			GVar.Instance.user.coins += hq.GetUpgradeCost().amount;
+			Assert.Equal(ActionResult.Ok, hq.Upgrade());
+			TimeIsOver(game, hq);
+			game.Run("click UIRoot/Panel - LevelUp/Button - OK", "wait 0.5");
+		}
 	}
 
 	private static void TimeIsOver(Game game, BuildingBase building)
