@@ -173,4 +173,104 @@ public class ScreenTests
 			Assert.Equal(24, user.GetBagItemAmount(BagManager.BagItemType.BuildSpeed_5m));
 		}
 	}
+
+	private const string Bag = "UIRoot/Panel - Bag/";
+	private const string SpItem = "UIRoot/Panel - SpItem/";
+	private const string Context = "UIRoot/GUIController/ContextMenu/Button - Context ";
+
+	[Fact]
+	public void TheBagUsesCoinItemsUpToWhatTheStorageHolds()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			User user = GVar.Instance.user;
+			user.addBagItem(BagManager.BagItemType.Res_Coins_2k, 3);
+			game.Run("click UIRoot/GUIController/bagButton", "wait 0.5", "click \"" + Bag + "Item_0\"", "click \"" + Bag + "btnUseItem\"", "wait 0.5");
+			Assert.Contains("curItemName: 2000 Coins", game.Screen(Bag));
+			Assert.Contains("ItemNumText: [ffd940]1 / 3", game.Screen(Bag));
+			Assert.True(Player.Find(Bag + "warningObj").activeSelf);
+
+			game.Run("click \"" + Bag + "dlg_useItem/Button - Use\"", "wait 0.5");
+			Assert.Equal(2750, user.coins);
+			Assert.Equal(2, user.GetBagItemAmount(BagManager.BagItemType.Res_Coins_2k));
+			Assert.Contains("curItemAmount: Owned: 2", game.Screen(Bag));
+			Assert.False(Player.Find(Bag + "dlg_useItem").activeSelf);
+		}
+	}
+
+	/// <summary>Buys a gold mine in the shop and places it at 20,20; the touch then selects it.</summary>
+	private static BuildingBase BuildGoldMine(Game game)
+	{
+		game.Run("click UIRoot/GUIController/shopButton", "wait 0.5", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 2/Top/Select 3\"", "wait 0.5",
+			"click \"" + Cards + "Shop 01/Top/front/Buy 1\"", "wait 0.5", "send TouchClicker TouchMapCell 20,20",
+			"click \"UIRoot/BuildingSprites/OkAndCancel/Button - OK\"", "wait 0.5", "send TouchClicker TouchMapCell 20,20", "wait 0.5");
+		return ControllerHelper.touchClicker.GetLastClickedBuilding();
+	}
+
+	[Fact]
+	public void TheSpeedUpPopupFinishesABuildingWithABagItem()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			InGameGUIController gui = ControllerHelper.inGameGUIController;
+			GVar.Instance.user.addBagItem(BagManager.BagItemType.BuildSpeed_5m, 1);
+			BuildingBase mine = BuildGoldMine(game);
+			Assert.True(mine.IsBuildingUnderWork());
+
+			game.Run("click \"" + Context + "2\"", "wait 0.5");
+			Assert.Equal(State.SpItemUse, gui.GetCurrentState());
+			Assert.Contains("TabText: Speed up building", game.Screen(SpItem));
+			Assert.Contains("item_1/amount: x1", game.Screen(SpItem));
+
+			game.Run("click \"" + SpItem + "item_1\"", "click \"" + SpItem + "BtnUseItem\"", "wait 0.5");
+			Assert.False(mine.IsBuildingUnderWork());
+			Assert.Equal(0, GVar.Instance.user.GetBagItemAmount(BagManager.BagItemType.BuildSpeed_5m));
+			Assert.Equal(300, GVar.Instance.user.medals);
+			Assert.Equal(State.Basic, gui.GetCurrentState());
+		}
+	}
+
+	[Fact]
+	public void TheContextMenusCancelFinishNowBoostAndUpgradeReachTheBaseThroughThePopup()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			User user = GVar.Instance.user;
+			BuildingBase mine = BuildGoldMine(game);
+			Assert.Equal(600, user.supplies);
+			game.Run("click \"" + Context + "3\"", "wait 0.5");
+			Assert.Contains("Stop building it? You get back 50% of the cost.", game.Screen(Popup));
+			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			Assert.Equal(0, GVar.Instance.playerBase.CountBuildingsOfType(Base.BuildingType.OilWell));
+			Assert.Equal(675, user.supplies);
+
+			mine = BuildGoldMine(game);
+			game.Run("click \"" + Context + "2\"", "wait 0.5", "click \"" + SpItem + "item_0\"", "click \"" + SpItem + "BtnUseItem\"", "wait 0.5");
+			Assert.Contains("Finish building the Gold Mine now for 1 medals?", game.Screen(Popup));
+			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			Assert.False(mine.IsBuildingUnderWork());
+			Assert.Equal(299, user.medals);
+
+			game.Run("click \"" + Context + "4\"", "wait 0.5", "click \"" + SpItem + "item_0\"", "click \"" + SpItem + "BtnUseItem\"", "wait 0.5",
+				"click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			Assert.Contains("You need 50 more alliance tokens.", game.Screen(Popup));
+			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			Assert.True(mine.boostCompletedTime > GVar.Instance.timestamp);
+			Assert.Equal(294, user.medals);
+			Assert.Equal(0, user.allianceMoney);
+
+			game.Run("click \"" + Context + "3\"", "wait 0.5");
+			Assert.Contains("Label - Price: 450[steel]", game.Screen("UIRoot/Panel - BuildingUpgrade"));
+			game.Run("click \"UIRoot/Panel - BuildingUpgrade/Button - Upgrade\"", "wait 0.5");
+			Assert.True(mine.IsUpgradeUnderWork());
+			Assert.Equal(75, user.supplies);
+			game.Run("click \"" + Context + "2\"", "wait 0.5", "click \"" + SpItem + "item_0\"", "click \"" + SpItem + "BtnUseItem\"", "wait 0.5",
+				"click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			Assert.Equal(2, mine.level);
+			Assert.Equal(293, user.medals);
+		}
+	}
 }
