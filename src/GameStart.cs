@@ -85,6 +85,8 @@ public static class GameStart
 		Add<ResourceGUI>("ResourceGUI", null, "ResourceGUI").guiCamera = guiCamera;
 		Add<SceneChangeCircleAnimation>("SceneChange", root).speed = 2f;
 		Add<UIPanel>("BuildingSprites", root, "BuildingSpritesPanel");
+		// The task guide finds its label under its parent, the UI root.
+		Add<ShowInfo>("TaskGuide", root);
 
 		InGameGUIController gui = Add<InGameGUIController>("GUIController", root, "GUIController");
 		gui.contextMenuParent = Child("ContextMenu", gui.transform).gameObject;

@@ -228,9 +228,10 @@ public class NoActionTipsSubMenu : SubMenuBase
             if (built < max)
             {
                 GameResource cost = GVar.Instance.GetBuildingBuildCost(buildingList[f]);
-                // Buildings that cost medals are never suggested. Costs of different resource
-                // types are compared by raw amount only.
-                if (cost.type != GameResource.ResourceType.Medals && GVar.Instance.user.CanAfford(cost))
+                // Buildings that cost medals are never suggested, nor free ones (the VIP yard,
+                // which the month card offers). Costs of different resource types are compared by
+                // raw amount only.
+                if (cost.type != GameResource.ResourceType.Medals && cost.amount > 0 && GVar.Instance.user.CanAfford(cost))
                 {
                     if (cost.amount < Tips_BuildingCost.amount || Tips_BuildingCost.amount == 0)
                     {
