@@ -1,4 +1,5 @@
 using Base;
+using MyProtoBuffer;
 using UnityEngine.Headless;
 using Xunit;
 using State = InGameGUIController.InGameGUIState;
@@ -271,6 +272,72 @@ public class ScreenTests
 				"click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
 			Assert.Equal(2, mine.level);
 			Assert.Equal(293, user.medals);
+		}
+	}
+
+	[Fact]
+	public void AnAnnouncementWithAGiftShowsAtTheBasicHudAndClosesOnlyByClaimingIt()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			InGameGUIController gui = StartDevGame(game);
+			ServerGUIBridge.announcementsMessage = new AnnouncementsMessage { mainTopics = new[] { "New season" }, mainContents = new[] { "The wars begin." },
+				secondaryContents = new[] { string.Empty }, giftMedalsForLatest = 25 };
+			game.Run("wait 0.5");
+			Assert.Equal(State.Announcement, gui.GetCurrentState());
+			string screen = game.Screen("UIRoot/Panel - Announcement");
+			Assert.Contains("Topic: NEW SEASON", screen);
+			Assert.Contains("MainText: The wars begin.", screen);
+			Assert.Contains("GiftParent/Button - Claim/Label: 25 [medals]", screen);
+			Assert.False(Player.Find("UIRoot/Panel - Announcement/Button - X").activeSelf);
+
+			game.Run("click \"UIRoot/Panel - Announcement/GiftParent/Button - Claim\"", "wait 0.5");
+			Assert.Equal(325, GVar.Instance.user.medals);
+			Assert.Null(ServerGUIBridge.announcementsMessage);
+			Assert.Equal(State.Basic, gui.GetCurrentState());
+			game.Run("wait 0.5");
+			Assert.Equal(State.Basic, gui.GetCurrentState());
+		}
+	}
+
+	[Fact]
+	public void TheDailyMissionsScreenClaimsCompletedTasksThenTheRewardAndLeadsToTheAchievements()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			InGameGUIController gui = StartDevGame(game);
+			User user = GVar.Instance.user;
+			const string daily = "UIRoot/Panel - DailyTasks/";
+			game.Run("click UIRoot/GUIController/dailyTasksButton", "wait 0.5");
+			Assert.Equal(3, user.currentDailyMissionTasks.Count);
+			user.currentDailyMissionTasks[0].counter = 0;
+			game.Run("wait 1");
+			Assert.True(Player.Find(daily + "Tasks/Task 0/Button - Claim").activeSelf);
+			Assert.False(Player.Find(daily + "Tasks/Task 1/Button - Claim").activeSelf);
+			Assert.False(Player.Find(daily + "Button - ClaimAll").activeSelf);
+
+			game.Run("click \"" + daily + "Tasks/Task 0/Button - Claim\"", "wait 0.5");
+			Assert.True(user.currentDailyMissionTasks[0].isClaimed);
+			Assert.Contains("Task 0/Label - Claimed: Claimed", game.Screen(daily));
+			Assert.False(Player.Find(daily + "Button - ClaimAll").activeSelf);
+			game.Run("click \"" + daily + "Tasks/Task 1/Button - Claim\"", "wait 0.5");
+			Assert.False(user.currentDailyMissionTasks[1].isClaimed);
+
+			user.currentDailyMissionTasks[1].counter = 0;
+			user.currentDailyMissionTasks[2].counter = 0;
+			game.Run("wait 1", "click \"" + daily + "Tasks/Task 1/Button - Claim\"", "wait 0.5", "click \"" + daily + "Tasks/Task 2/Button - Claim\"", "wait 0.5",
+				"click \"" + daily + "Button - ClaimAll\"");
+			Assert.Contains("Notification DailyTasksSubMenu: All daily missions done! Reward: ", game.Screen(Notices));
+			Assert.Equal(DailyMissionsState.CooldownOn, user.currentDailyMissionState);
+			game.Run("wait 0.5");
+			Assert.Contains("Label - Time: Next missions in ", game.Screen(daily));
+			Assert.False(Player.Find(daily + "Tasks/Task 0").activeSelf);
+
+			game.Run("click \"" + daily + "Button - Achievements\"", "wait 0.5");
+			Assert.Equal(State.Achievements, gui.GetCurrentState());
+			Assert.Contains("Achievements/Achievement 0/Label - Level: Level ", game.Screen("UIRoot/Panel - Achievements"));
+			game.Run("click \"UIRoot/Panel - Achievements/Button - DailyTasks\"", "wait 0.5");
+			Assert.Equal(State.DailyTasks, gui.GetCurrentState());
 		}
 	}
 }
