@@ -220,7 +220,7 @@ public static class GameStart
 			"returnToDefaultViewButton=ReturnToDefaultViewButtonClicked", "defaultView/Button - CopyID=CopyUserIDButtonClicked",
 			"defaultView/Button - ChangeCode=ChangeCodeButtonClicked", "Button - Language=SelectLanguageButtonClicked",
 			"Button - Help=HelpSupportButtonClicked", "Button - Credits=CreditsButtonClicked");
-		Add<UIInput>("Input", settings.defaultView.transform.Find("ChangeCodeBg"));
+		Add<UILabel>("Label", Add<UIInput>("Input", settings.defaultView.transform.Find("ChangeCodeBg")).transform);
 		foreach (LocalizationLanguages language in Enum.GetValues(typeof(LocalizationLanguages)))
 		{
 			Buttons(gui, settings.targetParent, "Languages/Flag " + (int)language + "=LanguageButtonClicked");

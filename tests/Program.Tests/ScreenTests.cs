@@ -340,4 +340,50 @@ public class ScreenTests
 			Assert.Equal(State.DailyTasks, gui.GetCurrentState());
 		}
 	}
+
+	private const string Settings = "UIRoot/Panel - Settings/";
+
+	[Fact]
+	public void TheSettingsSwitchSoundAndMusicRefuseAWrongRedeemCodeShowTheCreditsAndChangeTheLanguage()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			InGameGUIController gui = StartDevGame(game);
+			PluginLog.entries.Clear();
+			game.Run("click UIRoot/GUIController/settingsButton", "wait 0.5", "click \"" + Settings + "soundsMuteButton\"", "wait 0.5",
+				"click \"" + Settings + "musicMuteButton\"", "wait 0.5");
+			Assert.Equal(0f, GVar.Instance.sfxVolume);
+			Assert.Equal(0f, GVar.Instance.musicVolume);
+			Assert.Equal(0f, UnityEngine.PlayerPrefs.GetFloat(PlayerPrefsKeys.musicVolume, 1f));
+			Assert.Contains("soundsMuteButton/Label: Muted", game.Screen(Settings));
+			game.Run("click \"" + Settings + "soundsMuteButton\"", "wait 0.5");
+			Assert.Equal(1f, GVar.Instance.sfxVolume);
+			Assert.Contains("soundsMuteButton/Label: On", game.Screen(Settings));
+
+			game.Run("type \"" + Settings + "defaultView/ChangeCodeBg/Input\" ABC123", "click \"" + Settings + "defaultView/Button - ChangeCode\"", "wait 0.5");
+			Assert.Contains("PaySDK.sendMsgToSvr 7 ABC123", PluginLog.entries);
+			Assert.Contains("topicTextLabel: CODE NOT VALID", game.Screen(Popup));
+			Assert.Equal(300, GVar.Instance.user.medals);
+			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+
+			game.Run("click \"" + Settings + "Button - Credits\"", "wait 0.5");
+			Assert.Equal(State.Credits, gui.GetCurrentState());
+			Assert.Contains("Label - Title: CREDITS", game.Screen("UIRoot/Panel - Credits"));
+			game.Run("click \"UIRoot/Panel - Credits/Button - Close\"", "wait 0.5");
+			Assert.Equal(State.Settings, gui.GetCurrentState());
+
+			try
+			{
+				game.Run("click \"" + Settings + "Button - Language\"", "wait 0.5", "click \"" + Settings + "Languages/Flag 1\"", "wait 0.5");
+				Assert.Contains("flagSection/Label: Deutsch", game.Screen(Popup));
+				game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 2");
+				Assert.Equal(LocalizationLanguages.German, TextManager.currentLanguage);
+				Assert.Equal("MainMenuNew", UnityEngine.Application.loadedLevelName);
+			}
+			finally
+			{
+				TextManager.LoadLanguage(LocalizationLanguages.English);
+			}
+		}
+	}
 }
