@@ -386,4 +386,38 @@ public class ScreenTests
 			}
 		}
 	}
+
+	[Fact]
+	public void TheAttackLogDialogListsTheUnseenDefencesAtTheStartAndItsOkMarksThemSeen()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			User user = GVar.Instance.user;
+			System.DateTime now = GVar.Instance.timestamp;
+			user.battleLog.Add(new BattleLogEntry { attackTime = now.AddHours(-3), attackerName = "Old Raid", defenderId = user.userID, rankDelta = 5, isCheckedInMessageLog = true });
+			user.battleLog.Add(new BattleLogEntry { attackTime = now.AddHours(-2), attackerName = "Rex", defenderId = user.userID, rankDelta = 12, coinsStolen = 300 });
+			user.battleLog.Add(new BattleLogEntry { attackTime = now.AddHours(-1), attackerName = "Max", defenderId = user.userID, rankDelta = -4 });
+			GVar.Instance.saveSystem.Save(false);
+
+			game.Start("Main");
+			game.Run("gui Continue local game", "wait 3");
+			const string dialog = "UIRoot/Panel - MessageDialog";
+			string screen = game.Screen(dialog);
+			Assert.Contains("topicTextLabel: Your base was attacked!", screen);
+			Assert.Matches("Label - Attacker: Max\\n.*Label - Attack timestamp: 1h ago\\n.*Label - Rank change: \\+4\\n.*Label - Attacker: Rex\\n.*2h ago\\n.*Label - Rank change: -12", screen.Replace("\r", string.Empty));
+			Assert.DoesNotContain("Old Raid", screen);
+			Assert.Contains("totalRankChangeLabel: -8", screen);
+			Assert.Equal("2", Player.Find("UIRoot/GUIController/logBadgeNumber").GetComponent<UILabel>().text);
+
+			game.Run("click \"" + dialog + "/Button - OK\"", "wait 0.5");
+			Assert.False(Shown("MessageDialog"));
+			Assert.All(GVar.Instance.user.battleLog, entry => Assert.True(entry.isCheckedInMessageLog));
+			Assert.Equal(string.Empty, Player.Find("UIRoot/GUIController/logBadgeNumber").GetComponent<UILabel>().text);
+
+			game.Run("click UIRoot/GUIController/logsButton", "wait 0.5");
+			Assert.Contains("Entries/Entry 0/Label - Name: Max", game.Screen("UIRoot/Panel - AttackDefenceLog"));
+			Assert.Contains("Entries/Entry 1/Label - Loot: 300[coins]", game.Screen("UIRoot/Panel - AttackDefenceLog"));
+		}
+	}
 }
