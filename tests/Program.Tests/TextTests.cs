@@ -193,6 +193,7 @@ public class TextTests
 
 			string[] events = PluginLog.entries.Skip(from).ToArray();
 			Assert.Contains("PaySDK.onEvent MainID_UseRes SubID_NewBuilding  0 OilWell|Supplies|150", events);
+			Assert.Contains("TDGAItem.OnUse Supplies-SubID_NewBuilding 150", events);
 			Assert.Contains("PaySDK.onEvent MainID_GetRes SubID_CancelBuild  0 OilWell|Supplies|75", events);
 		}
 	}
@@ -211,7 +212,7 @@ public class TextTests
 			game.Run("click UIRoot/Panel - NoActionTips/NoActionTips/Button - Claim", "wait 1", "send TouchClicker TouchMapCell 20,20",
 				"click UIRoot/BuildingSprites/OkAndCancel/Button - OK", "wait 1");
 			Assert.Equal(1, GVar.Instance.playerBase.CountBuildingsOfType(Base.BuildingType.OilWell));
-			Assert.False(game.Screen("UIRoot/Panel - NoActionTips").Contains("TipText0"));
+			Assert.DoesNotContain("TipText0", game.Screen("UIRoot/Panel - NoActionTips"));
 		}
 	}
 
