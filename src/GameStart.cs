@@ -167,7 +167,10 @@ public static class GameStart
 		BagSubMenu bag = gui.GetComponent<BagSubMenu>();
 		bag.ItemList = Children("Item_", 8, bag.targetParent.transform, 0);
 		ChatSubMenu chat = gui.GetComponent<ChatSubMenu>();
-		chat.unitSlotPositions = Array.ConvertAll(Children("UnitSlotPosition ", 7, chat.targetParent.transform), g => g.transform);
+		// The donate window holds the unit slots to choose from and its donate button.
+		chat.donateParent = Child("donateParent", chat.targetParent.transform).gameObject;
+		WidgetsIn(chat, chat.donateParent.transform, "clonableUnitSlotItem", "clonableEmptyUnitSlotItem", "donateSelection", "actualDonateButton");
+		chat.unitSlotPositions = Array.ConvertAll(Children("UnitSlotPosition ", 7, chat.donateParent.transform), g => g.transform);
 		chat.inputField = Add<UIInput>("Chat Input", chat.targetParent.transform);
 		chat.inputField.eventReceiver = gui.gameObject;
 		chat.inputField.functionName = "SubmitChatMessageClicked";
@@ -211,9 +214,17 @@ public static class GameStart
 		}
 		Buttons(gui, chat.targetParent, "Button - Close=CloseChatSubMenu", "Button - Send=SubmitChatMessageClicked",
 			"GlobalTabButton=ChatGlobalTabClicked", "AllianceTabButton=ChatAllianceTabClicked", "previousArrow=PreviousAllianceChatPage",
-			"nextArrow=NextAllianceChatPage", "allianceInfoParent=ChatAllianceInfoClicked", "clonableMessageItem/Label - PlayerName=ChatPlayerInfoClicked",
+			"nextArrow=NextAllianceChatPage", "allianceInfoParent=ChatAllianceInfoClicked", "clonableMessageItem/InfoButton=ChatPlayerInfoClicked",
 			"clonableMessageItem/SeparateLine/Button - Donate=ChatDonateButtonClicked", "donateParent/Button - Close=CloseDonate",
-			"actualDonateButton=DonateWindowDonateButtonClicked", "clonableUnitSlotItem/Button - Select=DonateSelectButtonClicked");
+			"donateParent/actualDonateButton=DonateWindowDonateButtonClicked", "donateParent/clonableUnitSlotItem/Button - Select=DonateSelectButtonClicked",
+			// The player's menu: the engine's Find makes what is missing, so the buttons the chat would clone are there from the start.
+			"playerContextMenu/" + GUIHelper.visitButtonName + "=ChatVisitButtonClicked", "playerContextMenu/" + GUIHelper.viewAllianceButtonName + "=ChatAllianceInfoButtonClicked",
+			"playerContextMenu/" + GUIHelper.reportButtonName + "=ChatReportButtonClicked");
+		// The donate button's atlas, and the grey copy the atlas handler gives while no unit is chosen.
+		AtlasHandler atlases = GameObject.FindGameObjectWithTag("AtlasHandler").GetComponent<AtlasHandler>();
+		UIAtlas atlas = Add<UIAtlas>("HD_GUI", atlases.transform);
+		atlases.greyScales = new[] { Add<UIAtlas>(atlas.name + "_grey", atlases.transform) };
+		chat.actualDonateButton.transform.Find("Background").GetComponent<UISprite>().atlas = atlas;
 		SettingsSubMenu settings = gui.GetComponent<SettingsSubMenu>();
 		Buttons(gui, settings.targetParent, "Button - Close=CloseSettingsButtonClicked", "tabButton1=SettingsTabButtonClicked",
 			"tabButton2=SettingsTabButtonClicked", "musicMuteButton=MusicMuteButtonClicked", "soundsMuteButton=SoundMuteButtonClicked",

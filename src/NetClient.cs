@@ -894,7 +894,8 @@ public static class NetClient
 			tryingToReconnect = true;
 			EnsureSession();
 		}
-		while (stream != null && stream.DataAvailable)
+		// Readable: what the server sent, or its end of the connection (which Read reports as lost).
+		while (stream != null && client.Client.Poll(0, SelectMode.SelectRead))
 		{
 			Packet packet = Read();
 			if (packet != null)

@@ -1,0 +1,366 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Base;
+using Base.Core;
+using MyProtoBuffer;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+public class NetworkTests
+{
+	[Fact]
+	public void SigningInAgainGetsBackTheBaseTheAccountLeft()
+	{
+		using (Game game = new Game())
+		{
+			SignIn(game);
+			int saves = game.ServerLog.Count(line => line.Contains("kept"));
+			game.Run("click UIRoot", "wait 1", "click UIRoot", "wait 1", "click UIRoot", "wait 1", "click UIRoot/GUIController/shopButton", "wait 1",
+				"click UIRoot/Panel - Shop/tabletCategoriesScroll/UIGrid/Category 2/Top/Select 3", "wait 1",
+				"click UIRoot/Panel - Shop/Scroll - Tablet items/UIGrid/Shop 01/Top/front/Buy 1", "wait 1",
+				"send TouchClicker TouchMapCell 20,20", "click UIRoot/BuildingSprites/OkAndCancel/Button - OK", "wait 6");
+			Until(game, () => game.ServerLog.Count(line => line.Contains("kept")) > saves);
+			string[] left = Buildings();
+			Assert.Contains(left, building => building.StartsWith("103 OilWell"));
+
+			// The program runs again: it saved its prefs at the end, and the engine and the SDK start afresh.
+			PlayerPrefs.Save();
+			Player.Reset();
+			NetClient.Reset();
+			GVar.Clean();
+			PaySDK.canUcLogin = true;
+			SignIn(game);
+
+			Assert.Single(game.ServerLog, line => line.Contains("new account"));
+			Assert.Equal(2, game.ServerLog.Count(line => line.EndsWith("login of user 1")));
+			Assert.Equal(left, Buildings());
+		}
+	}
+
+	[Fact]
+	public void CommandsAreNumberedKeptUntilAcknowledgedAndSentAgainAfterTheConnectionDrops()
+	{
+		using (Game game = new Game())
+		using (Link link = new Link())
+		{
+			SignIn(game);
+			int first = NetClient.currentOrderNumber + 1;
+
+			NetClient.SendCommand("InGameTipShowed", 1);
+			NetClient.SendCommand("InGameTipShowed", 2);
+			Assert.Equal(new[] { first, first + 1 }, NetClient.backupContainerOrderNumbers);
+			Until(game, () => NetClient.backupContainerOrderNumbers.Count == 0);
+			Assert.True(game.ServerLogged("#" + first + " InGameTipShowed 1"));
+			Assert.True(game.ServerLogged("#" + (first + 1) + " InGameTipShowed 2"));
+
+			link.Cut(() => NetClient.SendCommand("InGameTipShowed", 3));
+			Assert.Equal(new[] { first + 2 }, NetClient.backupContainerOrderNumbers);
+			string resent = "#" + (first + 2) + " InGameTipShowed 3";
+			Until(game, () => game.ServerLog.Any(line => line.Contains(resent)) && NetClient.backupContainerOrderNumbers.Count == 0, 3f);
+
+			List<string> log = game.ServerLog.ToList();
+			Assert.InRange(log.FindIndex(line => line.EndsWith("login of user 1 (reconnect)")), 0, log.FindIndex(line => line.Contains(resent)));
+			Assert.DoesNotContain(game.ServerLog, line => line.Contains("again"));
+		}
+	}
+
+	[Fact]
+	public void ChatLinesGoRoundTheServerToAnotherPlayerAndBackAndAReportedPlayerIsMuted()
+	{
+		using (Game game = new Game())
+		{
+			SignInPastTheTutorial(game);
+			using (OtherPlayer bea = new OtherPlayer("Bea"))
+			{
+				game.Run("click UIRoot/GUIController/chatButton", "wait 1", "type \"UIRoot/Panel - Chat/Chat Input\" Hello Bea");
+
+				ChatMessage line = bea.Next(PacketType.Chat).chat;
+				Assert.Equal(GVar.Instance.userId, line.id);
+				Assert.Equal("Hello Bea", line.message);
+				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Message 00001 1/Label - Message: Hello Bea"));
+
+				bea.Send(new Packet { type = PacketType.Chat, chat = new ChatMessage("Bea", 0, string.Empty, 0, "Hi there") });
+				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Message 00002 2/Label - Message: Hi there"));
+				Assert.Contains("Message 00002 2/Label - PlayerName: [ff991a]Bea", game.Screen("UIRoot/Panel - Chat"));
+
+				game.Run("wait 0.5", "click UIRoot/Panel - Chat/Message 00002 2/InfoButton", "wait 0.5", "click UIRoot/Panel - Chat/playerContextMenu/Button - Report", "wait 0.5");
+				Assert.Contains("Report Bea for bad behaviour in the chat?", game.Screen("UIRoot/Panel - FinishWithMedalsPopup"));
+				game.Run("click UIRoot/Panel - FinishWithMedalsPopup/okCancelParent/Button - OK", "wait 0.5");
+				Assert.True(game.ServerLogged("ReportPlayer " + GVar.Instance.userId + ",," + bea.userId + ",Bea,Hi there"));
+
+				bea.Send(new Packet { type = PacketType.Chat, chat = new ChatMessage("Bea", 0, string.Empty, 0, "Still here") });
+				Assert.True(game.ServerLogged("Still here"));
+				game.Run("type \"UIRoot/Panel - Chat/Chat Input\" Bye");
+				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Label - Message: Bye"));
+				Assert.DoesNotContain("Still here", game.Screen("UIRoot/Panel - Chat"));
+			}
+		}
+	}
+
+	[Fact]
+	public void TheLeaderAnswersJoinRequestsAndDonatesUnitsInTheAllianceChat()
+	{
+		using (Game game = new Game())
+		{
+			SignInPastTheTutorial(game);
+			NetClient.SendCreateAllianceCommand("Testers", 1, 1);
+			Until(game, () => GVar.Instance.user.allianceId > 0);
+			long alliance = GVar.Instance.user.allianceId;
+			using (OtherPlayer bea = new OtherPlayer("Bea"))
+			using (OtherPlayer cid = new OtherPlayer("Cid"))
+			{
+				bea.Command("AllianceAction", alliance + ",1,0");
+				cid.Command("AllianceAction", alliance + ",1,0");
+				game.Run("click UIRoot/GUIController/chatButton");
+				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Message 00001 1/Label - PlayerName: [ff991a]Cid"));
+				Assert.Contains("Message 00000 0/SeparateLine/Button - Donate/Label: Accept", game.Screen("UIRoot/Panel - Chat"));
+
+				game.Run("click UIRoot/Panel - Chat/Message 00000 0/SeparateLine/Button - Donate", "wait 0.5",
+					"click UIRoot/Panel - Chat/Message 00001 1/SeparateLine/Button - Reject", "wait 0.5");
+				UserInfo joined = bea.Next(PacketType.AllianceChanged).info;
+				Assert.Equal(alliance, joined.allianceId);
+				Assert.Equal(0, cid.Next(PacketType.AllianceChanged).info.allianceId);
+
+				GVar.Instance.playerBase.addUnitSlot(1, UnitBase.UnitType.Rifleman, 5, GVar.Instance.playerBase.GetHQ().id);
+				bea.Send(new Packet { type = PacketType.AllianceChat, chat = new ChatMessage("Bea", 0, string.Empty, 0, string.Empty) { specialMessageType = 1 } });
+				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Message 00002 2/SeparateLine/Button - Donate/Label: Donate"));
+				game.Run("click UIRoot/Panel - Chat/Message 00002 2/SeparateLine/Button - Donate", "wait 0.5",
+					"click UIRoot/Panel - Chat/donateParent/UnitSlot 1/Button - Select", "wait 0.5", "click UIRoot/Panel - Chat/donateParent/actualDonateButton");
+
+				Assert.True(game.ServerLogged("donation of user " + GVar.Instance.userId + " (slot 1, unit " + (int)UnitBase.UnitType.Rifleman + ") to user " + bea.userId + ": done"));
+				Until(game, () => GVar.Instance.playerBase.GetUnitTypeInSlot(1) == UnitBase.UnitType.NONE);
+				Assert.Equal(GVar.Instance.GetDonateAllianceMoneyAmount(UnitBase.UnitType.Rifleman), GVar.Instance.user.allianceMoney);
+			}
+		}
+	}
+
+	[Fact]
+	public void TheMainMenuSignsInWithTheSavedIdsAndSavesTheIdsTheServerGives()
+	{
+		using (Game game = new Game())
+		{
+			PlayerPrefs.SetString(PlayerPrefsKeys.userId, "7");
+			PlayerPrefs.SetString(PlayerPrefsKeys.additionalId, "99");
+			game.Start("MainMenuNew");
+
+			Assert.False(Player.Find("MenuRoot/MainLogic/VersionUpdate").activeSelf);
+			Assert.Equal(7, GVar.Instance.userId);
+			Assert.Equal(99, GVar.Instance.additionalId);
+			Assert.False(NetClient.useNewUserId);
+
+			game.Run("wait 3");
+			Assert.True(game.ServerLogged("new account 1"));
+			Assert.Equal(1, GVar.Instance.userId);
+			Assert.Equal("1", PlayerPrefs.GetString(PlayerPrefsKeys.userId));
+			Assert.Equal(GVar.Instance.additionalId.ToString(), PlayerPrefs.GetString(PlayerPrefsKeys.additionalId));
+		}
+	}
+
+	[Fact]
+	public void TheUpdateDialogGoesOnToTheGameUnlessTheUpdateIsForced()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			game.Start("MainMenuNew");
+			VersionUpdateDialog dialog = Player.Find("MenuRoot/MainLogic/VersionUpdate").GetComponent<VersionUpdateDialog>();
+
+			dialog.OpenDlg(false);
+			Assert.Contains("Label - Body: A new version of the game is out. Update now?", game.Screen("MenuRoot/MainLogic/VersionUpdate"));
+			game.Run("click MenuRoot/MainLogic/VersionUpdate/Button - Later");
+			Assert.False(dialog.gameObject.activeSelf);
+
+			dialog.OpenDlg(true);
+			Assert.False(Player.Find("MenuRoot/MainLogic/VersionUpdate/Button - Later").activeSelf);
+			game.Run("click MenuRoot/MainLogic/VersionUpdate/Button - Update");
+			Assert.True(Player.Quitting);
+		}
+	}
+
+	[Fact]
+	public void EscapeShowsTheExitDialogItsCancelHidesItAndItsExitQuits()
+	{
+		foreach (string scene in new[] { "Login", "MainMenuNew" })
+		{
+			using (Game game = new Game(withServer: false))
+			{
+				game.Start(scene);
+				string exit = (scene == "Login" ? "UIRoot/LoginLogic" : "MenuRoot/MainLogic") + "/Panel - Exit";
+
+				game.Run("key Escape");
+				Assert.Contains("Label - Body: Do you really want to leave the game?", game.Screen(exit));
+				game.Run("click " + exit + "/Button - Cancel");
+				Assert.False(Player.Find(exit).activeSelf);
+				game.Run("key Escape", "key Escape");
+				Assert.False(Player.Find(exit).activeSelf);
+
+				game.Run("key Escape", "click " + exit + "/Button - Claim");
+				Assert.True(Player.Quitting);
+			}
+		}
+	}
+
+	private static string[] Buildings()
+	{
+		return GVar.Instance.playerBase.baseBuildings.Select(b => b.id + " " + b.buildingType + " " + b.GetPosition().x + "," + b.GetPosition().y).ToArray();
+	}
+
+	private static void SignIn(Game game)
+	{
+		game.Start("Login");
+		game.Run("wait 1", "click UIRoot/LoginLogic/Button - Login", "wait 5");
+	}
+
+	private static void SignInPastTheTutorial(Game game)
+	{
+		SignIn(game);
+		GVar.Instance.user.tutorial.tutorialStatus = TutorialStatus.Finished;
+		game.Run("wait 1.5");
+	}
+
+	/// <summary>
+	/// Runs frames until done, for up to that much game time (the server answers in wall-clock time); fails when not done.
+	/// </summary>
+	private static void Until(Game game, Func<bool> done, float seconds = 10f)
+	{
+		for (int i = 0; i < seconds * 10 && !done(); i++)
+		{
+			Thread.Sleep(30);
+			game.Run("wait 0.1");
+		}
+		Assert.True(done());
+	}
+
+	/// <summary>
+	/// A second player on the game server: a raw client of the game's protocol, signed in by name.
+	/// </summary>
+	private sealed class OtherPlayer : IDisposable
+	{
+		private readonly TcpClient client = new TcpClient();
+		private readonly NetworkStream stream;
+		private int seq;
+		private int order;
+		public readonly long userId;
+
+		public OtherPlayer(string name)
+		{
+			client.Connect(IPAddress.Loopback, int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT")));
+			stream = client.GetStream();
+			stream.ReadTimeout = 5000;
+			Send(new Packet { type = PacketType.Login, loginName = name });
+			userId = Next(PacketType.Login).userId;
+			Command("EnterName", name);
+		}
+
+		public void Send(Packet packet)
+		{
+			packet.seq = ++seq;
+			packet.WriteTo(stream);
+		}
+
+		public void Command(string name, string data)
+		{
+			Send(new Packet { type = PacketType.Commands, commands = { new GameCommand { orderNumber = ++order, name = name, data = data } } });
+			Next(PacketType.Ack);
+		}
+
+		/// <summary>The next packet of that type the server sends.</summary>
+		public Packet Next(PacketType type)
+		{
+			Packet packet;
+			do
+			{
+				packet = Packet.ReadFrom(stream);
+			}
+			while (packet.type != type);
+			return packet;
+		}
+
+		public void Dispose()
+		{
+			client.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// The network between the game and the server (the game connects through it from now on), which the test can cut.
+	/// </summary>
+	private sealed class Link : IDisposable
+	{
+		private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		private readonly List<TcpClient> ends = new List<TcpClient>();
+		private volatile bool losing;
+
+		public Link()
+		{
+			int serverPort = int.Parse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"));
+			listener.Start();
+			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
+			Task.Run(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						TcpClient game = listener.AcceptTcpClient();
+						TcpClient server = new TcpClient();
+						server.Connect(IPAddress.Loopback, serverPort);
+						lock (ends)
+						{
+							ends.Add(game);
+							ends.Add(server);
+						}
+						Task.Run(() => Carry(game, server, true));
+						Task.Run(() => Carry(server, game, false));
+					}
+				}
+				catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+				{
+				}
+			});
+		}
+
+		private void Carry(TcpClient from, TcpClient to, bool fromGame)
+		{
+			byte[] buffer = new byte[4096];
+			int read;
+			while ((read = from.GetStream().Read(buffer, 0, buffer.Length)) > 0)
+			{
+				if (!(fromGame && losing))
+				{
+					to.GetStream().Write(buffer, 0, read);
+				}
+			}
+		}
+
+		/// <summary>Ends the connections; what the game sends meanwhile is lost on the way.</summary>
+		public void Cut(Action meanwhile)
+		{
+			losing = true;
+			meanwhile();
+			Thread.Sleep(100);
+			Close();
+			losing = false;
+		}
+
+		private void Close()
+		{
+			lock (ends)
+			{
+				ends.ForEach(end => end.Close());
+				ends.Clear();
+			}
+		}
+
+		public void Dispose()
+		{
+			listener.Stop();
+			Close();
+		}
+	}
+}
