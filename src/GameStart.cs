@@ -260,6 +260,9 @@ public static class GameStart
 		Buttons(gui, gui.GetComponent<SelectDefenceUnitSubMenu>().targetParent, "Button - Close=SelectDefenceUnitCloseButtonClicked", "clonableUnitSelectionObject/Button=SelectionButtonClicked");
 		Buttons(gui, gui.GetComponent<MissionsCombineSubMenu>().targetParent, "Button - Close=CloseMissionsCombineButtonClicked",
 			"Button - Tab1=MissionsCombineTabButtonClicked", "Button - Tab2=MissionsCombineTabButtonClicked", "Button - Tab3=MissionsCombineTabButtonClicked");
+		// The missions' daily and achievement tabs lead to the daily missions and achievements screens.
+		Buttons(gui, gui.GetComponent<MissionsCombineSubMenu>().DailyMissionsParent, "Button - Open=AchievementsDailyTasksButtonClicked");
+		Buttons(gui, gui.GetComponent<MissionsCombineSubMenu>().AchievementMissionsParent, "Button - Open=DailyTasksAchievementsButtonClicked");
 		Buttons(gui, gui.GetComponent<AnnouncementSubMenu>().targetParent, "Button - X=CloseAndClaimIfNeeded", "Outside - X=CloseAndClaimIfNeeded",
 			"GiftParent/Button - Claim=CloseAndClaimIfNeeded");
 		Buttons(gui, gui.GetComponent<NoActionTipsSubMenu>().targetParent, "NoActionTips/Button - Claim=BuildOnNoActionTips",

@@ -471,7 +471,7 @@ public partial class InGameGUIController : MonoBehaviour
 		{
 			newDailyMissionsReceived = false;
 			SetBadge(dailyMissionsBadge, dailyMissionsBadgeNumber, 0);
-			OpenFromHud(InGameGUIState.DailyTasks);
+			OpenFromHud(InGameGUIState.MissionsCombine);
 		}
 	}
 

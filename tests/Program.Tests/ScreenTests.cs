@@ -32,7 +32,7 @@ public class ScreenTests
 				new[] { "settingsButton", "Settings", "Settings", "Button - Close" },
 				new[] { "logsButton", "BattleLog", "AttackDefenceLog", "Button - Close" },
 				new[] { "leaderBoardButton", "TopList", "TopList", "Button - Close" },
-				new[] { "dailyTasksButton", "DailyTasks", "DailyTasks", "Button - Close" },
+				new[] { "dailyTasksButton", "MissionsCombine", "MissionsCombine", "Button - Close" },
 				new[] { "eventButton", "EventMenu", "Event", "Button - Close" },
 				new[] { "vipButton", "MothCardSell", "DlgMonthCard", "Button - Close" },
 				new[] { "allianceParent", "Alliance", "Alliance", "Button - Close" },
@@ -300,6 +300,35 @@ public class ScreenTests
 		}
 	}
 
+	private const string Missions = "UIRoot/Panel - MissionsCombine/";
+
+	[Fact]
+	public void TheMissionsScreenFromTheHudSwitchesItsTabsKeepsTheLastAndItsTabsLeadToTheirScreens()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			InGameGUIController gui = StartDevGame(game);
+			game.Run("click UIRoot/GUIController/dailyTasksButton", "wait 0.5");
+			Assert.Equal(State.MissionsCombine, gui.GetCurrentState());
+			Assert.Contains("Button - Tab1/TabText: Daily Missions", game.Screen(Missions));
+			Assert.True(Player.Find(Missions + "DailyMissionsParent").activeSelf);
+			Assert.False(Player.Find(Missions + "AchievementMissionsParent").activeSelf);
+
+			game.Run("click \"" + Missions + "Button - Tab3\"", "wait 0.5");
+			Assert.False(Player.Find(Missions + "DailyMissionsParent").activeSelf);
+			Assert.True(Player.Find(Missions + "AchievementMissionsParent").activeSelf);
+			game.Run("click \"" + Missions + "Button - Close\"", "wait 0.5");
+			Assert.Equal(State.Basic, gui.GetCurrentState());
+
+			game.Run("click UIRoot/GUIController/dailyTasksButton", "wait 0.5");
+			Assert.True(Player.Find(Missions + "AchievementMissionsParent").activeSelf);
+			Assert.False(Player.Find(Missions + "DailyMissionsParent").activeSelf);
+			game.Run("click \"" + Missions + "AchievementMissionsParent/Button - Open\"", "wait 0.5");
+			Assert.Equal(State.Achievements, gui.GetCurrentState());
+			Assert.False(Shown("MissionsCombine"));
+		}
+	}
+
 	[Fact]
 	public void TheDailyMissionsScreenClaimsCompletedTasksThenTheRewardAndLeadsToTheAchievements()
 	{
@@ -308,7 +337,8 @@ public class ScreenTests
 			InGameGUIController gui = StartDevGame(game);
 			User user = GVar.Instance.user;
 			const string daily = "UIRoot/Panel - DailyTasks/";
-			game.Run("click UIRoot/GUIController/dailyTasksButton", "wait 0.5");
+			game.Run("click UIRoot/GUIController/dailyTasksButton", "wait 0.5", "click \"" + Missions + "DailyMissionsParent/Button - Open\"", "wait 0.5");
+			Assert.Equal(State.DailyTasks, gui.GetCurrentState());
 			Assert.Equal(3, user.currentDailyMissionTasks.Count);
 			user.currentDailyMissionTasks[0].counter = 0;
 			game.Run("wait 1");
