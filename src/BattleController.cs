@@ -289,11 +289,12 @@ public class BattleController
 			GVar.Instance.DebugText(NetClient.enemyBuildingResourcesServer);
 			GVar.Instance.DebugText(GetBuildingResourceString());
 			
-			// Compares the locally computed ceilings with the server's values. The string is
+			// Compares the locally computed ceilings with the server's values, when the server sent
+			// any (none: the local ceilings stand). The string is
 			// "id,value " entries in the order the dictionaries are enumerated, so it must be
 			// built exactly as GetBuildingResourceString does, or a match will be reported as a
 			// mismatch.
-			if( GetBuildingResourceString() != NetClient.enemyBuildingResourcesServer)
+			if( NetClient.enemyBuildingResourcesServer != string.Empty && GetBuildingResourceString() != NetClient.enemyBuildingResourcesServer)
 			{
 				GVar.Instance.DebugText("NOT THE SAME RESOURCES ON SERVER!!!");
 				Dictionary<int, int> serverDictionary = new Dictionary<int, int>();

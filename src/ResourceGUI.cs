@@ -301,6 +301,11 @@ public class ResourceGUI : MonoBehaviour
 
 		if (found && gv.enemyBase.GetHQ() != null)
 		{
+			// An opponent found (the find-match screen's or the next one) costs the price the screens show; a revenge costs nothing.
+			if (!gv.singlePlayerBattle && !gv.revengeBattle)
+			{
+				gv.user.UseResource(new GameResource(gv.GetPriceOfFindNextEnemy(), GameResource.ResourceType.Coins));
+			}
 			return true;
 		}
 

@@ -1,0 +1,231 @@
+using System;
+using System.Linq;
+using Base;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+public class BattleTests
+{
+	private const string Shop = "UIRoot/Panel - Shop/";
+	private const string Ok = "click UIRoot/BuildingSprites/OkAndCancel/Button - OK";
+	private const string FindMatch = "UIRoot/Panel - FindMatch/";
+	private const string Battle = "UIRoot/Panel - Battle/";
+	private const string End = Battle + "BattleEndWindow/";
+	private const string Continue = "click " + End + "BottomParent/Button - Continue";
+
+	[Fact]
+	public void TheShopPlacesADecorationAndABuildingWhereTheMapIsTouchedButNotOnAnOccupiedCell()
+	{
+		using (Game game = LocalGame())
+		{
+			Base.Core.Base playerBase = GVar.Instance.playerBase;
+			HqMap map = GVar.Instance.playerMap.GetCurrentMap();
+			// The windsock, the shop's first decoration, from XP level 4.
+			GVar.Instance.user.GiveXp(GVar.Instance.GetExperienceLevelAmount(4));
+			GVar.Instance.user.coins = 2000;
+			game.Run("wait 0.5", "click UIRoot/Panel - LevelUp/Button - OK", "wait 0.5", "click UIRoot/GUIController/shopButton", "wait 1",
+				"click " + Shop + "tabletCategoriesScroll/UIGrid/Category 3/Top/Select 5", "wait 1",
+				"click " + Shop + "Scroll - Tablet items/UIGrid/Shop 01/Top/front/Buy 65", "wait 1", "send TouchClicker TouchMapCell 30,30", Ok, "wait 1");
+			Assert.Equal(3, playerBase.baseBuildings.Count);
+			Assert.Equal(2000, GVar.Instance.user.coins);
+
+			game.Run("send TouchClicker TouchMapCell 45,15", Ok, "wait 1");
+			BuildingBase windsock = playerBase.GetLatestAddedBuilding();
+			Assert.Equal(BuildingType.DecorationWindbag, windsock.buildingType);
+			Assert.True(windsock.isDecoration);
+			Assert.Equal(new Vector2i(44, 14), windsock.GetPosition());
+			Assert.Equal(windsock.id, map.GetIdAt(new Vector2i(45, 15)));
+			Assert.Equal(0, GVar.Instance.user.coins);
+
+			game.Run("click UIRoot/GUIController/shopButton", "wait 1", "click " + Shop + "tabletCategoriesScroll/UIGrid/Category 2/Top/Select 3", "wait 1",
+				"click " + Shop + "Scroll - Tablet items/UIGrid/Shop 01/Top/front/Buy 1", "wait 1", "send TouchClicker TouchMapCell 15,15", Ok, "wait 1");
+			BuildingBase well = playerBase.GetLatestAddedBuilding();
+			Assert.Equal(BuildingType.OilWell, well.buildingType);
+			Assert.Equal(new Vector2i(12, 12), well.GetPosition());
+			Assert.Equal(well.id, map.GetIdAt(new Vector2i(17, 17)));
+			Assert.NotNull(Player.Find("OilWell" + well.id));
+			Assert.Equal(600, GVar.Instance.user.supplies);
+		}
+	}
+
+	[Fact]
+	public void ACampaignBattleFromTheFindMatchScreenEndsWithTheLootAndStarsOfWhatTheTroopsDestroyed()
+	{
+		using (Game game = LocalGame())
+		{
+			Troops(1, 6);
+			game.Run("click UIRoot/GUIController/battleButton", "wait 1", "click " + FindMatch + "campaignMissionButton", "wait 1",
+				"click " + FindMatch + "singlePlayerMapItem/Mission 1/AttackButton", "wait 3");
+			Assert.Equal(SceneHelper.campaignScene, Application.loadedLevelName);
+			Assert.Contains(Battle + "enemyCoinLabel: 500", game.Screen());
+
+			// The troops land by the HQ, the nearest building, and fight on until they fall or nothing stands.
+			game.Run("send TouchClicker TouchMapCell 34,34");
+			Until(game, () => GVar.Instance.battleController.currentBattleState == BattleController.BattleState.Ended);
+			game.Run("wait 4");
+
+			// Of five buildings the HQ counts a quarter and the other four share the rest; the mission's loot lies in the HQ.
+			Base.Core.Base enemy = GVar.Instance.enemyBase;
+			bool hqDestroyed = enemy.GetHQ().GetBuildingState() == BuildingBase.BuildingState.Destroyed;
+			int othersDestroyed = enemy.baseBuildings.Count(b => b.buildingType != BuildingType.HQ && b.GetBuildingState() == BuildingBase.BuildingState.Destroyed);
+			int percent = (int)(((hqDestroyed ? 0.25f : 0f) + othersDestroyed * 0.75f / 4) * 100);
+			int stars = percent >= 100 ? 3 : percent >= 70 ? 2 : percent >= 40 ? 1 : 0;
+			int coins = hqDestroyed ? 500 : 0;
+			string end = game.Screen(End);
+			Assert.Contains("totalDamageLabel: Total damage " + percent + "%", end);
+			Assert.Contains("coinsStolenLabel: +" + coins, end);
+			Assert.Contains("suppliesStolenLabel: +" + (hqDestroyed ? 400 : 0), end);
+			for (int i = 1; i <= 3; i++)
+			{
+				Assert.Equal(i <= stars, Player.Find(End + "FullBullet " + i).activeSelf);
+			}
+
+			game.Run(Continue, "wait 3");
+			Assert.Equal(SceneHelper.ownBaseScene, Application.loadedLevelName);
+			SinglePlayerCampaign campaign = GVar.Instance.user.singlePlayerCampaigns[0];
+			Assert.Equal(stars, campaign.missions[0].stars);
+			Assert.Equal(coins, campaign.missions[0].stolenCoins);
+			Assert.Equal(percent > 50, campaign.missions[1].unlocked);
+			Assert.Equal(Math.Min(750 + coins, 1000), GVar.Instance.user.coins);
+			Assert.Equal(UnitBase.UnitType.NONE, GVar.Instance.playerBase.GetUnitTypeInSlot(1));
+		}
+	}
+
+	[Fact]
+	public void ABattleEndsWhenNoTroopsAreLeftWhenItsTimeRunsOutOrWhenEveryBuildingIsDestroyed()
+	{
+		using (Game game = new Game())
+		{
+			DefenderAndAttacker(game);
+
+			// A lone rifleman by the sniper tower falls to it.
+			Troops(1, 1);
+			BattleController battle = RandomBattle(game);
+			game.Run("send TouchClicker TouchMapCell 30,15", "wait 5");
+			Assert.Equal(BattleController.BattleState.Ended, battle.currentBattleState);
+			Assert.Contains("battleEndWindowLabel: Defeat", game.Screen(End));
+			game.Run(Continue, "wait 3");
+
+			// Troops far from every building: the battle lasts until its three minutes (of the server's time) are over.
+			Troops(1, 10);
+			RandomBattle(game);
+			game.Run("send TouchClicker TouchMapCell 3,3", "wait 5");
+			Assert.Equal(BattleController.BattleState.Started, battle.currentBattleState);
+			GVar.Instance.timestamp = GVar.Instance.timestamp.AddMinutes(3);
+			game.Run("wait 0.1");
+			Assert.Equal(BattleController.BattleState.Ended, battle.currentBattleState);
+			Assert.Equal(0f, battle.buildingsDestroyedPercentage);
+			game.Run(Continue, "wait 3");
+
+			Troops(1, 20);
+			Troops(2, 20);
+			RandomBattle(game);
+			game.Run("send TouchClicker TouchMapCell 30,15", "send TouchClicker DeployUnitSlotAtCell \"2 30,47\"");
+			Until(game, () => battle.currentBattleState == BattleController.BattleState.Ended);
+			Assert.Equal(1f, battle.buildingsDestroyedPercentage);
+			Assert.True(battle.GetBattleEndTime() > GVar.Instance.timestamp);
+			Assert.True(GVar.Instance.enemyBase.baseBuildings.All(b => b.GetBuildingState() == BuildingBase.BuildingState.Destroyed));
+		}
+	}
+
+	[Fact]
+	public void TheRandomOpponentIsAnotherAccountsBaseWithItsLootAndTheNextEnemyAndTheWayHomeAreAtHand()
+	{
+		using (Game game = new Game())
+		{
+			DefenderAndAttacker(game);
+			Troops(1, 10);
+			BattleController battle = RandomBattle(game);
+			Assert.True(game.ServerLogged("enemy for user 2: user 1"));
+			// The defender's HQ gives up to 1 000 of its coins, the vault a fifth of the 1 000 it holds.
+			Assert.Contains(Battle + "enemyCoinLabel: 1 200", game.Screen());
+			Assert.Contains(Battle + "enemySupplyLabel: 750", game.Screen());
+			Assert.Equal(700, GVar.Instance.user.coins);
+
+			game.Run("click " + Battle + "nextEnemyButton", "wait 3");
+			Assert.True(game.ServerLogged("NextEnemy"));
+			Assert.Equal(BattleController.BattleState.Planning, battle.currentBattleState);
+			Assert.Equal(650, GVar.Instance.user.coins);
+
+			game.Run("click " + Battle + "Button - End battle", "wait 3");
+			Assert.Equal(SceneHelper.ownBaseScene, Application.loadedLevelName);
+			Assert.Equal(10, GVar.Instance.playerBase.UnitAmountInSlot(1));
+		}
+	}
+
+	/// <summary>The developer scene's new local game without the tutorial, at the player's base.</summary>
+	private static Game LocalGame()
+	{
+		Game game = new Game(withServer: false);
+		game.Start("Main");
+		game.Run("gui New local dev game", "wait 3");
+		return game;
+	}
+
+	/// <summary>A slot of trained riflemen (as the barracks leave them).</summary>
+	private static void Troops(int slot, int amount)
+	{
+		GVar.Instance.playerBase.addUnitSlot(slot, UnitBase.UnitType.Rifleman, (byte)amount, 100);
+	}
+
+	private static void Until(Game game, Func<bool> condition)
+	{
+		for (int i = 0; i < 300 && !condition(); i++)
+		{
+			game.Run("wait 1");
+		}
+	}
+
+	/// <summary>The find-match screen's random opponent: the battle scene in its planning.</summary>
+	private static BattleController RandomBattle(Game game)
+	{
+		game.Run("click UIRoot/GUIController/battleButton", "wait 1", "click " + FindMatch + "randomOpponentButton", "wait 3");
+		Assert.Equal(SceneHelper.battleScene, Application.loadedLevelName);
+		return GVar.Instance.battleController;
+	}
+
+	/// <summary>
+	/// Two accounts on the test's server, both past the tutorial: the defender, whose base (a vault holding 1 000 of its
+	/// 2 000 coins and a sniper tower beside the starting buildings) the server keeps, then the attacker, signed in at
+	/// its base. Returns the defender's ids.
+	/// </summary>
+	private static string[] DefenderAndAttacker(Game game)
+	{
+		SignIn(game, null);
+		Base.Core.Base defence = GVar.Instance.playerBase;
+		defence.AddBuildingImmediately(BuildingType.Vault);
+		defence.SetLatestBuildingPos(new Vector2i(26, 40));
+		defence.AddBuildingImmediately(BuildingType.SniperTower);
+		defence.SetLatestBuildingPos(new Vector2i(28, 18));
+		GVar.Instance.user.coins = 2000;
+		GVar.Instance.user.tutorial.tutorialStatus = TutorialStatus.Finished;
+		string[] defender = { PlayerPrefs.GetString(PlayerPrefsKeys.userId), PlayerPrefs.GetString(PlayerPrefsKeys.additionalId) };
+		NetClient.Disconnect();
+		SignIn(game, null);
+		GVar.Instance.user.tutorial.tutorialStatus = TutorialStatus.Finished;
+		Application.LoadLevel(SceneHelper.ownBaseScene);
+		game.Run("wait 1");
+		return defender;
+	}
+
+	/// <summary>A new start of the game at the login scene, signed in as a new account or as the one with these ids.</summary>
+	private static void SignIn(Game game, string[] ids)
+	{
+		PlayerPrefs.DeleteAll();
+		if (ids != null)
+		{
+			PlayerPrefs.SetString(PlayerPrefsKeys.userId, ids[0]);
+			PlayerPrefs.SetString(PlayerPrefsKeys.additionalId, ids[1]);
+		}
+		PlayerPrefs.Save();
+		Player.Reset();
+		NetClient.Reset();
+		GVar.Clean();
+		PaySDK.canUcLogin = true;
+		PaySDK.canGotoLoading = false;
+		PaySDK.userID = -1;
+		game.Start("Login");
+		game.Run("wait 1", "click UIRoot/LoginLogic/Button - Login", "wait 5");
+	}
+}
