@@ -110,13 +110,13 @@ public class LoginLogic : MonoBehaviour
         if (PaySDK.canGotoLoading)
         {
             PaySDK.canGotoLoading = false;
-            // Login messages are sent only after a successful connection. A failed connection is
-            // retried the next time the SDK raises canGotoLoading.
+            // Login messages are sent only after a successful connection. A connection that failed
+            // at the start is tried again here; if it fails again, the login button comes back.
             if (!connectionSuccess)//网络连接没有成功,继续连接,在没有连接成功之前不进行U9登录流程!
             { 
                 connectionSuccess = NetClient.Connect(false);
             }
-            else if (connectionSuccess)
+            if (connectionSuccess)
             {
                 String str = PaySDK.sendMsgToSvr(PaySDK.MSG_ID_GetChannelID, string.Empty);
                 // The channel id returned by the SDK selects which login message is sent to the
@@ -144,6 +144,10 @@ public class LoginLogic : MonoBehaviour
                 }
 			
                 setLoginEnable(false);
+            }
+            else
+            {
+                setLoginEnable(true);
             }
         }
 

@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Base;
-using Base.Core;
 using MyProtoBuffer;
 using UnityEngine;
 using UnityEngine.Headless;
@@ -20,19 +19,18 @@ public class NetworkTests
 		using (Game game = new Game())
 		{
 			SignIn(game);
-			int saves = game.ServerLog.Count(line => line.Contains("kept"));
 			game.Run("click UIRoot", "wait 1", "click UIRoot", "wait 1", "click UIRoot", "wait 1", "click UIRoot/GUIController/shopButton", "wait 1",
 				"click UIRoot/Panel - Shop/tabletCategoriesScroll/UIGrid/Category 2/Top/Select 3", "wait 1",
 				"click UIRoot/Panel - Shop/Scroll - Tablet items/UIGrid/Shop 01/Top/front/Buy 1", "wait 1",
 				"send TouchClicker TouchMapCell 20,20", "click UIRoot/BuildingSprites/OkAndCancel/Button - OK", "wait 6");
-			Until(game, () => game.ServerLog.Count(line => line.Contains("kept")) > saves);
 			string[] left = Buildings();
 			Assert.Contains(left, building => building.StartsWith("103 OilWell"));
 
-			// The program runs again: it saved its prefs at the end, and the engine and the SDK start afresh.
+			// The program ends (its prefs saved) and runs again with a fresh engine and SDK.
 			PlayerPrefs.Save();
 			Player.Reset();
 			NetClient.Reset();
+			Assert.True(game.ServerLogged("user 1 left"));
 			GVar.Clean();
 			PaySDK.canUcLogin = true;
 			SignIn(game);
@@ -40,6 +38,27 @@ public class NetworkTests
 			Assert.Single(game.ServerLog, line => line.Contains("new account"));
 			Assert.Equal(2, game.ServerLog.Count(line => line.EndsWith("login of user 1")));
 			Assert.Equal(left, Buildings());
+		}
+	}
+
+	[Fact]
+	public void ALoginTapWhileTheServerIsDownCanBeTriedAgainOnceItIsUp()
+	{
+		using (Game game = new Game())
+		{
+			string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+			TcpListener nowhere = new TcpListener(IPAddress.Loopback, 0);
+			nowhere.Start();
+			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", ((IPEndPoint)nowhere.LocalEndpoint).Port.ToString());
+			nowhere.Stop();
+			game.Start("Login");
+			game.Run("wait 1", "click UIRoot/LoginLogic/Button - Login", "wait 1");
+			Assert.True(Player.Find("UIRoot/LoginLogic/Button - Login").activeSelf);
+
+			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", port);
+			game.Run("click UIRoot/LoginLogic/Button - Login", "wait 5");
+			Assert.True(game.ServerLogged("login of user 1"));
+			Assert.True(ControllerHelper.resourceGUI.isDelayedStartRun());
 		}
 	}
 
@@ -163,11 +182,12 @@ public class NetworkTests
 	}
 
 	[Fact]
-	public void TheUpdateDialogGoesOnToTheGameUnlessTheUpdateIsForced()
+	public void AnOptionalUpdateCanBePutOffAndAForcedOneOnlyLeadsToTheUpdate()
 	{
 		using (Game game = new Game(withServer: false))
 		{
 			game.Start("MainMenuNew");
+			// The SDK stand-in answers the version check "0"; the dialog opens as MainNew.CheckVersion opens it for "2" and "1".
 			VersionUpdateDialog dialog = Player.Find("MenuRoot/MainLogic/VersionUpdate").GetComponent<VersionUpdateDialog>();
 
 			dialog.OpenDlg(false);
