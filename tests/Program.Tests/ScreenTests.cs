@@ -109,8 +109,11 @@ public class ScreenTests
 				"click \"" + Cards + "Shop 15 16/Top/front/Buy 15\"", "wait 0.5");
 			Assert.Equal(1000, user.coins);
 			Assert.Equal(297, user.medals);
+			Assert.Single(game.Screen(Notices).Split('\n'), line => line.Contains("Notification ShopSubMenu: "));
 			Assert.Contains("Notification ShopSubMenu: Not enough storage space!", game.Screen(Notices));
 			Assert.False(Shown("FinishWithMedalsPopup"));
+			game.Run("wait 2");
+			Assert.Empty(game.Screen(Notices));
 
 			game.Run("click \"" + Shop + "backButton\"", "wait 0.5", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 3/Bot/Select 6\"", "wait 0.5",
 				"click \"" + Cards + "Shop 02 03/Bot/front/Buy 3\"", "wait 0.5");
