@@ -117,6 +117,13 @@ public static class NetClient
 	public static bool Connect(bool reconnect)
 	{
 		Close();
+		// The poll also retries a connection that fails now.
+		if (poll == null)
+		{
+			GameObject pollObject = new GameObject("NetClient");
+			UnityEngine.Object.DontDestroyOnLoad(pollObject);
+			poll = pollObject.AddComponent<NetClientPoll>();
+		}
 		try
 		{
 			if (!reconnect || reconnectDns == null)
@@ -135,12 +142,6 @@ public static class NetClient
 			Debug.LogWarning("NetClient: no connection to " + GetConnectiomUrl() + ": " + e.Message);
 			Close();
 			return false;
-		}
-		if (poll == null)
-		{
-			GameObject pollObject = new GameObject("NetClient");
-			UnityEngine.Object.DontDestroyOnLoad(pollObject);
-			poll = pollObject.AddComponent<NetClientPoll>();
 		}
 		return true;
 	}

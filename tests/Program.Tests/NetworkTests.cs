@@ -46,16 +46,13 @@ public class NetworkTests
 	{
 		using (Game game = new Game())
 		{
-			string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
-			TcpListener nowhere = new TcpListener(IPAddress.Loopback, 0);
-			nowhere.Start();
-			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", ((IPEndPoint)nowhere.LocalEndpoint).Port.ToString());
-			nowhere.Stop();
+			string up = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", PortWithNoServer());
 			game.Start("Login");
 			game.Run("wait 1", "click UIRoot/LoginLogic/Button - Login", "wait 1");
 			Assert.True(Player.Find("UIRoot/LoginLogic/Button - Login").activeSelf);
 
-			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", port);
+			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", up);
 			game.Run("click UIRoot/LoginLogic/Button - Login", "wait 5");
 			Assert.True(game.ServerLogged("login of user 1"));
 			Assert.True(ControllerHelper.resourceGUI.isDelayedStartRun());
@@ -146,10 +143,15 @@ public class NetworkTests
 				Assert.Equal(alliance, joined.allianceId);
 				Assert.Equal(0, cid.Next(PacketType.AllianceChanged).info.allianceId);
 
+				game.Run("type \"UIRoot/Panel - Chat/Chat Input\" Welcome Bea");
+				Assert.True(game.ServerLogged("Welcome Bea"));
+				bea.Send(new Packet { type = PacketType.AllianceChatRequest, allianceId = alliance });
+				Assert.Contains(bea.Next(PacketType.AllianceChatRequest).allianceChat, item => item.message.message == "Welcome Bea");
+
 				GVar.Instance.playerBase.addUnitSlot(1, UnitBase.UnitType.Rifleman, 5, GVar.Instance.playerBase.GetHQ().id);
 				bea.Send(new Packet { type = PacketType.AllianceChat, chat = new ChatMessage("Bea", 0, string.Empty, 0, string.Empty) { specialMessageType = 1 } });
-				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Message 00002 2/SeparateLine/Button - Donate/Label: Donate"));
-				game.Run("click UIRoot/Panel - Chat/Message 00002 2/SeparateLine/Button - Donate", "wait 0.5",
+				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Message 00003 3/SeparateLine/Button - Donate/Label: Donate"));
+				game.Run("click UIRoot/Panel - Chat/Message 00003 3/SeparateLine/Button - Donate", "wait 0.5",
 					"click UIRoot/Panel - Chat/donateParent/UnitSlot 1/Button - Select", "wait 0.5", "click UIRoot/Panel - Chat/donateParent/actualDonateButton");
 
 				Assert.True(game.ServerLogged("donation of user " + GVar.Instance.userId + " (slot 1, unit " + (int)UnitBase.UnitType.Rifleman + ") to user " + bea.userId + ": done"));
@@ -160,10 +162,12 @@ public class NetworkTests
 	}
 
 	[Fact]
-	public void TheMainMenuSignsInWithTheSavedIdsAndSavesTheIdsTheServerGives()
+	public void TheMainMenuSignsInWithTheSavedIdsOnceTheServerIsUpAndSavesTheIdsItGives()
 	{
 		using (Game game = new Game())
 		{
+			string up = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", PortWithNoServer());
 			PlayerPrefs.SetString(PlayerPrefsKeys.userId, "7");
 			PlayerPrefs.SetString(PlayerPrefsKeys.additionalId, "99");
 			game.Start("MainMenuNew");
@@ -172,8 +176,11 @@ public class NetworkTests
 			Assert.Equal(7, GVar.Instance.userId);
 			Assert.Equal(99, GVar.Instance.additionalId);
 			Assert.False(NetClient.useNewUserId);
-
 			game.Run("wait 3");
+			Assert.False(ControllerHelper.resourceGUI.isDelayedStartRun());
+
+			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", up);
+			Until(game, () => ControllerHelper.resourceGUI.isDelayedStartRun(), 5f);
 			Assert.True(game.ServerLogged("new account 1"));
 			Assert.Equal(1, GVar.Instance.userId);
 			Assert.Equal("1", PlayerPrefs.GetString(PlayerPrefsKeys.userId));
@@ -223,6 +230,15 @@ public class NetworkTests
 				Assert.True(Player.Quitting);
 			}
 		}
+	}
+
+	private static string PortWithNoServer()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		string port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+		listener.Stop();
+		return port;
 	}
 
 	private static string[] Buildings()
