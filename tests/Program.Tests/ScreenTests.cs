@@ -63,6 +63,12 @@ public class ScreenTests
 	private const string Cards = Shop + "Scroll - Tablet items/UIGrid/";
 	private const string Popup = "UIRoot/Panel - FinishWithMedalsPopup/";
 	private const string Notices = "UIRoot/GUIController/notificationParent";
+	private const string PopupOk = "click \"" + Popup + "buttonTextLabel\"";
+
+	private static void OpenShop(Game game, string category)
+	{
+		game.Run("click UIRoot/GUIController/shopButton", "wait 0.5", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category " + category + "\"", "wait 0.5");
+	}
 
 	[Fact]
 	public void TheShopSellsADecorationFromItsXpLevelOnAndBuysTheMissingCoinsWithMedals()
@@ -72,8 +78,9 @@ public class ScreenTests
 			StartDevGame(game);
 			User user = GVar.Instance.user;
 			user.GiveXp(GVar.Instance.GetExperienceLevelAmount(2));
-			game.Run("wait 0.5", "click \"UIRoot/Panel - LevelUp/Button - OK\"", "wait 0.5", "click UIRoot/GUIController/shopButton", "wait 0.5",
-				"click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 3/Top/Select 5\"", "wait 0.5", "click \"" + Cards + "Shop 02/Top/front/Buy 55\"");
+			game.Run("wait 0.5", "click \"UIRoot/Panel - LevelUp/Button - OK\"", "wait 0.5");
+			OpenShop(game, "3/Top/Select 5");
+			game.Run("click \"" + Cards + "Shop 02/Top/front/Buy 55\"");
 			Assert.Contains("Notification ShopSubMenu: Your XP level is too low for this.", game.Screen(Notices));
 			Assert.Equal(State.Shop, ControllerHelper.inGameGUIController.GetCurrentState());
 
@@ -83,7 +90,7 @@ public class ScreenTests
 			Assert.Contains("You need 250 more coins.", game.Screen(Popup));
 			Assert.Contains("buttonTextLabel: 3[medals]", game.Screen(Popup));
 
-			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			game.Run(PopupOk, "wait 0.5");
 			Assert.Equal(1, GVar.Instance.playerBase.CountBuildingsOfType(Base.BuildingType.DecorationTorch));
 			Assert.Equal(0, user.coins);
 			Assert.Equal(297, user.medals);
@@ -97,15 +104,15 @@ public class ScreenTests
 		{
 			StartDevGame(game);
 			User user = GVar.Instance.user;
-			game.Run("click UIRoot/GUIController/shopButton", "wait 0.5", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 1/Top/Select 1\"", "wait 0.5",
-				"click \"" + Cards + "Shop 15 16/Top/front/Buy 15\"", "wait 0.5");
+			OpenShop(game, "1/Top/Select 1");
+			game.Run("click \"" + Cards + "Shop 15 16/Top/front/Buy 15\"", "wait 0.5");
 			Assert.Contains("bodyTextLabel: Spend 1 medals for 100 coins?", game.Screen(Popup));
-			game.Run("click \"" + Popup + "buttonTextLabel\"");
+			game.Run(PopupOk);
 			Assert.Equal(850, user.coins);
 			Assert.Equal(299, user.medals);
 			Assert.Contains("Notification ShopSubMenu: You got 100 coins!", game.Screen(Notices));
 
-			game.Run("wait 0.5", "click \"" + Cards + "Shop 15 16/Bot/front/Buy 17\"", "wait 0.5", "click \"" + Popup + "buttonTextLabel\"", "wait 0.5",
+			game.Run("wait 0.5", "click \"" + Cards + "Shop 15 16/Bot/front/Buy 17\"", "wait 0.5", PopupOk, "wait 0.5",
 				"click \"" + Cards + "Shop 15 16/Top/front/Buy 15\"", "wait 0.5");
 			Assert.Equal(1000, user.coins);
 			Assert.Equal(297, user.medals);
@@ -118,7 +125,7 @@ public class ScreenTests
 			game.Run("click \"" + Shop + "backButton\"", "wait 0.5", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 3/Bot/Select 6\"", "wait 0.5",
 				"click \"" + Cards + "Shop 02 03/Bot/front/Buy 3\"", "wait 0.5");
 			Assert.Contains("bodyTextLabel: Spend 100 medals for a shield that protects your base for 1 days?", game.Screen(Popup));
-			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			game.Run(PopupOk, "wait 0.5");
 			Assert.Equal(197, user.medals);
 			Assert.InRange(user.shieldEndTime - GVar.Instance.timestamp, System.TimeSpan.FromHours(23.9), System.TimeSpan.FromDays(1));
 			Assert.Contains("Notification ShopSubMenu: Your base is shielded for 1 days!", game.Screen(Notices));
@@ -136,8 +143,8 @@ public class ScreenTests
 		{
 			StartDevGame(game);
 			PluginLog.entries.Clear();
-			game.Run("click UIRoot/GUIController/shopButton", "wait 0.5", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 1/Top/Select 1\"", "wait 0.5",
-				"click \"" + Cards + "Shop 03 04/Top/front/Buy 3\"", "wait 0.5");
+			OpenShop(game, "1/Top/Select 1");
+			game.Run("click \"" + Cards + "Shop 03 04/Top/front/Buy 3\"", "wait 0.5");
 
 			Assert.Contains("PaySDK.Pay Medal1", PluginLog.entries);
 			Assert.Equal(300, GVar.Instance.user.medals);
@@ -206,8 +213,8 @@ public class ScreenTests
 	/// <summary>Buys a gold mine in the shop and places it at 20,20; the touch then selects it.</summary>
 	private static BuildingBase BuildGoldMine(Game game)
 	{
-		game.Run("click UIRoot/GUIController/shopButton", "wait 0.5", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 2/Top/Select 3\"", "wait 0.5",
-			"click \"" + Cards + "Shop 01/Top/front/Buy 1\"", "wait 0.5", "send TouchClicker TouchMapCell 20,20",
+		OpenShop(game, "2/Top/Select 3");
+		game.Run("click \"" + Cards + "Shop 01/Top/front/Buy 1\"", "wait 0.5", "send TouchClicker TouchMapCell 20,20",
 			"click \"UIRoot/BuildingSprites/OkAndCancel/Button - OK\"", "wait 0.5", "send TouchClicker TouchMapCell 20,20", "wait 0.5");
 		return ControllerHelper.touchClicker.GetLastClickedBuilding();
 	}
@@ -247,21 +254,21 @@ public class ScreenTests
 			Assert.Equal(600, user.supplies);
 			game.Run("click \"" + Context + "3\"", "wait 0.5");
 			Assert.Contains("Stop building it? You get back 50% of the cost.", game.Screen(Popup));
-			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			game.Run(PopupOk, "wait 0.5");
 			Assert.Equal(0, GVar.Instance.playerBase.CountBuildingsOfType(Base.BuildingType.OilWell));
 			Assert.Equal(675, user.supplies);
 
 			mine = BuildGoldMine(game);
 			game.Run("click \"" + Context + "2\"", "wait 0.5", "click \"" + SpItem + "item_0\"", "click \"" + SpItem + "BtnUseItem\"", "wait 0.5");
 			Assert.Contains("Finish building the Gold Mine now for 1 medals?", game.Screen(Popup));
-			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			game.Run(PopupOk, "wait 0.5");
 			Assert.False(mine.IsBuildingUnderWork());
 			Assert.Equal(299, user.medals);
 
 			game.Run("click \"" + Context + "4\"", "wait 0.5", "click \"" + SpItem + "item_0\"", "click \"" + SpItem + "BtnUseItem\"", "wait 0.5",
-				"click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+				PopupOk, "wait 0.5");
 			Assert.Contains("You need 50 more alliance tokens.", game.Screen(Popup));
-			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			game.Run(PopupOk, "wait 0.5");
 			Assert.True(mine.boostCompletedTime > GVar.Instance.timestamp);
 			Assert.Equal(294, user.medals);
 			Assert.Equal(0, user.allianceMoney);
@@ -272,7 +279,7 @@ public class ScreenTests
 			Assert.True(mine.IsUpgradeUnderWork());
 			Assert.Equal(75, user.supplies);
 			game.Run("click \"" + Context + "2\"", "wait 0.5", "click \"" + SpItem + "item_0\"", "click \"" + SpItem + "BtnUseItem\"", "wait 0.5",
-				"click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+				PopupOk, "wait 0.5");
 			Assert.Equal(2, mine.level);
 			Assert.Equal(293, user.medals);
 		}
@@ -397,7 +404,7 @@ public class ScreenTests
 			Assert.Contains("PaySDK.sendMsgToSvr 7 ABC123", PluginLog.entries);
 			Assert.Contains("topicTextLabel: CODE NOT VALID", game.Screen(Popup));
 			Assert.Equal(300, GVar.Instance.user.medals);
-			game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 0.5");
+			game.Run(PopupOk, "wait 0.5");
 
 			game.Run("click \"" + Settings + "Button - Credits\"", "wait 0.5");
 			Assert.Equal(State.Credits, gui.GetCurrentState());
@@ -409,7 +416,7 @@ public class ScreenTests
 			{
 				game.Run("click \"" + Settings + "Button - Language\"", "wait 0.5", "click \"" + Settings + "Languages/Flag 1\"", "wait 0.5");
 				Assert.Contains("flagSection/Label: Deutsch", game.Screen(Popup));
-				game.Run("click \"" + Popup + "buttonTextLabel\"", "wait 2");
+				game.Run(PopupOk, "wait 2");
 				Assert.Equal(LocalizationLanguages.German, TextManager.currentLanguage);
 				Assert.Equal("MainMenuNew", UnityEngine.Application.loadedLevelName);
 			}
