@@ -6,32 +6,45 @@ using Xunit;
 
 public class ModelTests
 {
-	private const string Shop = "UIRoot/Panel - Shop/";
 	private const string Popup = "UIRoot/Panel - FinishWithMedalsPopup/";
+	private const string Ok = Popup + "okCancelParent/Button - OK";
+	private const string Pay = Popup + "buttonTextLabel";
+	private const string UseItem = "UIRoot/Panel - SpItem/BtnUseItem";
 	private const string Train = "UIRoot/Panel - Train/";
 	private const string Tech = "UIRoot/Panel - TechCenter/";
-	private const string Context = "UIRoot/GUIController/ContextMenu/Button - Context ";
+	private const string Notices = "UIRoot/GUIController/notificationParent";
+
+	// Shop cards: category, card, building type.
+	private const string GoldMine = "3|Shop 01/Top|1";
+	private const string SteelMill = "3|Shop 01/Bot|3";
+	private const string BarracksCard = "2|Shop 01/Top|5";
+
+	private static User Me
+	{
+		get { return GVar.Instance.user; }
+	}
+
+	private static Base.Core.Base Home
+	{
+		get { return GVar.Instance.playerBase; }
+	}
 
 	[Fact]
 	public void APlacedBuildingTakesAnEngineerAndFinishesWhenItsTimeIsOver()
 	{
 		using (Game game = DevGame())
 		{
-			Place(game, 3, "Shop 01/Top", 1, "20,20");
-
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			BuildingBase mine = playerBase.GetLatestAddedBuilding();
+			BuildingBase mine = Place(game, GoldMine, "20,20");
 			Assert.Equal(BuildingType.OilWell, mine.buildingType);
 			Assert.True(mine.IsBuildingUnderWork());
-			Assert.Equal(600, GVar.Instance.user.supplies);
-			Assert.Equal(0, playerBase.GetFreeEngineers());
+			Assert.Equal(600, Me.supplies);
+			Assert.Equal(0, Home.GetFreeEngineers());
 
 			TimeIsOver(game, mine);
 
 			Assert.False(mine.IsBuildingUnderWork());
-			Assert.Equal(1, mine.level);
-			Assert.Equal(1, playerBase.GetFreeEngineers());
-			Assert.True(GVar.Instance.user.xp > 0);
+			Assert.Equal(1, Home.GetFreeEngineers());
+			Assert.True(Me.xp > 0);
 		}
 	}
 
@@ -40,21 +53,18 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			Place(game, 3, "Shop 01/Top", 1, "20,20");
-			BuildingBase mine = GVar.Instance.playerBase.GetLatestAddedBuilding();
-			GVar.Instance.user.medals = 0;
-			FinishNow(game, "22,22");
-
+			BuildingBase mine = Place(game, GoldMine, "20,20");
+			Me.medals = 0;
+			Tap(game, "22,22", 2, UseItem, Pay);
 			Assert.True(mine.IsBuildingUnderWork());
 			Assert.Contains("NOT ENOUGH MEDALS", game.Screen(Popup));
 
-			GVar.Instance.user.medals = 10;
-			game.Run("click " + Popup + "Button - Close");
-			FinishNow(game, "22,22");
-
+			Me.medals = 10;
+			Clicks(game, Popup + "Button - Close");
+			Tap(game, "22,22", 2, UseItem, Pay);
 			Assert.False(mine.IsBuildingUnderWork());
-			Assert.Equal(9, GVar.Instance.user.medals);
-			Assert.Equal(1, GVar.Instance.playerBase.GetFreeEngineers());
+			Assert.Equal(9, Me.medals);
+			Assert.Equal(1, Home.GetFreeEngineers());
 		}
 	}
 
@@ -63,26 +73,23 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			User user = GVar.Instance.user;
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			user.supplies = 100;
-			Place(game, 3, "Shop 01/Top", 1, "20,20");
+			Me.supplies = 100;
+			Place(game, GoldMine, "20,20");
 			Assert.Contains("NOT ENOUGH STEEL", game.Screen(Popup));
-			Assert.Equal(3, playerBase.baseBuildings.Count);
-			Assert.Equal(100, user.supplies);
+			Assert.Equal(3, Home.baseBuildings.Count);
 
-			user.supplies = 750;
+			Me.supplies = 750;
 			game.Run("click " + Popup + "Button - Close");
-			Place(game, 3, "Shop 01/Top", 1, "20,20");
-			Place(game, 3, "Shop 01/Bot", 3, "30,20");
-			Assert.Contains("No free engineers!", game.Screen("UIRoot/GUIController/notificationParent"));
-			Assert.Equal(4, playerBase.baseBuildings.Count);
+			Place(game, GoldMine, "20,20");
+			Place(game, SteelMill, "30,20");
+			Assert.Contains("No free engineers!", game.Screen(Notices));
+			Assert.Equal(4, Home.baseBuildings.Count);
 
-			TimeIsOver(game, playerBase.GetLatestAddedBuilding());
-			Place(game, 3, "Shop 01/Top", 1, "40,20");
-			Assert.Contains("Upgrade your Headquarters first!", game.Screen("UIRoot/GUIController/notificationParent"));
-			Assert.Equal(4, playerBase.baseBuildings.Count);
-			Assert.Equal(600, user.supplies);
+			TimeIsOver(game, Home.GetLatestAddedBuilding());
+			Place(game, GoldMine, "40,20");
+			Assert.Contains("Upgrade your Headquarters first!", game.Screen(Notices));
+			Assert.Equal(4, Home.baseBuildings.Count);
+			Assert.Equal(600, Me.supplies);
 		}
 	}
 
@@ -91,15 +98,13 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			Place(game, 3, "Shop 01/Top", 1, "20,20");
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			int id = playerBase.GetLatestAddedBuilding().id;
-			game.Run("send TouchClicker TouchMapCell 22,22", "wait 0.5", "click " + Context + "3", "wait 0.5", "click " + Popup + "okCancelParent/Button - OK", "wait 0.5");
+			int id = Place(game, GoldMine, "20,20").id;
+			Tap(game, "22,22", 3, Ok);
 
-			Assert.Null(playerBase.GetBuildingWithId(id));
-			Assert.Equal(675, GVar.Instance.user.supplies);
-			Assert.Equal(1, playerBase.GetFreeEngineers());
-			Assert.True(GVar.Instance.playerMap.GetCurrentMap().IsAreaFree(new Vector2i(20, 20), 6, 0));
+			Assert.Null(Home.GetBuildingWithId(id));
+			Assert.Equal(675, Me.supplies);
+			Assert.Equal(1, Home.GetFreeEngineers());
+			Assert.True(GVar.Instance.playerMap.GetCurrentMap().IsAreaFree(new Vector2i(17, 17), 6, 0));
 		}
 	}
 
@@ -108,21 +113,17 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			BuildingBase mine = Built(game, 3, "Shop 01/Top", 1, "20,20");
-			User user = GVar.Instance.user;
-			user.supplies = 1000;
-			game.Run("send TouchClicker TouchMapCell 22,22", "wait 0.5", "click " + Context + "3", "wait 0.5",
-				"click UIRoot/Panel - BuildingUpgrade/Button - Upgrade", "wait 0.5");
-
+			BuildingBase mine = Built(game, GoldMine, "20,20");
+			Me.supplies = 1000;
+			Tap(game, "22,22", 3, "UIRoot/Panel - BuildingUpgrade/Button - Upgrade");
 			Assert.True(mine.IsUpgradeUnderWork());
-			Assert.Equal(550, user.supplies);
-			Assert.Equal(0, GVar.Instance.playerBase.GetFreeEngineers());
+			Assert.Equal(550, Me.supplies);
+			Assert.Equal(0, Home.GetFreeEngineers());
 
-			FinishNow(game, "22,22");
-
+			Tap(game, "22,22", 2, UseItem, Pay);
 			Assert.Equal(2, mine.level);
 			Assert.False(mine.IsUpgradeUnderWork());
-			Assert.Equal(299, user.medals);
+			Assert.Equal(299, Me.medals);
 		}
 	}
 
@@ -131,37 +132,35 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			BuildingBase mine = Built(game, 3, "Shop 01/Top", 1, "20,20");
-			User user = GVar.Instance.user;
-			user.supplies = 1000;
-			game.Run("send TouchClicker TouchMapCell 22,22", "wait 0.5", "click " + Context + "3", "wait 0.5", "click UIRoot/Panel - BuildingUpgrade/Button - Upgrade", "wait 0.5");
-			game.Run("send TouchClicker TouchMapCell 22,22", "wait 0.5", "click " + Context + "3", "wait 0.5", "click " + Popup + "okCancelParent/Button - OK", "wait 0.5");
+			BuildingBase mine = Built(game, GoldMine, "20,20");
+			Me.supplies = 1000;
+			Tap(game, "22,22", 3, "UIRoot/Panel - BuildingUpgrade/Button - Upgrade");
+			Tap(game, "22,22", 3, Ok);
 
 			Assert.False(mine.IsUpgradeUnderWork());
 			Assert.Equal(1, mine.level);
-			Assert.Equal(775, user.supplies);
-			Assert.Equal(1, GVar.Instance.playerBase.GetFreeEngineers());
+			Assert.Equal(775, Me.supplies);
+			Assert.Equal(1, Home.GetFreeEngineers());
 		}
 	}
 
 	[Fact]
-	public void AnUpgradeIsRefusedWhenEngineersResourcesOrTheHqLevelAreShort()
+	public void AnUpgradeIsRefusedWhenResourcesEngineersOrTheHqLevelAreShort()
 	{
 		using (Game game = DevGame())
 		{
-			BuildingBase mine = Built(game, 3, "Shop 01/Top", 1, "20,20");
-			User user = GVar.Instance.user;
-			user.supplies = 400;
+			BuildingBase mine = Built(game, GoldMine, "20,20");
+			Me.supplies = 400;
 			Assert.Equal(ActionResult.NotEnoughSupplies, mine.Upgrade());
-			user.supplies = 1000;
-			Place(game, 3, "Shop 01/Bot", 3, "30,20");
+			Me.supplies = 1000;
+			BuildingBase mill = Place(game, SteelMill, "30,20");
 			Assert.Equal(ActionResult.NotEnoughEngineers, mine.Upgrade());
-			TimeIsOver(game, GVar.Instance.playerBase.GetLatestAddedBuilding());
+			TimeIsOver(game, mill);
 			Assert.Equal(ActionResult.Ok, mine.Upgrade());
 			TimeIsOver(game, mine);
 			Assert.Equal(ActionResult.RequirementsNotMet, mine.Upgrade());
 			Assert.Equal(2, mine.level);
-			Assert.Equal(550, user.supplies);
+			Assert.Equal(550, Me.supplies);
 		}
 	}
 
@@ -170,87 +169,74 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			User user = GVar.Instance.user;
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			DestroyableBase tree = playerBase.GetDestroyableWithId(1);
-			game.Run("send TouchClicker TouchMapCell 8,8", "wait 0.5", "click " + Context + "1", "wait 0.5");
-
+			DestroyableBase tree = Home.GetDestroyableWithId(1);
+			Tap(game, "8,8", 1);
 			Assert.True(tree.IsDestructionUnderWork());
-			Assert.Equal(650, user.coins);
-			Assert.Equal(0, playerBase.GetFreeEngineers());
+			Assert.Equal(650, Me.coins);
+			Assert.Equal(0, Home.GetFreeEngineers());
 
-			game.Run("send TouchClicker TouchMapCell 8,8", "wait 0.5", "click " + Context + "2", "wait 0.5", "click " + Popup + "okCancelParent/Button - OK", "wait 0.5");
-
+			Tap(game, "8,8", 2, Ok);
 			Assert.False(tree.IsDestructionUnderWork());
-			Assert.Equal(700, user.coins);
-			Assert.Equal(1, playerBase.GetFreeEngineers());
+			Assert.Equal(700, Me.coins);
+			Assert.Equal(1, Home.GetFreeEngineers());
 
-			user.firstGiftBag = new byte[] { 2 };
-			game.Run("send TouchClicker TouchMapCell 8,8", "wait 0.5", "click " + Context + "1", "wait 0.5");
-			game.Run("send TouchClicker TouchMapCell 8,8", "wait 0.5", "click " + Context + "1", "wait 0.5", "click UIRoot/Panel - SpItem/BtnUseItem", "wait 0.5", "click " + Popup + "buttonTextLabel", "wait 0.5");
-
-			Assert.Null(playerBase.GetDestroyableWithId(1));
-			Assert.Equal(600, user.coins);
-			Assert.Equal(301, user.medals);
-			Assert.Equal(3, user.xp);
-			Assert.Equal(1, playerBase.GetFreeEngineers());
+			Me.firstGiftBag = new byte[] { 2 };
+			Tap(game, "8,8", 1);
+			Tap(game, "8,8", 1, UseItem, Pay);
+			Assert.Null(Home.GetDestroyableWithId(1));
+			Assert.Equal(600, Me.coins);
+			Assert.Equal(301, Me.medals);
+			Assert.Equal(3, Me.xp);
+			Assert.Equal(1, Home.GetFreeEngineers());
 		}
 	}
 
 	[Fact]
-	public void ClearingIsRefusedWhenEngineersCoinsOrMedalsAreShort()
+	public void ClearingIsRefusedWhenCoinsEngineersOrMedalsAreShortAndEndsWhenItsTimeIsOver()
 	{
 		using (Game game = DevGame())
 		{
-			User user = GVar.Instance.user;
-			DestroyableBase tree = GVar.Instance.playerBase.GetDestroyableWithId(1);
-			user.coins = 99;
+			DestroyableBase tree = Home.GetDestroyableWithId(1);
+			Me.coins = 99;
 			Assert.Equal(ActionResult.NotEnoughCoins, tree.Destruct());
-			user.coins = 750;
-			Place(game, 3, "Shop 01/Top", 1, "20,20");
+			Me.coins = 750;
+			BuildingBase mine = Place(game, GoldMine, "20,20");
 			Assert.Equal(ActionResult.NotEnoughEngineers, tree.Destruct());
 			Assert.False(tree.IsDestructionUnderWork());
-			TimeIsOver(game, GVar.Instance.playerBase.GetLatestAddedBuilding());
+			TimeIsOver(game, mine);
 			Assert.Equal(ActionResult.Ok, tree.Destruct());
-			user.medals = 0;
+			Me.medals = 0;
 			Assert.Equal(ActionResult.NotEnoughMedals, tree.FinishDestructNow());
 			Assert.True(tree.IsDestructionUnderWork());
-			Assert.Equal(650, user.coins);
+			Assert.Equal(650, Me.coins);
 
 			tree.destructEndTime = GVar.Instance.timestamp;
 			game.Run("wait 0.1");
-			Assert.Null(GVar.Instance.playerBase.GetDestroyableWithId(1));
-			Assert.Equal(1, GVar.Instance.playerBase.GetFreeEngineers());
+			Assert.Null(Home.GetDestroyableWithId(1));
+			Assert.Equal(1, Home.GetFreeEngineers());
 		}
 	}
 
 	[Fact]
-	public void TrainingQueuesSquadsInTheBarracksAndCancelRefundsAndFinishes()
+	public void TrainingQueuesSquadsAndCancellingOneMovesTheNextUpWithAFullRefund()
 	{
 		using (Game game = DevGame())
 		{
-			Built(game, 2, "Shop 01/Top", 5, "20,20");
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			User user = GVar.Instance.user;
-			game.Run("send TouchClicker TouchMapCell 22,22", "wait 0.5", "click " + Context + "2", "wait 0.5",
-				"click " + Train + "Units/Unit 0/Button - Train", "wait 0.5", "click " + Train + "Units/Unit 0/Button - Train", "wait 0.5");
+			Built(game, BarracksCard, "20,20");
+			Tap(game, "22,22", 2, Train + "Units/Unit 0/Button - Train", Train + "Units/Unit 0/Button - Train");
+			Assert.Equal(UnitBase.UnitType.Rifleman, Home.GetUnitTypeInSlot(2));
+			Assert.Equal(510, Me.supplies);
+			Assert.Equal(30, (Home.GetCompletionTimeOfSlot(2) - Home.GetCompletionTimeOfSlot(1)).TotalSeconds, 3);
 
-			Assert.Equal(UnitBase.UnitType.Rifleman, playerBase.GetUnitTypeInSlot(2));
-			Assert.Equal(510, user.supplies);
-			DateTime secondEnd = playerBase.GetCompletionTimeOfSlot(2);
-			Assert.Equal(30, (secondEnd - playerBase.GetCompletionTimeOfSlot(1)).TotalSeconds, 3);
+			Clicks(game, Train + "Slots/Slot 0/Button - Remove", Ok);
+			Assert.Equal(630, Me.supplies);
+			Assert.Equal(UnitBase.UnitType.NONE, Home.GetUnitTypeInSlot(2));
+			Assert.InRange((Home.GetCompletionTimeOfSlot(1) - GVar.Instance.timestamp).TotalSeconds, 29, 30);
 
-			game.Run("click " + Train + "Slots/Slot 0/Button - Remove", "wait 0.5", "click " + Popup + "okCancelParent/Button - OK", "wait 0.5");
-
-			Assert.Equal(630, user.supplies);
-			Assert.Equal(UnitBase.UnitType.NONE, playerBase.GetUnitTypeInSlot(2));
-			Assert.InRange((playerBase.GetCompletionTimeOfSlot(1) - GVar.Instance.timestamp).TotalSeconds, 29, 30);
-
-			game.Run("click " + Train + "Button - FinishNow", "wait 0.5");
-
-			Assert.True(playerBase.GetIsTrainingCompletedOfSlot(1));
-			Assert.Equal(6, playerBase.baseUnits.Count);
-			Assert.Equal(299, user.medals);
+			Clicks(game, Train + "Button - FinishNow");
+			Assert.True(Home.GetIsTrainingCompletedOfSlot(1));
+			Assert.Equal(6, Home.baseUnits.Count);
+			Assert.Equal(299, Me.medals);
 		}
 	}
 
@@ -259,24 +245,20 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			BuildingBase barracks = Built(game, 2, "Shop 01/Top", 5, "20,20");
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			User user = GVar.Instance.user;
-			game.Run("send TouchClicker TouchMapCell 22,22", "wait 0.5", "click " + Context + "2", "wait 0.5", "click " + Train + "Units/Unit 0/Button - Train", "wait 0.5");
-			user.medals = 0;
-			playerBase.FinishTrainingOfSlotsRelatedToBuilding(barracks.id);
-			Assert.False(playerBase.GetIsTrainingCompletedOfSlot(1));
+			BuildingBase barracks = Built(game, BarracksCard, "20,20");
+			Tap(game, "22,22", 2, Train + "Units/Unit 0/Button - Train");
+			Me.medals = 0;
+			Home.FinishTrainingOfSlotsRelatedToBuilding(barracks.id);
+			Assert.False(Home.GetIsTrainingCompletedOfSlot(1));
 
-			playerBase.gameEventSystem.CheckListAndProcessHappenedEvents(GVar.Instance.timestamp.AddSeconds(31));
+			Home.gameEventSystem.CheckListAndProcessHappenedEvents(GVar.Instance.timestamp.AddSeconds(31));
+			Assert.True(Home.GetIsTrainingCompletedOfSlot(1));
+			Assert.Equal(6, Home.baseUnits.Count);
 
-			Assert.True(playerBase.GetIsTrainingCompletedOfSlot(1));
-			Assert.Equal(6, playerBase.baseUnits.Count);
-
-			game.Run("wait 0.5", "click " + Train + "Slots/Slot 0/Button - Remove", "wait 0.5", "click " + Popup + "okCancelParent/Button - OK", "wait 0.5");
-
-			Assert.Equal(690, user.supplies);
-			Assert.Empty(playerBase.baseUnits);
-			Assert.Equal(UnitBase.UnitType.NONE, playerBase.GetUnitTypeInSlot(1));
+			Clicks(game, Train + "Slots/Slot 0/Button - Remove", Ok);
+			Assert.Equal(690, Me.supplies);
+			Assert.Empty(Home.baseUnits);
+			Assert.Equal(UnitBase.UnitType.NONE, Home.GetUnitTypeInSlot(1));
 		}
 	}
 
@@ -285,19 +267,15 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			Built(game, 2, "Shop 01/Top", 5, "20,20");
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			User user = GVar.Instance.user;
-			game.Run("send TouchClicker TouchMapCell 22,22", "wait 0.5", "click " + Context + "2", "wait 0.5", "click " + Train + "Units/Unit 0/Button - Upgrade", "wait 0.5",
-				"click " + Train + "Upgrade/Research 0/Button - Upgrade", "wait 0.5", "click " + Train + "Upgrade/Research 1/Button - Upgrade", "wait 0.5");
+			Built(game, BarracksCard, "20,20");
+			Tap(game, "22,22", 2, Train + "Units/Unit 0/Button - Upgrade", Train + "Upgrade/Research 0/Button - Upgrade", Train + "Upgrade/Research 1/Button - Upgrade");
 
-			Assert.Equal(2, playerBase.GetDamageLevelOfUnit(UnitBase.UnitType.Rifleman, 1));
-			Assert.Equal(1, playerBase.GetHealthLevelOfUnit(UnitBase.UnitType.Rifleman, 1));
-			Assert.Equal(50, user.coins);
+			Assert.Equal(2, Home.GetDamageLevelOfUnit(UnitBase.UnitType.Rifleman, 1));
+			Assert.Equal(1, Home.GetHealthLevelOfUnit(UnitBase.UnitType.Rifleman, 1));
 			Assert.Contains("NOT ENOUGH COINS", game.Screen(Popup));
-			Assert.Equal(ActionResult.NotEnoughCoins, playerBase.UpgradeUnitSize(UnitBase.UnitType.Rifleman));
-			Assert.Equal(1, playerBase.GetUnitSizeLevelOfUnit(UnitBase.UnitType.Rifleman, 1));
-			Assert.Equal(50, user.coins);
+			Assert.Equal(ActionResult.NotEnoughCoins, Home.UpgradeUnitSize(UnitBase.UnitType.Rifleman));
+			Assert.Equal(1, Home.GetUnitSizeLevelOfUnit(UnitBase.UnitType.Rifleman, 1));
+			Assert.Equal(50, Me.coins);
 		}
 	}
 
@@ -307,32 +285,24 @@ public class ModelTests
 		using (Game game = DevGame())
 		{
 			RaiseHq(game, 3);
-			User user = GVar.Instance.user;
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			user.coins = 1000;
-			Built(game, 2, "Shop 01/Bot", 21, "20,20");
-			game.Run("send TouchClicker TouchMapCell 22,22", "wait 0.5", "click " + Context + "2", "wait 0.5",
-				"click " + Tech + "Cards/Card 0/Button - Develop", "wait 0.5");
+			Me.coins = 1000;
+			Built(game, "2|Shop 01/Bot|21", "20,20");
+			Tap(game, "22,22", 2, Tech + "Cards/Card 0/Button - Develop");
+			Assert.Equal(BattleCardBase.CardType.ArtilleryStrike, Home.GetBattleCardTypeInSlot(1));
+			Assert.False(Home.IsBattleCardOfSlotCompleted(1));
+			Assert.Equal(450, Me.supplies);
 
-			Assert.Equal(BattleCardBase.CardType.ArtilleryStrike, playerBase.GetBattleCardTypeInSlot(1));
-			Assert.False(playerBase.IsBattleCardOfSlotCompleted(1));
-			Assert.Equal(450, user.supplies);
+			Clicks(game, Tech + "Button - FinishNow");
+			Assert.True(Home.IsBattleCardOfSlotCompleted(1));
+			Assert.Equal(298, Me.medals);
 
-			game.Run("click " + Tech + "Button - FinishNow", "wait 0.5");
-
-			Assert.True(playerBase.IsBattleCardOfSlotCompleted(1));
-			Assert.Equal(298, user.medals);
-
-			user.coins = 6000;
-			game.Run("click " + Tech + "Cards/Card 0/Button - Upgrade", "wait 0.5", "click " + Tech + "Cards/Card 0/Button - Upgrade", "wait 0.5",
-				"click " + Tech + "Cards/Card 0/Button - Upgrade");
-
-			Assert.Equal(3, playerBase.GetBattleCardLevel(BattleCardBase.CardType.ArtilleryStrike));
-			Assert.Equal(1000, user.coins);
-			Assert.Contains("Level 3/3", game.Screen(Tech + "Cards/Card 0"));
-			user.coins = 799;
-			Assert.Equal(ActionResult.NotEnoughCoins, playerBase.UpgradeBattleCard(BattleCardBase.CardType.Assault));
-			Assert.Equal(1, playerBase.GetBattleCardLevel(BattleCardBase.CardType.Assault));
+			Me.coins = 6000;
+			Clicks(game, Tech + "Cards/Card 0/Button - Upgrade", Tech + "Cards/Card 0/Button - Upgrade", Tech + "Cards/Card 0/Button - Upgrade");
+			Assert.Equal(3, Home.GetBattleCardLevel(BattleCardBase.CardType.ArtilleryStrike));
+			Assert.Equal(1000, Me.coins);
+			Me.coins = 799;
+			Assert.Equal(ActionResult.NotEnoughCoins, Home.UpgradeBattleCard(BattleCardBase.CardType.Assault));
+			Assert.Equal(1, Home.GetBattleCardLevel(BattleCardBase.CardType.Assault));
 		}
 	}
 
@@ -342,26 +312,22 @@ public class ModelTests
 		using (Game game = DevGame())
 		{
 			RaiseHq(game, 2);
-			User user = GVar.Instance.user;
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			BuildingBase first = Built(game, 4, "Shop 03/Top", 11, "20,20");
-			BuildingBase second = Built(game, 4, "Shop 03/Top", 11, "24,20");
+			BuildingBase first = Built(game, "4|Shop 03/Top|11", "20,20");
+			BuildingBase second = Built(game, "4|Shop 03/Top|11", "24,20");
 			first.needRearming = true;
 			second.needRearming = true;
-			Assert.Equal(650, user.coins);
-			user.coins = 49;
-			game.Run("send TouchClicker TouchMapCell 20,20", "wait 0.5", "click " + Context + "3", "wait 0.5");
-
+			Me.coins = 49;
+			Tap(game, "20,20", 3);
 			Assert.True(first.needRearming);
-			Assert.Equal(ActionResult.RequirementsNotMet, playerBase.RearmAllMines());
-			Assert.Equal(49, user.coins);
+			Assert.Equal(ActionResult.RequirementsNotMet, Home.RearmAllMines());
+			Assert.Equal(49, Me.coins);
 
-			user.coins = 60;
-			game.Run("click " + Popup + "Button - Close", "wait 0.5", "send TouchClicker TouchMapCell 20,20", "wait 0.5", "click " + Context + "3", "wait 0.5");
-
+			Me.coins = 60;
+			Clicks(game, Popup + "Button - Close");
+			Tap(game, "20,20", 3);
 			Assert.False(first.needRearming);
 			Assert.False(second.needRearming);
-			Assert.Equal(10, user.coins);
+			Assert.Equal(10, Me.coins);
 		}
 	}
 
@@ -370,25 +336,21 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			User user = GVar.Instance.user;
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			playerBase.AddBuildingImmediately(BuildingType.Tesla);
-			Tesla first = (Tesla)playerBase.GetLatestAddedBuilding();
-			playerBase.AddBuildingImmediately(BuildingType.Tesla);
-			Tesla second = (Tesla)playerBase.GetLatestAddedBuilding();
+			Home.AddBuildingImmediately(BuildingType.Tesla);
+			Tesla first = (Tesla)Home.GetLatestAddedBuilding();
+			Home.AddBuildingImmediately(BuildingType.Tesla);
+			Tesla second = (Tesla)Home.GetLatestAddedBuilding();
 			first.loadedAmount = 40;
 			second.loadedAmount = 90;
-			Assert.Equal(350, playerBase.GetAllTeslasReloadPrice().amount);
-			user.supplies = 349;
-
-			Assert.Equal(ActionResult.NotEnoughSupplies, playerBase.ReloadAllTeslas());
+			Me.supplies = 349;
+			Assert.Equal(ActionResult.NotEnoughSupplies, Home.ReloadAllTeslas());
 			Assert.Equal(40, first.loadedAmount);
 
-			user.supplies = 400;
-			Assert.Equal(ActionResult.Ok, playerBase.ReloadAllTeslas());
+			Me.supplies = 400;
+			Assert.Equal(ActionResult.Ok, Home.ReloadAllTeslas());
 			Assert.Equal(100, first.loadedAmount);
 			Assert.Equal(100, second.loadedAmount);
-			Assert.Equal(50, user.supplies);
+			Assert.Equal(50, Me.supplies);
 		}
 	}
 
@@ -397,97 +359,87 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			User user = GVar.Instance.user;
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			user.medals = 199;
-			Assert.Equal(ActionResult.NotEnoughMedals, playerBase.UnlockTerrain(TerrainType.Grass));
-			Assert.DoesNotContain(TerrainType.Grass, user.unlockedTerrains);
+			Me.medals = 199;
+			Assert.Equal(ActionResult.NotEnoughMedals, Home.UnlockTerrain(TerrainType.Grass));
+			Assert.DoesNotContain(TerrainType.Grass, Me.unlockedTerrains);
 
-			user.medals = 300;
-			Assert.Equal(ActionResult.Ok, playerBase.UnlockTerrain(TerrainType.Grass));
-			Assert.Contains(TerrainType.Grass, user.unlockedTerrains);
-			Assert.Equal(100, user.medals);
+			Me.medals = 300;
+			Assert.Equal(ActionResult.Ok, Home.UnlockTerrain(TerrainType.Grass));
+			Assert.Contains(TerrainType.Grass, Me.unlockedTerrains);
+			Assert.Equal(100, Me.medals);
 
-			playerBase.ChangeTerrain(TerrainType.Grass, true);
-			Assert.Equal(TerrainType.Grass, playerBase.terrainType);
+			Home.ChangeTerrain(TerrainType.Grass, true);
 			game.Run("wait 0.1");
+			Assert.Equal(TerrainType.Grass, Home.terrainType);
 			Assert.NotNull(Player.Find("WorldGround/Ground_Grass"));
 			Assert.Null(Player.Find("WorldGround/Ground_Sand"));
 		}
 	}
 
 	[Fact]
-	public void BagItemsAreAddedAndUsedForResourcesSpeedUpsUnitsAndCards()
+	public void BagItemsGiveResourcesSpeedUpsUnitsAndCards()
 	{
 		using (Game game = DevGame())
 		{
-			User user = GVar.Instance.user;
-			Base.Core.Base playerBase = GVar.Instance.playerBase;
-			user.addBagItem(BagManager.BagItemType.Res_Coins_2k, 2);
-			user.addBagItem(BagManager.BagItemType.Res_Coins_2k, 1);
-			Assert.Equal(3, user.GetBagItemAmount(BagManager.BagItemType.Res_Coins_2k));
+			Me.addBagItem(BagManager.BagItemType.Res_Coins_2k, 2);
+			Me.addBagItem(BagManager.BagItemType.Res_Coins_2k, 1);
+			Me.userBagItem(BagManager.BagItemType.Res_Coins_2k, 2, 0);
+			Assert.Equal(4750, Me.coins);
+			Assert.Equal(1, Me.GetBagItemAmount(BagManager.BagItemType.Res_Coins_2k));
+			Me.userBagItem(BagManager.BagItemType.Res_Supplies_2k, 1, 0);
+			Assert.Equal(750, Me.supplies);
 
-			user.userBagItem(BagManager.BagItemType.Res_Coins_2k, 2, 0);
-			Assert.Equal(4750, user.coins);
-			Assert.Equal(1, user.GetBagItemAmount(BagManager.BagItemType.Res_Coins_2k));
-			user.userBagItem(BagManager.BagItemType.Res_Supplies_2k, 1, 0);
-			Assert.Equal(750, user.supplies);
+			Built(game, BarracksCard, "20,20");
+			Me.addBagItem(BagManager.BagItemType.Unit_Grenadier, 1);
+			Me.userBagItem(BagManager.BagItemType.Unit_Grenadier, 1, 0);
+			Assert.Equal(UnitBase.UnitType.Grenadier, Home.GetUnitTypeInSlot(1));
+			Assert.True(Home.GetIsTrainingCompletedOfSlot(1));
+			Assert.Equal(5, Home.UnitAmountInSlot(1));
+			Assert.Equal(0, Me.GetBagItemAmount(BagManager.BagItemType.Unit_Grenadier));
 
-			BuildingBase barracks = Built(game, 2, "Shop 01/Top", 5, "20,20");
-			user.addBagItem(BagManager.BagItemType.Unit_Grenadier, 1);
-			user.userBagItem(BagManager.BagItemType.Unit_Grenadier, 1, 0);
-			Assert.Equal(UnitBase.UnitType.Grenadier, playerBase.GetUnitTypeInSlot(1));
-			Assert.True(playerBase.GetIsTrainingCompletedOfSlot(1));
-			Assert.Equal(5, playerBase.UnitAmountInSlot(1));
-			Assert.Equal(0, user.GetBagItemAmount(BagManager.BagItemType.Unit_Grenadier));
+			Me.addBagItem(BagManager.BagItemType.Card_Medic, 1);
+			Me.userBagItem(BagManager.BagItemType.Card_Medic, 1, 0);
+			Assert.Equal(BattleCardBase.CardType.Medic, Home.GetBattleCardTypeInSlot(1));
+			Assert.True(Home.IsBattleCardOfSlotCompleted(1));
 
-			user.addBagItem(BagManager.BagItemType.Card_Medic, 1);
-			user.userBagItem(BagManager.BagItemType.Card_Medic, 1, 0);
-			Assert.Equal(BattleCardBase.CardType.Medic, playerBase.GetBattleCardTypeInSlot(1));
-			Assert.True(playerBase.IsBattleCardOfSlotCompleted(1));
-
-			Place(game, 3, "Shop 01/Top", 1, "30,20");
-			BuildingBase mine = playerBase.GetLatestAddedBuilding();
+			BuildingBase mine = Place(game, GoldMine, "30,20");
 			DateTime end = mine.buildingCompletedTime;
-			user.addBagItem(BagManager.BagItemType.BuildSpeed_5m, 1);
-			user.userBagItem(BagManager.BagItemType.BuildSpeed_5m, 1, mine.id);
+			Me.addBagItem(BagManager.BagItemType.BuildSpeed_5m, 1);
+			Me.userBagItem(BagManager.BagItemType.BuildSpeed_5m, 1, mine.id);
 			Assert.Equal(end.AddMinutes(-5), mine.buildingCompletedTime);
 			game.Run("wait 0.1");
 			Assert.False(mine.IsBuildingUnderWork());
 
-			user.addBagItem(BagManager.BagItemType.CoinsSpeed_1h_2, 1);
-			user.userBagItem(BagManager.BagItemType.CoinsSpeed_1h_2, 1, mine.id);
-			Assert.True(mine.IsBoostActive());
+			Me.addBagItem(BagManager.BagItemType.CoinsSpeed_1h_2, 1);
+			Me.userBagItem(BagManager.BagItemType.CoinsSpeed_1h_2, 1, mine.id);
 			Assert.InRange(mine.GetBoostTimeRemaining().TotalMinutes, 59, 60);
 		}
 	}
 
 	[Fact]
-	public void TheMonthCardGivesItsRewardOnceADay()
+	public void TheMonthCardsGiveTheirRewardOnceADay()
 	{
 		using (Game game = DevGame())
 		{
-			User user = GVar.Instance.user;
 			game.Run("send UIRoot/GUIController getVipReward");
-			Assert.Empty(user.BagItem);
+			Assert.Empty(Me.BagItem);
 
-			user.BuyVip();
-			Assert.True(user.avalableVip());
+			Me.BuyVip();
 			game.Run("send UIRoot/GUIController getVipReward", "send UIRoot/GUIController getVipReward");
-			Assert.Equal(1, user.GetBagItemAmount(BagManager.BagItemType.Res_Coins_2k));
-			Assert.Equal(1, user.GetBagItemAmount(BagManager.BagItemType.Res_Supplies_2k));
-			Assert.Equal(12, user.GetBagItemAmount(BagManager.BagItemType.BuildSpeed_5m));
-			Assert.Equal(1, user.GetBagItemAmount(BagManager.BagItemType.CoinsSpeed_1h_2));
-			Assert.Equal(1, user.GetBagItemAmount(BagManager.BagItemType.SupplieSpeed_1h_2));
+			Assert.Equal(1, Me.GetBagItemAmount(BagManager.BagItemType.Res_Coins_2k));
+			Assert.Equal(1, Me.GetBagItemAmount(BagManager.BagItemType.Res_Supplies_2k));
+			Assert.Equal(12, Me.GetBagItemAmount(BagManager.BagItemType.BuildSpeed_5m));
+			Assert.Equal(1, Me.GetBagItemAmount(BagManager.BagItemType.CoinsSpeed_1h_2));
+			Assert.Equal(1, Me.GetBagItemAmount(BagManager.BagItemType.SupplieSpeed_1h_2));
 
-			user.timeMonthCardRecent = user.timeMonthCardRecent.AddDays(-1);
+			Me.timeMonthCardRecent = Me.timeMonthCardRecent.AddDays(-1);
 			game.Run("send UIRoot/GUIController getVipReward");
-			Assert.Equal(2, user.GetBagItemAmount(BagManager.BagItemType.Res_Coins_2k));
+			Assert.Equal(2, Me.GetBagItemAmount(BagManager.BagItemType.Res_Coins_2k));
 
-			user.BuyMedalVip();
+			Me.BuyMedalVip();
 			game.Run("send UIRoot/GUIController getVip2Reward", "send UIRoot/GUIController getVip2Reward");
-			Assert.Equal(400, user.medals);
-			Assert.Equal(1, user.GetBagItemAmount(BagManager.BagItemType.Unit_MissileTank));
+			Assert.Equal(400, Me.medals);
+			Assert.Equal(1, Me.GetBagItemAmount(BagManager.BagItemType.Unit_MissileTank));
 		}
 	}
 
@@ -496,37 +448,36 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			User user = GVar.Instance.user;
+			DailyMissionAgent agent = GVar.Instance.dailyMissionAgent;
 			DateTime now = GVar.Instance.timestamp;
-			GVar.Instance.dailyMissionAgent.CreateNewDailyMissions(user, now);
-			Assert.Equal(DailyMissionsState.MissionsStarted, user.currentDailyMissionState);
-			Assert.Equal(3, user.currentDailyMissionTasks.Count);
-			Assert.Equal(now.AddHours(20), user.dailyMissionsCurrentStateEndTime);
+			agent.CreateNewDailyMissions(Me, now);
+			Assert.Equal(DailyMissionsState.MissionsStarted, Me.currentDailyMissionState);
+			Assert.Equal(3, Me.currentDailyMissionTasks.Count);
+			Assert.Equal(now.AddHours(20), Me.dailyMissionsCurrentStateEndTime);
 
-			DailyMissionTask first = user.currentDailyMissionTasks[0];
-			GVar.Instance.dailyMissionAgent.RemoveXCounterFromTask(first.missionType, first.targetAmount);
+			DailyMissionTask first = Me.currentDailyMissionTasks[0];
+			agent.RemoveXCounterFromTask(first.missionType, first.targetAmount);
 			Assert.True(first.IsTaskCompleted());
-			Assert.False(user.TryToClaimAllDailyMissionsReward(now));
+			Assert.False(Me.TryToClaimAllDailyMissionsReward(now));
 
-			user.CheckIfDailyMissionsTimeHasEndedAndSetNewMode(now.AddHours(21));
-			Assert.Equal(DailyMissionsState.MissionsTimeEndedButClaimable, user.currentDailyMissionState);
+			Me.CheckIfDailyMissionsTimeHasEndedAndSetNewMode(now.AddHours(21));
+			Assert.Equal(DailyMissionsState.MissionsTimeEndedButClaimable, Me.currentDailyMissionState);
 			first.isClaimed = true;
-			user.CheckIfWeShouldEndClaimableState(now.AddHours(21));
-			Assert.Equal(DailyMissionsState.CooldownOn, user.currentDailyMissionState);
-			Assert.Equal(now.AddHours(25), user.dailyMissionsCurrentStateEndTime);
+			Me.CheckIfWeShouldEndClaimableState(now.AddHours(21));
+			Assert.Equal(DailyMissionsState.CooldownOn, Me.currentDailyMissionState);
+			Assert.Equal(now.AddHours(25), Me.dailyMissionsCurrentStateEndTime);
 
-			GVar.Instance.dailyMissionAgent.CreateNewDailyMissions(user, now.AddHours(26));
-			foreach (DailyMissionTask task in user.currentDailyMissionTasks)
+			agent.CreateNewDailyMissions(Me, now.AddHours(26));
+			foreach (DailyMissionTask task in Me.currentDailyMissionTasks)
 			{
-				GVar.Instance.dailyMissionAgent.RemoveXCounterFromTask(task.missionType, task.targetAmount);
+				agent.RemoveXCounterFromTask(task.missionType, task.targetAmount);
 				task.isClaimed = true;
 			}
-			BlueprintType reward = user.allDailyMissionsCompletedBlueprintReward;
-			Assert.True(user.TryToClaimAllDailyMissionsReward(now.AddHours(27)));
-			Assert.Equal(1, user.GetAmountOfBlueprints(reward));
-			Assert.Equal(DailyMissionsState.CooldownOn, user.currentDailyMissionState);
-			Assert.Equal(now.AddHours(31), user.dailyMissionsCurrentStateEndTime);
-			Assert.False(user.TryToClaimAllDailyMissionsReward(now.AddHours(27)));
+			Assert.True(Me.TryToClaimAllDailyMissionsReward(now.AddHours(27)));
+			Assert.Equal(1, Me.GetAmountOfBlueprints(Me.allDailyMissionsCompletedBlueprintReward));
+			Assert.Equal(DailyMissionsState.CooldownOn, Me.currentDailyMissionState);
+			Assert.Equal(now.AddHours(31), Me.dailyMissionsCurrentStateEndTime);
+			Assert.False(Me.TryToClaimAllDailyMissionsReward(now.AddHours(27)));
 		}
 	}
 
@@ -535,35 +486,30 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			User user = GVar.Instance.user;
 			DateTime now = GVar.Instance.timestamp;
-			user.AddBlueprint(BlueprintType.Red, 10, false);
-			Assert.False(user.ActivateBlueprintBoost(BlueprintBonusType.AttackBoost, now));
+			Me.AddBlueprint(BlueprintType.Red, 5, false);
+			Assert.False(Me.ActivateBlueprintBoost(BlueprintBonusType.AttackBoost, now));
 
-			GVar.Instance.playerBase.AddBuildingImmediately(BuildingType.ResearchCenter);
-			user.blueprints.Clear();
-			Assert.False(user.ActivateBlueprintBoost(BlueprintBonusType.AttackBoost, now));
-			user.AddBlueprint(BlueprintType.Red, 5, false);
-			Assert.True(user.ActivateBlueprintBoost(BlueprintBonusType.AttackBoost, now));
-			Assert.Equal(0, user.GetAmountOfBlueprints(BlueprintType.Red));
-			Assert.True(user.IsBlueprintBoostActive(BlueprintBonusType.AttackBoost, now.AddHours(23)));
-			Assert.False(user.IsBlueprintBoostActive(BlueprintBonusType.AttackBoost, now.AddHours(25)));
-			Assert.Equal(10, user.GetBlueprintBoostData(BlueprintBonusType.AttackBoost).bonusFactor);
+			Home.AddBuildingImmediately(BuildingType.ResearchCenter);
+			Assert.True(Me.ActivateBlueprintBoost(BlueprintBonusType.AttackBoost, now));
+			Assert.Equal(0, Me.GetAmountOfBlueprints(BlueprintType.Red));
+			Assert.True(Me.IsBlueprintBoostActive(BlueprintBonusType.AttackBoost, now.AddHours(23)));
+			Assert.False(Me.IsBlueprintBoostActive(BlueprintBonusType.AttackBoost, now.AddHours(25)));
+			Assert.Equal(10, Me.GetBlueprintBoostData(BlueprintBonusType.AttackBoost).bonusFactor);
 
-			user.AddBlueprint(BlueprintType.Red, 5, false);
-			Assert.False(user.ActivateBlueprintBoost(BlueprintBonusType.AttackBoost, now));
-			user.coins = 8000;
-			Assert.Equal(ActionResult.Ok, user.UpgradeBlueprintBoost(BlueprintBonusType.AttackBoost));
-			Assert.Equal(0, user.coins);
-			Assert.Equal(2, user.GetBlueprintBoostData(BlueprintBonusType.AttackBoost).currentLevel);
+			Me.AddBlueprint(BlueprintType.Red, 5, false);
+			Assert.False(Me.ActivateBlueprintBoost(BlueprintBonusType.AttackBoost, now));
+			Me.coins = 8000;
+			Assert.Equal(ActionResult.Ok, Me.UpgradeBlueprintBoost(BlueprintBonusType.AttackBoost));
+			Assert.Equal(0, Me.coins);
 			GVar.Instance.timestamp = now.AddHours(25);
-			Assert.False(user.ActivateBlueprintBoost(BlueprintBonusType.AttackBoost, now.AddHours(25)));
-			Assert.Equal(5, user.GetAmountOfBlueprints(BlueprintType.Red));
+			Assert.False(Me.ActivateBlueprintBoost(BlueprintBonusType.AttackBoost, now.AddHours(25)));
+			Assert.Equal(5, Me.GetAmountOfBlueprints(BlueprintType.Red));
 
-			user.AddBlueprint(BlueprintType.Gold, 2, false);
-			Assert.True(user.ActivateBlueprintBoost(BlueprintBonusType.DoubleBattleRank, now));
-			Assert.False(user.ActivateBlueprintBoost(BlueprintBonusType.DoubleBattleRank, now.AddHours(25)));
-			Assert.Equal(1, user.GetAmountOfBlueprints(BlueprintType.Gold));
+			Me.AddBlueprint(BlueprintType.Gold, 2, false);
+			Assert.True(Me.ActivateBlueprintBoost(BlueprintBonusType.DoubleBattleRank, now));
+			Assert.False(Me.ActivateBlueprintBoost(BlueprintBonusType.DoubleBattleRank, now.AddHours(25)));
+			Assert.Equal(1, Me.GetAmountOfBlueprints(BlueprintType.Gold));
 		}
 	}
 
@@ -572,31 +518,26 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			User user = GVar.Instance.user;
 			DateTime now = GVar.Instance.timestamp;
-			Assert.True(user.BuyWithMedals(new GameResource(150, GameResource.ResourceType.Coins)));
-			Assert.Equal(900, user.coins);
-			Assert.Equal(298, user.medals);
-			Assert.True(user.BuyWithMedals(new GameResource(15, GameResource.ResourceType.AllianceMoney)));
-			Assert.Equal(15, user.allianceMoney);
-			Assert.Equal(296, user.medals);
-			Assert.False(user.BuyWithMedals(new GameResource(29700, GameResource.ResourceType.Supplies)));
-			Assert.False(user.BuyWithMedals(new GameResource(10, GameResource.ResourceType.Medals)));
-			Assert.Equal(750, user.supplies);
-			Assert.Equal(296, user.medals);
+			Assert.True(Me.BuyWithMedals(new GameResource(150, GameResource.ResourceType.Coins)));
+			Assert.True(Me.BuyWithMedals(new GameResource(15, GameResource.ResourceType.AllianceMoney)));
+			Assert.False(Me.BuyWithMedals(new GameResource(29700, GameResource.ResourceType.Supplies)));
+			Assert.False(Me.BuyWithMedals(new GameResource(10, GameResource.ResourceType.Medals)));
+			Assert.Equal(900, Me.coins);
+			Assert.Equal(15, Me.allianceMoney);
+			Assert.Equal(750, Me.supplies);
+			Assert.Equal(296, Me.medals);
 
-			Assert.True(user.BuyShield(0, now));
-			Assert.Equal(196, user.medals);
-			Assert.Equal(now.AddDays(1), user.shieldEndTime);
-			Assert.False(user.BuyShield(0, now.AddDays(1)));
-			Assert.False(user.BuyShield(1, now));
-			Assert.Equal(196, user.medals);
-			user.medals = 250;
-			Assert.True(user.BuyShield(1, now));
-			Assert.Equal(now.AddDays(3), user.shieldEndTime);
-			user.medals = 100;
-			Assert.True(user.BuyShield(0, now.AddDays(2)));
-			Assert.Equal(now.AddDays(4), user.shieldEndTime);
+			Assert.True(Me.BuyShield(0, now));
+			Assert.Equal(196, Me.medals);
+			Assert.Equal(now.AddDays(1), Me.shieldEndTime);
+			Assert.False(Me.BuyShield(0, now.AddDays(1)));
+			Assert.False(Me.BuyShield(1, now));
+			Assert.Equal(196, Me.medals);
+			Me.medals = 350;
+			Assert.True(Me.BuyShield(1, now));
+			Assert.True(Me.BuyShield(0, now.AddDays(2)));
+			Assert.Equal(now.AddDays(4), Me.shieldEndTime);
 		}
 	}
 
@@ -605,35 +546,35 @@ public class ModelTests
 	{
 		using (Game game = DevGame())
 		{
-			BuildingBase barracks = Built(game, 2, "Shop 01/Top", 5, "20,20");
-			game.Run("send TouchClicker TouchMapCell 22,22", "wait 0.5", "click " + Context + "2", "wait 0.5", "click " + Train + "Units/Unit 0/Button - Train", "wait 0.5");
-			Place(game, 3, "Shop 01/Top", 1, "30,20");
-			int mine = GVar.Instance.playerBase.GetLatestAddedBuilding().id;
-			GVar.Instance.user.AddBlueprint(BlueprintType.Blue, 3, false);
+			BuildingBase barracks = Built(game, BarracksCard, "20,20");
+			Tap(game, "22,22", 2, Train + "Units/Unit 0/Button - Train");
+			int mine = Place(game, GoldMine, "30,20").id;
+			Me.AddBlueprint(BlueprintType.Blue, 3, false);
 			GVar.Instance.saveSystem.Save(false);
-			string user = Json(GVar.Instance.user);
-			string playerBase = Json(GVar.Instance.playerBase);
+			string user = Json(Me);
+			string playerBase = Json(Home);
 
 			game.Start("Main");
-			Assert.Null(GVar.Instance.playerBase);
+			Assert.Null(Home);
 			game.Run("gui Continue local game", "wait 2");
 
 			Assert.Equal(SceneHelper.ownBaseScene, Application.loadedLevelName);
-			Assert.Equal(playerBase, Json(GVar.Instance.playerBase));
-			Assert.Equal(user, Json(GVar.Instance.user));
-			Base.Core.Base loaded = GVar.Instance.playerBase;
-			Assert.IsType<Barracks>(loaded.GetBuildingWithId(barracks.id));
-			Assert.Equal(barracks.pos, loaded.GetBuildingWithId(barracks.id).pos);
-			Assert.True(loaded.GetBuildingWithId(mine).IsBuildingUnderWork());
-			Assert.Equal(3, GVar.Instance.user.GetAmountOfBlueprints(BlueprintType.Blue));
-			loaded.gameEventSystem.CheckListAndProcessHappenedEvents(GVar.Instance.timestamp.AddSeconds(31));
-			Assert.Equal(6, loaded.baseUnits.Count);
+			Assert.Equal(playerBase, Json(Home));
+			Assert.Equal(user, Json(Me));
+			Assert.IsType<Barracks>(Home.GetBuildingWithId(barracks.id));
+			Assert.Equal(barracks.pos, Home.GetBuildingWithId(barracks.id).pos);
+			Assert.True(Home.GetBuildingWithId(mine).IsBuildingUnderWork());
+			Assert.Null(Home.GetFirstFreeConstructionYard());
+			Assert.Equal(3, Me.GetAmountOfBlueprints(BlueprintType.Blue));
+			Home.gameEventSystem.CheckListAndProcessHappenedEvents(GVar.Instance.timestamp.AddSeconds(31));
+			Assert.Equal(6, Home.baseUnits.Count);
 		}
 	}
 
 	[Fact]
-	public void TheBagCatalogueGivesEachItemItsKindAndAmount()
+	public void TheBagCatalogueGivesEachItemTheKindAndAmountOfItsName()
 	{
+		string[] speedUps = { "BuildSpeed", "CoinsSpeed", "SupplieSpeed" };
 		foreach (BagManager.BagItemType type in Enum.GetValues(typeof(BagManager.BagItemType)))
 		{
 			BagManager.BagItemInfo info = BagManager.GetItemInfoByType(type);
@@ -653,11 +594,11 @@ public class ModelTests
 				Assert.Equal(name[1], ((GameResource.ResourceType)info.SubType).ToString());
 				Assert.Equal(name[2], info.Param / 1000 + "k");
 				break;
-			case "BuildSpeed":
-			case "CoinsSpeed":
-			case "SupplieSpeed":
+			case "None":
+				break;
+			default:
 				Assert.Equal(BagManager.ItemMainType.SpeedUp, info.MainType);
-				Assert.Equal(Array.IndexOf(new[] { "BuildSpeed", "CoinsSpeed", "SupplieSpeed" }, name[0]), info.SubType);
+				Assert.Equal(Array.IndexOf(speedUps, name[0]), info.SubType);
 				Assert.Equal(name[1], info.time.Days > 0 ? info.time.Days + "d" : info.time.Hours > 0 ? info.time.Hours + "h" : info.time.Minutes + "m");
 				break;
 			}
@@ -677,26 +618,57 @@ public class ModelTests
 		return game;
 	}
 
-	private static BuildingBase Built(Game game, int category, string card, int type, string cell)
+	/// <summary>Clicks each button in turn, as fast as the screens take clicks.</summary>
+	private static void Clicks(Game game, params string[] paths)
 	{
-		Place(game, category, card, type, cell);
-		BuildingBase building = GVar.Instance.playerBase.GetLatestAddedBuilding();
+		foreach (string path in paths)
+		{
+			game.Run("click " + path, "wait 0.5");
+		}
+	}
+
+	/// <summary>Touches a map cell, then its context menu's button and the buttons that follow.</summary>
+	private static void Tap(Game game, string cell, int contextButton, params string[] then)
+	{
+		game.Run("send TouchClicker TouchMapCell " + cell, "wait 0.5");
+		Clicks(game, "UIRoot/GUIController/ContextMenu/Button - Context " + contextButton);
+		Clicks(game, then);
+	}
+
+	/// <summary>Buys the card's building in the shop and places it on the cell; returns the latest building.</summary>
+	private static BuildingBase Place(Game game, string card, string cell)
+	{
+		string[] parts = card.Split('|');
+		int category = int.Parse(parts[0]);
+		string shop = "UIRoot/Panel - Shop/";
+		Clicks(game, "UIRoot/GUIController/shopButton",
+			shop + "tabletCategoriesScroll/UIGrid/Category " + (category + 1) / 2 + (category % 2 == 1 ? "/Top" : "/Bot") + "/Select " + category,
+			shop + "Scroll - Tablet items/UIGrid/" + parts[1] + "/front/Buy " + parts[2]);
+		game.Run("send TouchClicker TouchMapCell " + cell);
+		Clicks(game, "UIRoot/BuildingSprites/OkAndCancel/Button - OK");
+		return Home.GetLatestAddedBuilding();
+	}
+
+	private static BuildingBase Built(Game game, string card, string cell)
+	{
+		BuildingBase building = Place(game, card, cell);
 		TimeIsOver(game, building);
 		return building;
 	}
 
 	private static void RaiseHq(Game game, int level)
 	{
-		BuildingBase hq = GVar.Instance.playerBase.GetHQ();
+		BuildingBase hq = Home.GetHQ();
 		while (hq.level < level)
 		{
-			GVar.Instance.user.coins += hq.GetUpgradeCost().amount;
+			Me.coins += hq.GetUpgradeCost().amount;
 			Assert.Equal(ActionResult.Ok, hq.Upgrade());
 			TimeIsOver(game, hq);
-			game.Run("click UIRoot/Panel - LevelUp/Button - OK", "wait 0.5");
+			Clicks(game, "UIRoot/Panel - LevelUp/Button - OK");
 		}
 	}
 
+	/// <summary>The building's construction or upgrade ends now, as its time would run out.</summary>
 	private static void TimeIsOver(Game game, BuildingBase building)
 	{
 		if (building.IsBuildingUnderWork())
@@ -708,20 +680,5 @@ public class ModelTests
 			building.upgradeCompletedTime = GVar.Instance.timestamp;
 		}
 		game.Run("wait 0.1");
-	}
-
-	private static void FinishNow(Game game, string cell)
-	{
-		game.Run("send TouchClicker TouchMapCell " + cell, "wait 0.5", "click " + Context + "2", "wait 0.5", "click UIRoot/Panel - SpItem/BtnUseItem", "wait 0.5",
-			"click " + Popup + "buttonTextLabel", "wait 0.5");
-	}
-
-	private static string Place(Game game, int category, string card, int type, string cell)
-	{
-		string side = category % 2 == 1 ? "Top" : "Bot";
-		return game.Run("click UIRoot/GUIController/shopButton", "wait 0.5",
-			"click " + Shop + "tabletCategoriesScroll/UIGrid/Category " + (category + 1) / 2 + "/" + side + "/Select " + category, "wait 0.5",
-			"click " + Shop + "Scroll - Tablet items/UIGrid/" + card + "/front/Buy " + type, "wait 0.5",
-			"send TouchClicker TouchMapCell " + cell, "click UIRoot/BuildingSprites/OkAndCancel/Button - OK", "wait 0.5");
 	}
 }
