@@ -16,7 +16,6 @@ public class ModelTests
 
 	// Shop cards: category, card, building type.
 	private const string GoldMine = "3|Shop 01/Top|1";
-	private const string SteelMill = "3|Shop 01/Bot|3";
 	private const string BarracksCard = "2|Shop 01/Top|5";
 
 	private static User Me
@@ -80,12 +79,12 @@ public class ModelTests
 
 			Me.supplies = 750;
 			game.Run("click " + Popup + "Button - Close");
-			Place(game, GoldMine, "20,20");
-			Place(game, SteelMill, "30,20");
+			BuildingBase mine = Place(game, GoldMine, "20,20");
+			Place(game, BarracksCard, "30,20");
 			Assert.Contains("No free engineers!", game.Screen(Notices));
 			Assert.Equal(4, Home.baseBuildings.Count);
 
-			TimeIsOver(game, Home.GetLatestAddedBuilding());
+			TimeIsOver(game, mine);
 			Place(game, GoldMine, "40,20");
 			Assert.Contains("Upgrade your Headquarters first!", game.Screen(Notices));
 			Assert.Equal(4, Home.baseBuildings.Count);
@@ -153,9 +152,9 @@ public class ModelTests
 			Me.supplies = 400;
 			Assert.Equal(ActionResult.NotEnoughSupplies, mine.Upgrade());
 			Me.supplies = 1000;
-			BuildingBase mill = Place(game, SteelMill, "30,20");
+			BuildingBase barracks = Place(game, BarracksCard, "30,20");
 			Assert.Equal(ActionResult.NotEnoughEngineers, mine.Upgrade());
-			TimeIsOver(game, mill);
+			TimeIsOver(game, barracks);
 			Assert.Equal(ActionResult.Ok, mine.Upgrade());
 			TimeIsOver(game, mine);
 			Assert.Equal(ActionResult.RequirementsNotMet, mine.Upgrade());
