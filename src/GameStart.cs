@@ -257,7 +257,15 @@ public static class GameStart
 		FinishWithMedalsPopup popup = gui.GetComponent<FinishWithMedalsPopup>();
 		Buttons(gui, popup.targetParent, "Button - Close=FinishWithMedalsCloseButtonClicked", "buttonTextLabel=FinishWithMedalsOkClicked",
 			"okCancelParent/Button - OK=FinishWithMedalsOkClicked", "okCancelParent/Button - Cancel=FinishWithMedalsCloseButtonClicked");
-		Buttons(gui, gui.GetComponent<SelectDefenceUnitSubMenu>().targetParent, "Button - Close=SelectDefenceUnitCloseButtonClicked", "clonableUnitSelectionObject/Button=SelectionButtonClicked");
+		GameObject defence = gui.GetComponent<SelectDefenceUnitSubMenu>().targetParent;
+		Buttons(gui, defence, "Button - Close=SelectDefenceUnitCloseButtonClicked");
+		// The reserve's unit selections: the engine's Find makes them where the screen would clone its template, so they are
+		// wired here too; their icons are drawn from an atlas that has a grey copy.
+		foreach (string selection in new[] { "clonableUnitSelectionObject", "UnitSelection 1", "UnitSelection 2", "UnitSelection 3" })
+		{
+			Buttons(gui, defence, selection + "/Button=SelectionButtonClicked");
+			defence.transform.Find(selection + "/UnitIcon").GetComponent<UISprite>().atlas = atlas;
+		}
 		Buttons(gui, gui.GetComponent<MissionsCombineSubMenu>().targetParent, "Button - Close=CloseMissionsCombineButtonClicked",
 			"Button - Tab1=MissionsCombineTabButtonClicked", "Button - Tab2=MissionsCombineTabButtonClicked", "Button - Tab3=MissionsCombineTabButtonClicked");
 		// The missions' daily and achievement tabs lead to the daily missions and achievements screens.

@@ -12,6 +12,7 @@ public class BattleTests
 	private const string FindMatch = "UIRoot/Panel - FindMatch/";
 	private const string Battle = "UIRoot/Panel - Battle/";
 	private const string End = Battle + "BattleEndWindow/";
+	private const string Defence = "UIRoot/Panel - SelectDefenceUnit/";
 	private const string Continue = "click " + End + "BottomParent/Button - Continue";
 
 	[Fact]
@@ -63,7 +64,7 @@ public class BattleTests
 			// The troops land by the HQ, the nearest building, and fight on until they fall or nothing stands.
 			game.Run("send TouchClicker TouchMapCell 34,34");
 			Until(game, () => GVar.Instance.battleController.currentBattleState == BattleController.BattleState.Ended);
-			game.Run("wait 4");
+			game.Run("wait 6");
 
 			// Of five buildings the HQ counts a quarter and the other four share the rest; the mission's loot lies in the HQ.
 			Base.Core.Base enemy = GVar.Instance.enemyBase;
@@ -154,6 +155,103 @@ public class BattleTests
 		}
 	}
 
+	[Fact]
+	public void TheWarAttackFindsAPlayerOutsideTheAllianceAndWinsWarBulletsAndSteelInsteadOfLoot()
+	{
+		using (Game game = new Game())
+		{
+			DefenderAndAttacker(game);
+			Troops(1, 20);
+			Troops(2, 20);
+			game.Run("click UIRoot/GUIController/battleButton", "wait 1", "click " + FindMatch + "allianceAttackButton", "wait 1");
+			Assert.Equal(InGameGUIController.InGameGUIState.Alliance, ControllerHelper.inGameGUIController.GetCurrentState());
+
+			// The attacker's own alliance, at war (the server keeps no war schedule: the war as its war info would set it).
+			NetClient.SendCreateAllianceCommand("Raiders", 1, 1);
+			game.Run("click UIRoot/Panel - Alliance/Button - Close");
+			User user = GVar.Instance.user;
+			Until(game, () => user.allianceId > 0);
+			user.allianceWarId = 1;
+			user.currentWarEndTime = GVar.Instance.timestamp.AddHours(1);
+			game.Run("click UIRoot/GUIController/battleButton", "wait 1", "click " + FindMatch + "allianceAttackButton", "wait 3");
+			Assert.Equal(SceneHelper.warBattleScene, Application.loadedLevelName);
+			Assert.True(game.ServerLogged("enemy for user 2: user 1"));
+			Assert.Contains(Battle + "enemyCoinLabel: 0", game.Screen());
+			Assert.Contains(Battle + "enemySupplyLabel: 0", game.Screen());
+
+			BattleController battle = GVar.Instance.battleController;
+			game.Run("send TouchClicker TouchMapCell 30,15", "send TouchClicker DeployUnitSlotAtCell \"2 30,47\"");
+			Until(game, () => battle.currentBattleState == BattleController.BattleState.Ended);
+			game.Run("wait 6");
+			// Three war bullets give back three quarters of the 800 supplies the troops cost, as far as the storage holds them.
+			Assert.Contains("warBulletsLabel: +3", game.Screen(End));
+			Assert.Contains("warSteelLabel: +250", game.Screen(End));
+			Assert.Equal(1000, user.supplies);
+			Assert.Equal(700, user.coins);
+			Assert.True(game.ServerLogged("war info 1"));
+		}
+	}
+
+	[Fact]
+	public void TheDefenderWatchesTheReplayOfTheAttackOnItsBase()
+	{
+		using (Game game = new Game())
+		{
+			string[] defender = DefenderAndAttacker(game);
+			Troops(1, 4);
+			BattleController battle = RandomBattle(game);
+			game.Run("send TouchClicker TouchMapCell 30,47");
+			Until(game, () => battle.currentBattleState == BattleController.BattleState.Ended);
+			float destroyed = battle.buildingsDestroyedPercentage;
+			game.Run("wait 3", Continue, "wait 3");
+
+			SignIn(game, defender);
+			game.Run("click UIRoot/GUIController/logsButton", "wait 1");
+			string entry = "UIRoot/Panel - AttackDefenceLog/Entries/Entry 0/";
+			Assert.Contains(entry + "Label - Result: " + (int)(destroyed * 100) + "%", game.Screen());
+
+			game.Run("click \"" + entry + "Button - Replay\"", "wait 3");
+			Assert.Equal(SceneHelper.replayScene, Application.loadedLevelName);
+			Assert.Equal(4, ControllerHelper.peopleController.unitList.Count);
+			Assert.True(ControllerHelper.replay.IsPlayerActive());
+			Until(game, () => !ControllerHelper.replay.IsPlayerActive());
+			Assert.Equal(destroyed, GVar.Instance.battleController.buildingsDestroyedPercentage);
+
+			game.Run("click \"UIRoot/Panel - Replay/Button - Exit\"", "wait 3");
+			Assert.Equal(SceneHelper.ownBaseScene, Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
+	public void TheReserveTakesTheDefenceUnitChosenForItWhenItsLevelHoldsThatUnit()
+	{
+		using (Game game = LocalGame())
+		{
+			// A reserve of level 2 (the shop sells it from HQ level 2 on): five riflemen or two grenadiers, missile troopers from level 3.
+			Base.Core.Base playerBase = GVar.Instance.playerBase;
+			playerBase.AddBuildingImmediately(BuildingType.Reserve);
+			playerBase.SetLatestBuildingPos(new Vector2i(12, 12));
+			Reserve reserve = (Reserve)playerBase.GetLatestAddedBuilding();
+			reserve.level = 2;
+			game.Run("wait 1", "send TouchClicker TouchMapCell 13,13", "wait 1", "click \"UIRoot/GUIController/ContextMenu/Button - Context 2\"", "wait 1");
+			string screen = game.Screen(Defence);
+			Assert.Contains("selectUnitLabel: Selected unit: [66e666]RIFLEMAN", screen);
+			Assert.Contains("UnitSelection 1/ArrowClipper/Amount: 5", screen);
+			Assert.Contains("UnitSelection 2/ArrowClipper/Amount: 2", screen);
+			Assert.DoesNotContain("UnitSelection 3/ArrowClipper/Amount", screen);
+
+			game.Run("click \"" + Defence + "UnitSelection 3/Button\"", "wait 1");
+			Assert.Equal(UnitBase.UnitType.Rifleman, reserve.unitType);
+			Assert.Contains("Notification SelectDefence: Requires Reserve level 3", game.Screen("UIRoot/GUIController/notificationParent"));
+
+			game.Run("click \"" + Defence + "UnitSelection 2/Button\"", "wait 1");
+			Assert.Equal(UnitBase.UnitType.Grenadier, reserve.unitType);
+			Assert.Contains("selectUnitLabel: Selected unit: [66e666]GRENADIER", game.Screen(Defence));
+			Assert.True(Player.Find(Defence + "UnitSelection 2/ArrowClipper/SelectedArrow").activeSelf);
+			Assert.False(Player.Find(Defence + "UnitSelection 1/ArrowClipper/SelectedArrow").activeSelf);
+		}
+	}
+
 	/// <summary>The developer scene's new local game without the tutorial, at the player's base.</summary>
 	private static Game LocalGame()
 	{
@@ -163,10 +261,11 @@ public class BattleTests
 		return game;
 	}
 
-	/// <summary>A slot of trained riflemen (as the barracks leave them).</summary>
+	/// <summary>A slot of trained riflemen, as the barracks leave them (the price paid).</summary>
 	private static void Troops(int slot, int amount)
 	{
 		GVar.Instance.playerBase.addUnitSlot(slot, UnitBase.UnitType.Rifleman, (byte)amount, 100);
+		GVar.Instance.playerBase.unitSlots[slot - 1].trainPrice = amount * GVar.Instance.GetUnitTrainingCost(UnitBase.UnitType.Rifleman).amount;
 	}
 
 	private static void Until(Game game, Func<bool> condition)
