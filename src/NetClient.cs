@@ -169,6 +169,7 @@ public static class NetClient
 		sessionWanted = false;
 		playerLoaded = false;
 		sceneLoadPending = false;
+		nextReconnectTime = 0f;
 		bReciveUC = false;
 		saveUserId = false;
 		useNewUserId = false;
