@@ -83,6 +83,10 @@ public class ResourceGUI : MonoBehaviour
 			return;
 		}
 
+		if (gv.noEnemiesFound && ControllerHelper.inGameGUIController != null && ControllerHelper.inGameGUIController.GetCurrentState() == InGameGUIController.InGameGUIState.Battle)
+		{
+			ControllerHelper.inGameGUIController.finishWithMedalsPopup.SetNoEnemiesAction();
+		}
 		RunGameTimers();
 	}
 
@@ -278,8 +282,8 @@ public class ResourceGUI : MonoBehaviour
 
 	/// <summary>
 	/// Puts the enemy into GVar: a campaign level from its layout file, the attacked base of the
-	/// local save (slot 2) offline, or what the server sent. False, with the "no enemies" notice,
-	/// when there is none.
+	/// local save (slot 2) offline, or what the server sent. False, with the "no enemies" notice
+	/// to come, when there is none.
 	/// </summary>
 	private bool LoadEnemy()
 	{
@@ -309,11 +313,8 @@ public class ResourceGUI : MonoBehaviour
 			return true;
 		}
 
+		// The notice shows once the battle's GUI has started (its start hides every popup): see Update.
 		gv.noEnemiesFound = true;
-		if (ControllerHelper.inGameGUIController != null)
-		{
-			ControllerHelper.inGameGUIController.finishWithMedalsPopup.SetNoEnemiesAction();
-		}
 		return false;
 	}
 

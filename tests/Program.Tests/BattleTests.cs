@@ -12,6 +12,7 @@ public class BattleTests
 	private const string FindMatch = "UIRoot/Panel - FindMatch/";
 	private const string Battle = "UIRoot/Panel - Battle/";
 	private const string End = Battle + "BattleEndWindow/";
+	private const string Popup = "UIRoot/Panel - FinishWithMedalsPopup/";
 	private const string Defence = "UIRoot/Panel - SelectDefenceUnit/";
 	private const string Continue = "click " + End + "BottomParent/Button - Continue";
 
@@ -61,7 +62,10 @@ public class BattleTests
 			Assert.Equal(SceneHelper.campaignScene, Application.loadedLevelName);
 			Assert.Contains(Battle + "enemyCoinLabel: 500", game.Screen());
 
-			// The troops land by the HQ, the nearest building, and fight on until they fall or nothing stands.
+			// No troops land on a building; by the HQ, the nearest one, they land and fight on until they fall or nothing stands.
+			game.Run("send TouchClicker TouchMapCell 30,30");
+			Assert.Equal(BattleController.BattleState.Planning, GVar.Instance.battleController.currentBattleState);
+			Assert.False(GVar.Instance.playerBase.IsUnitSlotDeployed(1));
 			game.Run("send TouchClicker TouchMapCell 34,34");
 			Until(game, () => GVar.Instance.battleController.currentBattleState == BattleController.BattleState.Ended);
 			game.Run("wait 6");
@@ -124,6 +128,7 @@ public class BattleTests
 			RandomBattle(game);
 			game.Run("send TouchClicker TouchMapCell 30,15", "send TouchClicker DeployUnitSlotAtCell \"2 30,47\"");
 			Until(game, () => battle.currentBattleState == BattleController.BattleState.Ended);
+			Assert.Equal(BattleController.BattleState.Ended, battle.currentBattleState);
 			Assert.Equal(1f, battle.buildingsDestroyedPercentage);
 			Assert.True(battle.GetBattleEndTime() > GVar.Instance.timestamp);
 			Assert.True(GVar.Instance.enemyBase.baseBuildings.All(b => b.GetBuildingState() == BuildingBase.BuildingState.Destroyed));
@@ -205,7 +210,12 @@ public class BattleTests
 			float destroyed = battle.buildingsDestroyedPercentage;
 			game.Run("wait 3", Continue, "wait 3");
 
+			// The defender has lost what the attacker took and, past 40 % destroyed, has an eight-hour shield.
 			SignIn(game, defender);
+			User user = GVar.Instance.user;
+			Assert.True(user.coins < 2000);
+			Assert.Equal(2000 - user.battleLog.Last().coinsStolen, user.coins);
+			Assert.True(user.shieldEndTime > GVar.Instance.timestamp.AddHours(7.9));
 			game.Run("click UIRoot/GUIController/logsButton", "wait 1");
 			string entry = "UIRoot/Panel - AttackDefenceLog/Entries/Entry 0/";
 			Assert.Contains(entry + "Label - Result: " + (int)(destroyed * 100) + "%", game.Screen());
@@ -249,6 +259,30 @@ public class BattleTests
 			Assert.Contains("selectUnitLabel: Selected unit: [66e666]GRENADIER", game.Screen(Defence));
 			Assert.True(Player.Find(Defence + "UnitSelection 2/ArrowClipper/SelectedArrow").activeSelf);
 			Assert.False(Player.Find(Defence + "UnitSelection 1/ArrowClipper/SelectedArrow").activeSelf);
+		}
+	}
+
+	[Fact]
+	public void TheRandomOpponentSearchWantsItsPriceAndWithNoOtherPlayerFindsNoneAndCostsNothing()
+	{
+		using (Game game = new Game())
+		{
+			SignIn(game, null);
+			GVar.Instance.user.tutorial.tutorialStatus = TutorialStatus.Finished;
+			Application.LoadLevel(SceneHelper.ownBaseScene);
+			Troops(1, 5);
+			GVar.Instance.user.coins = 20;
+			game.Run("wait 1", "click UIRoot/GUIController/battleButton", "wait 1", "click " + FindMatch + "randomOpponentButton", "wait 3");
+			Assert.Equal(SceneHelper.ownBaseScene, Application.loadedLevelName);
+			Assert.Contains("bodyTextLabel: You need 30 more coins. Buy them with medals?", game.Screen(Popup));
+
+			GVar.Instance.user.coins = 750;
+			game.Run("click " + Popup + "Button - Close", "wait 1", "click " + FindMatch + "randomOpponentButton", "wait 3");
+			Assert.True(game.ServerLogged("enemy for user 1: none found"));
+			Assert.Contains("topicTextLabel: NO ENEMIES FOUND", game.Screen(Popup));
+			game.Run("click " + Popup + "buttonTextLabel", "wait 3");
+			Assert.Equal(SceneHelper.ownBaseScene, Application.loadedLevelName);
+			Assert.Equal(750, GVar.Instance.user.coins);
 		}
 	}
 
