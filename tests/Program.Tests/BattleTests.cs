@@ -104,10 +104,14 @@ public class BattleTests
 		{
 			DefenderAndAttacker(game);
 
-			// A lone rifleman by the sniper tower falls to it.
+			// The planning's 45 seconds (of the server's time) over, the battle starts by itself; a lone rifleman by the sniper tower falls to it.
 			Troops(1, 1);
 			BattleController battle = RandomBattle(game);
-			game.Run("send TouchClicker TouchMapCell 30,15", "wait 5");
+			TimePasses(game, TimeSpan.FromSeconds(45), () => battle.currentBattleState != BattleController.BattleState.Planning);
+			Assert.Equal(BattleController.BattleState.Started, battle.currentBattleState);
+			game.Run("send TouchClicker TouchMapCell 30,15");
+			Until(game, () => battle.currentBattleState == BattleController.BattleState.Ended);
+			game.Run("wait 3");
 			Assert.Equal(BattleController.BattleState.Ended, battle.currentBattleState);
 			Assert.Contains("battleEndWindowLabel: Defeat", game.Screen(End));
 			game.Run(Continue, "wait 3");
@@ -117,8 +121,7 @@ public class BattleTests
 			RandomBattle(game);
 			game.Run("send TouchClicker TouchMapCell 3,3", "wait 5");
 			Assert.Equal(BattleController.BattleState.Started, battle.currentBattleState);
-			GVar.Instance.timestamp = GVar.Instance.timestamp.AddMinutes(3);
-			game.Run("wait 0.1");
+			TimePasses(game, TimeSpan.FromMinutes(3), () => battle.currentBattleState == BattleController.BattleState.Ended);
 			Assert.Equal(BattleController.BattleState.Ended, battle.currentBattleState);
 			Assert.Equal(0f, battle.buildingsDestroyedPercentage);
 			game.Run(Continue, "wait 3");
@@ -307,6 +310,16 @@ public class BattleTests
 		for (int i = 0; i < 300 && !condition(); i++)
 		{
 			game.Run("wait 1");
+		}
+	}
+
+	/// <summary>The server's time moves on (again, should an answer of the server have set it back) until the condition holds.</summary>
+	private static void TimePasses(Game game, TimeSpan time, Func<bool> condition)
+	{
+		for (int i = 0; i < 5 && !condition(); i++)
+		{
+			GVar.Instance.timestamp = GVar.Instance.timestamp.Add(time);
+			game.Run("wait 0.1");
 		}
 	}
 
