@@ -139,11 +139,11 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TheRandomOpponentIsAnotherAccountsBaseWithItsLootAndTheNextEnemyAndTheWayHomeAreAtHand()
+	public void TheRandomOpponentAndAVisitShowAnotherAccountsBaseWithTheNextEnemyAndTheWayHomeAtHand()
 	{
 		using (Game game = new Game())
 		{
-			DefenderAndAttacker(game);
+			string[] defender = DefenderAndAttacker(game);
 			Troops(1, 10);
 			BattleController battle = RandomBattle(game);
 			Assert.True(game.ServerLogged("enemy for user 2: user 1"));
@@ -160,6 +160,17 @@ public class BattleTests
 			game.Run("click " + Battle + "Button - End battle", "wait 3");
 			Assert.Equal(SceneHelper.ownBaseScene, Application.loadedLevelName);
 			Assert.Equal(10, GVar.Instance.playerBase.UnitAmountInSlot(1));
+
+			// A visit (as the chat's player menu starts one) shows the visited player's base; its Home button leads back.
+			InGameGUIController gui = ControllerHelper.inGameGUIController;
+			gui.StartCoroutine(gui.LoadVisitLevelAfterDelay(0f, long.Parse(defender[0])));
+			game.Run("wait 2");
+			Assert.Equal(SceneHelper.visitScene, Application.loadedLevelName);
+			Assert.Same(GVar.Instance.enemyBase, ControllerHelper.buildingController.GetShownBase());
+			Assert.NotNull(Player.Find("Vault103"));
+			game.Run("click UIRoot/GUIController/visitOtherHud/Button - Home", "wait 3");
+			Assert.Equal(SceneHelper.ownBaseScene, Application.loadedLevelName);
+			Assert.Same(GVar.Instance.playerBase, ControllerHelper.buildingController.GetShownBase());
 		}
 	}
 
