@@ -114,7 +114,28 @@ public class UILabel : UIWidget
 /// <summary>A sprite: the name of a picture in an atlas.</summary>
 public class UISprite : UIWidget
 {
-	public UIAtlas atlas;
+	[SerializeField] private UIAtlas mAtlas;
+	private static UIAtlas blankAtlas;
+
+	/// <summary>A sprite the scene gave no atlas draws from a blank placeholder atlas (missing art).</summary>
+	public UIAtlas atlas
+	{
+		get
+		{
+			if (mAtlas != null)
+			{
+				return mAtlas;
+			}
+			if (blankAtlas == null)
+			{
+				GameObject holder = new GameObject("Blank atlas");
+				DontDestroyOnLoad(holder);
+				blankAtlas = holder.AddComponent<UIAtlas>();
+			}
+			return blankAtlas;
+		}
+		set { mAtlas = value; }
+	}
 
 	public string spriteName { get; set; }
 }

@@ -141,7 +141,7 @@ public class TextTests
 						"click " + shop + "tabletCategoriesScroll/UIGrid/Category " + (category + 1) / 2 + (category % 2 == 1 ? "/Top" : "/Bot") + "/Select " + category, "wait 1",
 						"screen", "click " + shop + "Button - X", "wait 1");
 				}
-				foreach (string button in new[] { "settingsButton=Settings", "bagButton=Bag", "dailyTasksButton=DailyTasks", "logsButton=AttackDefenceLog" })
+				foreach (string button in new[] { "settingsButton=Settings", "bagButton=Bag", "dailyTasksButton=MissionsCombine", "logsButton=AttackDefenceLog" })
 				{
 					string[] openAndClose = button.Split('=');
 					screens += game.Run("click UIRoot/GUIController/" + openAndClose[0], "wait 1", "screen", "click UIRoot/Panel - " + openAndClose[1] + "/Button - Close", "wait 1");
