@@ -174,6 +174,9 @@ public static class GameStart
 		chat.inputField = Add<UIInput>("Chat Input", chat.targetParent.transform);
 		chat.inputField.eventReceiver = gui.gameObject;
 		chat.inputField.functionName = "SubmitChatMessageClicked";
+		// The popup's single button holds its label: the popup hides the label's parent to show its OK/Cancel pair.
+		FinishWithMedalsPopup popup = gui.GetComponent<FinishWithMedalsPopup>();
+		popup.buttonTextLabel = Add<UILabel>("Label", Child("buttonTextLabel", popup.targetParent.transform));
 		SelectDefenceUnitSubMenu defence = gui.GetComponent<SelectDefenceUnitSubMenu>();
 		defence.unitSelectionPositions = Array.ConvertAll(Children("UnitSelectionPosition ", 3, defence.targetParent.transform), g => g.transform);
 

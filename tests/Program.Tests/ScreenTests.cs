@@ -88,7 +88,7 @@ public class ScreenTests
 				"click \"UIRoot/BuildingSprites/OkAndCancel/Button - OK\"", "wait 0.5");
 			Assert.Equal(0, GVar.Instance.playerBase.CountBuildingsOfType(Base.BuildingType.DecorationTorch));
 			Assert.Contains("You need 250 more coins.", game.Screen(Popup));
-			Assert.Contains("buttonTextLabel: 3[medals]", game.Screen(Popup));
+			Assert.Contains("buttonTextLabel/Label: 3[medals]", game.Screen(Popup));
 
 			game.Run(PopupOk, "wait 0.5");
 			Assert.Equal(1, GVar.Instance.playerBase.CountBuildingsOfType(Base.BuildingType.DecorationTorch));
