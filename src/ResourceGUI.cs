@@ -504,6 +504,7 @@ public class ResourceGUI : MonoBehaviour
 		if (paused)
 		{
 			pauseStartTime = DateTime.UtcNow;
+			SaveLocalGame();
 			return;
 		}
 
@@ -512,6 +513,27 @@ public class ResourceGUI : MonoBehaviour
 			GVar.Instance.LoadMainMenu();
 		}
 		pauseStartTime = DateTime.MinValue;
+	}
+
+	void OnApplicationQuit()
+	{
+		SaveLocalGame();
+	}
+
+	/// <summary>
+	/// A local game keeps the player's base in save slot 1 when the game is left, for Main.cs's
+	/// "Continue local game".
+	/// </summary>
+	private void SaveLocalGame()
+	{
+		GVar gv = GVar.Instance;
+		if (!gv.loadFromNet && startIsRun && gv.playerMap.GetCurrentMapMode() == PlayerMap.MapMode.PlayerBase)
+		{
+			int slot = gv.saveSystem.GetCurrentSaveSlotNumber();
+			gv.saveSystem.SetCurrentSaveSlotNumber(1);
+			gv.saveSystem.Save(false);
+			gv.saveSystem.SetCurrentSaveSlotNumber(slot);
+		}
 	}
 
 	/// <summary>

@@ -78,7 +78,8 @@ namespace UnityEngine.Headless
 			string line;
 			while (!Engine.quit && (line = commands.ReadLine()) != null)
 				Command(line);
-			Engine.Quit();
+			if (!Engine.quit)
+				Engine.Quit();
 			PlayerPrefs.Save();
 			return 0;
 		}
@@ -96,7 +97,7 @@ namespace UnityEngine.Headless
 			switch (verb)
 			{
 				case "quit":
-					Engine.quit = true;
+					Engine.Quit();
 					return false;
 				case "wait":
 					if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))

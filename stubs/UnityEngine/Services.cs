@@ -199,7 +199,7 @@ namespace UnityEngine
 		public static void LoadLevelAdditive(string name) => Engine.Load(name, true, false);
 		[Obsolete("Use SceneManager.LoadSceneAsync")]
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) => Engine.Load(name, true, true);
-		public static void Quit() { Engine.quit = true; }
+		public static void Quit() { if (!Engine.quit) Engine.Quit(); }
 		public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
 	}
 

@@ -549,10 +549,12 @@ public class ModelTests
 			Tap(game, "22,22", 2, Train + "Units/Unit 0/Button - Train");
 			int mine = Place(game, GoldMine, "30,20").id;
 			Me.AddBlueprint(BlueprintType.Blue, 3, false);
-			GVar.Instance.saveSystem.Save(false);
+			game.Run("quit");
 			string user = Json(Me);
 			string playerBase = Json(Home);
 
+			Player.Reset();
+			GVar.Clean();
 			game.Start("Main");
 			Assert.Null(Home);
 			game.Run("gui Continue local game", "wait 2");
