@@ -22,6 +22,7 @@ public static class GameStart
 	public static void AddScenes()
 	{
 		PaySDK.onPayFail = IAPAgent.PurchaseFail;
+		PaySDK.onPaySuccess = IAPAgent.PurchaseAwaitingConfirmation;
 		PaySDK.onExchange = redeem => GVar.Instance.user.pauchaseRedeem(redeem);
 		Player.AddScene("Login", Login);
 		Player.AddScene("MainMenuNew", MainMenu);

@@ -165,7 +165,7 @@ public static class IAPAgent {
 	
 	//======================================== Event Handling ========================================
 	
-	private static void PurchaseAwaitingConfirmation(string purchaseData, string signature)
+	public static void PurchaseAwaitingConfirmation(string purchaseData, string signature)
 	{
 		Dictionary<string, object> dict = purchaseData.dictionaryFromJson();
 		

@@ -31,10 +31,11 @@ public static class PaySDK
 	public static bool Show_onStart_BattleFail;
 	public static int nBattleFailCount;
 
-	// The game's handlers of the SDK's answers: a payment's failure (message, store error code) or success (item),
+	// The game's handlers of the SDK's answers: a payment's failure (message, store error code) or success (the
+	// purchase's data as JSON with its productId and orderId, and the store's signature),
 	// and a redeem code's reply.
 	public static Action<string, int> onPayFail;
-	public static Action<string> onPaySuccess;
+	public static Action<string, string> onPaySuccess;
 	public static Action<string> onExchange;
 
 	/// <summary>
@@ -167,7 +168,7 @@ public static class PaySDK
 		if (testPurchasesSucceed)
 		{
 			if (onPaySuccess != null)
-				onPaySuccess(item);
+				onPaySuccess("{\"productId\":\"" + item + "\",\"orderId\":\"local." + PluginLog.entries.Count + "\"}", string.Empty);
 		}
 		else if (onPayFail != null)
 			onPayFail("Not paid: " + item, 1);

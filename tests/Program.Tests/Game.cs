@@ -47,6 +47,7 @@ public sealed class Game : IDisposable
 		PaySDK.canGotoLoading = false;
 		PaySDK.bLogout = false;
 		PaySDK.userID = -1;
+		PaySDK.testPurchasesSucceed = false;
 		GameStart.AddScenes();
 		Player.Output = output;
 	}

@@ -154,6 +154,23 @@ public class ScreenTests
 		}
 	}
 
+	[Fact]
+	public void APaidMedalPackGoesToTheGameServerWhichHasNoStoreToValidateItWith()
+	{
+		using (Game game = new Game())
+		{
+			StartDevGame(game);
+			PaySDK.testPurchasesSucceed = true;
+			OpenShop(game, "1/Top/Select 1");
+			game.Run("click \"" + Cards + "Shop 03 04/Top/front/Buy 3\"", "wait 0.5");
+
+			Assert.True(game.ServerLogged("(Medal1): not validated"));
+			game.Run("wait 0.5");
+			Assert.Equal(300, GVar.Instance.user.medals);
+			Assert.False(IAPAgent.IsPurchaseHappening());
+		}
+	}
+
 	private const string MonthCard = "UIRoot/Panel - DlgMonthCard/";
 
 	[Fact]
