@@ -38,4 +38,24 @@ public class StartTests
 			Assert.Contains("Welcome, commander!", game.Screen("UIRoot/Panel - TutorialGUI"));
 		}
 	}
+
+	[Fact]
+	public void TheDeveloperScenesNameEntryIsKeptAndPlayOnServerSignsInUnderThatName()
+	{
+		using (Game game = new Game())
+		{
+			game.Start("Main");
+			game.Run("type Main/Name Bob", "wait 0.5");
+			Player.Reset();
+			GVar.Clean();
+			game.Start("Main");
+			Assert.Equal("Bob", GVar.Instance.userToLoadFromServer);
+
+			game.Run("gui Play on server", "wait 3");
+
+			Assert.True(game.ServerLogged("new account 1 for name:Bob"));
+			Assert.Equal(SceneHelper.ownBaseScene, Application.loadedLevelName);
+			Assert.NotNull(GVar.Instance.playerBase.GetHQ());
+		}
+	}
 }
