@@ -188,15 +188,10 @@ namespace Base
 			}
 
 			int medals = GetFinishBuildingNowMedalsNeed();
-			if (!GVar.Instance.user.CanAfford(new GameResource(medals, GameResource.ResourceType.Medals)))
+			if (!PayMedalsToFinishNow(medals))
 			{
 				return ActionResult.NotEnoughMedals;
 			}
-
-			GVar.Instance.user.UseResource(new GameResource(medals, GameResource.ResourceType.Medals));
-			Statistics.sendSuc(Statistics.MainID_UseRes, Statistics.SubID_BuildingUpgradeNow,
-				buildingType + "|" + GameResource.ResourceType.Medals + "|" + medals);
-			TDGAItem.OnPurchase(Statistics.SubID_BuildingUpgradeNow, (int)buildingType, medals);
 
 			// Ends just before now, so the completion check below takes it.
 			buildingCompletedTime = GVar.Instance.timestamp.AddTicks(-1);
@@ -355,6 +350,20 @@ namespace Base
 			return ActionResult.Ok;
 		}
 
+		private bool PayMedalsToFinishNow(int medals)
+		{
+			if (!GVar.Instance.user.CanAfford(new GameResource(medals, GameResource.ResourceType.Medals)))
+			{
+				return false;
+			}
+
+			GVar.Instance.user.UseResource(new GameResource(medals, GameResource.ResourceType.Medals));
+			Statistics.sendSuc(Statistics.MainID_UseRes, Statistics.SubID_BuildingUpgradeNow,
+				buildingType + "|" + GameResource.ResourceType.Medals + "|" + medals);
+			TDGAItem.OnPurchase(Statistics.SubID_BuildingUpgradeNow, (int)buildingType, medals);
+			return true;
+		}
+
 		public int GetUpgradeNowMedalsNeed()
 		{
 			return GVar.Instance.ConvertTimeToMedals(GetUpgradeTimeRemaining());
@@ -371,15 +380,10 @@ namespace Base
 			}
 
 			int medals = GetUpgradeNowMedalsNeed();
-			if (!GVar.Instance.user.CanAfford(new GameResource(medals, GameResource.ResourceType.Medals)))
+			if (!PayMedalsToFinishNow(medals))
 			{
 				return ActionResult.NotEnoughMedals;
 			}
-
-			GVar.Instance.user.UseResource(new GameResource(medals, GameResource.ResourceType.Medals));
-			Statistics.sendSuc(Statistics.MainID_UseRes, Statistics.SubID_BuildingUpgradeNow,
-				buildingType + "|" + GameResource.ResourceType.Medals + "|" + medals);
-			TDGAItem.OnPurchase(Statistics.SubID_BuildingUpgradeNow, (int)buildingType, medals);
 
 			upgradeCompletedTime = GVar.Instance.timestamp.AddTicks(-1);
 			CheckIfUpgradeIsCompleted(GVar.Instance.GetCurrentBase());
