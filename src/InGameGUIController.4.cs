@@ -183,6 +183,11 @@ public partial class InGameGUIController : MonoBehaviour
 	/// </summary>
 	private void DoStartAtHome()
 	{
+		// The first start at home of a day sends the daily state report, which stamps the day.
+		if (PlayerPrefs.GetString(PlayerPrefsKeys.LastLoginDate, string.Empty) != DateTime.Now.Date.ToString("yyyy-MM-dd"))
+		{
+			Statistics.sendStateEveryday();
+		}
 		if (GVar.Instance.shouldOpenMenuAfterVisit)
 		{
 			GVar.Instance.shouldOpenMenuAfterVisit = false;

@@ -167,6 +167,7 @@ public class MainNew : MonoBehaviour {
 		{
 			Statistics.getTdAccount(Convert.ToString(userId));
 		}
+		Statistics.sendLoginTime();
 		
 		Debug.Log("-------------------------------------------->_____________1111111111111111");
 		

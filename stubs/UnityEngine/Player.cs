@@ -80,7 +80,6 @@ namespace UnityEngine.Headless
 				Command(line);
 			if (!Engine.quit)
 				Engine.Quit();
-			PlayerPrefs.Save();
 			return 0;
 		}
 

@@ -659,11 +659,12 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
-		// As the application quits: every enabled behaviour of an active object gets OnApplicationQuit.
+		// As the application quits: every enabled behaviour of an active object gets OnApplicationQuit, then the prefs are written.
 		internal static void Quit()
 		{
 			quit = true;
 			Each("OnApplicationQuit", false);
+			PlayerPrefs.Save();
 		}
 
 		internal static int SceneIndex(string name) => scenes.FindIndex(s => s.name == name);

@@ -9,6 +9,7 @@ public class StartTests
 	{
 		using (Game game = new Game())
 		{
+			int from = PluginLog.entries.Count;
 			game.Start("Login");
 			game.Run("wait 1", "click UIRoot/LoginLogic/Button - Login", "wait 5");
 
@@ -19,6 +20,7 @@ public class StartTests
 			Assert.True(game.ServerLogged("login of user " + GVar.Instance.user.userID));
 			Assert.NotNull(GVar.Instance.playerBase.GetHQ());
 			Assert.Contains("UIRoot/Panel - TutorialGUI/TutorialText: [333333]Welcome, commander!", game.Screen());
+			Assert.Contains(PluginLog.entries.GetRange(from, PluginLog.entries.Count - from), entry => entry.StartsWith("PaySDK.onEvent MainID_LoginTime "));
 		}
 	}
 

@@ -199,6 +199,23 @@ public class TextTests
 	}
 
 	[Fact]
+	public void TheFirstStartAtHomeOfADaySendsTheDailyReportOnce()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			int from = PluginLog.entries.Count;
+			StartDevGame(game);
+			game.Start("Main");
+			game.Run("gui Continue local game", "wait 3");
+
+			string[] events = PluginLog.entries.Skip(from).ToArray();
+			Assert.Single(events, entry => entry.StartsWith("PaySDK.onEvent MainID_LoginCount "));
+			Assert.Contains("PaySDK.onEvent MainID_BuildingState HQ  0 1", events);
+			Assert.Equal(DateTime.Now.Date.ToString("yyyy-MM-dd"), PlayerPrefs.GetString(PlayerPrefsKeys.LastLoginDate));
+		}
+	}
+
+	[Fact]
 	public void TheIdleTipSuggestsTheCheapestBuildingAndItsButtonStartsIt()
 	{
 		using (Game game = new Game(withServer: false))
