@@ -431,7 +431,7 @@ public static class NetClient
 
 	/// <summary>
 	/// The player's alliance as the server keeps it. An answer to a join request (joined, rejected) or a kick ends
-	/// the pending request.
+	/// the pending request; a request accepted gives the alliance join bonus.
 	/// </summary>
 	private static void ApplyAlliance(UserInfo info, bool answered)
 	{
@@ -440,6 +440,7 @@ public static class NetClient
 		{
 			return;
 		}
+		bool joined = user.hasActiveAllianceJoinRequest && info.allianceId > 0;
 		user.allianceId = info.allianceId;
 		user.allianceName = info.allianceName ?? string.Empty;
 		user.allianceStatus = info.allianceStatus;
@@ -449,6 +450,10 @@ public static class NetClient
 		if (answered || info.allianceId > 0)
 		{
 			user.hasActiveAllianceJoinRequest = false;
+		}
+		if (joined)
+		{
+			user.ReceiveAllianceJoinBonus();
 		}
 	}
 

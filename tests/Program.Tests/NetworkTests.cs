@@ -162,6 +162,30 @@ public class NetworkTests
 	}
 
 	[Fact]
+	public void AJoinRequestTheLeaderAcceptsGivesTheAllianceJoinBonus()
+	{
+		using (Game game = new Game())
+		{
+			SignInPastTheTutorial(game);
+			using (OtherPlayer bea = new OtherPlayer("Bea"))
+			{
+				bea.Send(new Packet { type = PacketType.CreateAlliance, text = "Bees", banner = 1, frame = 1 });
+				bea.Next(PacketType.AllianceChanged);
+				game.Run("click UIRoot/GUIController/allianceParent");
+				Until(game, () => game.Screen("UIRoot/Panel - Alliance").Contains("Alliance 0/Label - Name: Bees"));
+				game.Run("click \"UIRoot/Panel - Alliance/NoAlliance/Alliances/Alliance 0/Button - Join\"", "wait 0.5");
+				Assert.Equal(0, GVar.Instance.user.allianceMoney);
+
+				bea.Command("AllianceAction", GVar.Instance.userId + ",3,0");
+				Until(game, () => GVar.Instance.user.allianceId > 0);
+				Assert.Equal(GVar.Instance.joinAllianceRewardAllianceMoney, GVar.Instance.user.allianceMoney);
+				Assert.Contains("You received " + GVar.Instance.joinAllianceRewardAllianceMoney + " alliance tokens!", game.Screen("UIRoot/GUIController/notificationParent"));
+				Assert.True(game.ServerLogged("ClaimAllianceJoinBonus 0"));
+			}
+		}
+	}
+
+	[Fact]
 	public void TheMainMenuSignsInWithTheSavedIdsOnceTheServerIsUpAndSavesTheIdsItGives()
 	{
 		using (Game game = new Game())
