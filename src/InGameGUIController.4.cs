@@ -886,12 +886,14 @@ public partial class InGameGUIController : MonoBehaviour
 		}
 		else if (levelUpSubMenu != null && GVar.Instance.playerBase.GetHQ() != null && GVar.Instance.playerBase.GetHQ().level > user.lastHqLevelUpLevel)
 		{
+			AddNewBuildingsAvailable(user.lastHqLevelUpLevel, GVar.Instance.playerBase.GetHQ().level, true);
 			user.lastHqLevelUpLevel = GVar.Instance.playerBase.GetHQ().level;
 			levelUpSubMenu.SetLevelUp(user.lastHqLevelUpLevel, true);
 			ChangeStateTo(InGameGUIState.LevelUp);
 		}
 		else if (levelUpSubMenu != null && GVar.Instance.GetExperienceLevel(user.xp) > user.lastLevelUpLevel)
 		{
+			AddNewBuildingsAvailable(user.lastLevelUpLevel, GVar.Instance.GetExperienceLevel(user.xp), false);
 			user.lastLevelUpLevel = GVar.Instance.GetExperienceLevel(user.xp);
 			levelUpSubMenu.SetLevelUp(user.lastLevelUpLevel, false);
 			ChangeStateTo(InGameGUIState.LevelUp);
@@ -1058,6 +1060,35 @@ public partial class InGameGUIController : MonoBehaviour
 	public void SetNewBuildingsBadge(int number)
 	{
 		SetBadge(newBuildingsBadge, newBuildingsBadgeNumber, number);
+	}
+
+	/// <summary>
+	/// What the levels after fromLevel up to toLevel open in the shop goes on its new-buildings badge: for the HQ
+	/// each type's higher cap, for experience the decorations of each decoration unlock level.
+	/// </summary>
+	private void AddNewBuildingsAvailable(int fromLevel, int toLevel, bool hqLevel)
+	{
+		GVar gVar = GVar.Instance;
+		for (int level = fromLevel + 1; level <= toLevel; level++)
+		{
+			if (!hqLevel && gVar.IsDecorationUnlockLevel(level))
+			{
+				gVar.user.AddNewBuildingsAvailable(gVar.GetDecorationsThatExperienceLevelOpens(level));
+			}
+			else if (hqLevel && level > 1)
+			{
+				Dictionary<BuildingType, byte> opened = new Dictionary<BuildingType, byte>(BuildingTypeComparer.Instance);
+				foreach (KeyValuePair<BuildingType, byte[]> caps in gVar.buildingMaximumAmount)
+				{
+					if (caps.Value[level - 1] > caps.Value[level - 2])
+					{
+						opened[caps.Key] = (byte)(caps.Value[level - 1] - caps.Value[level - 2]);
+					}
+				}
+				gVar.user.AddNewBuildingsAvailable(opened);
+			}
+		}
+		SetNewBuildingsBadge(gVar.user.GetTotalNewBuildingsAvailable());
 	}
 
 	/// <summary>

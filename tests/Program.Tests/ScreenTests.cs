@@ -98,6 +98,29 @@ public class ScreenTests
 	}
 
 	[Fact]
+	public void AnHqUpgradeAndAnXpLevelPutWhatTheyOpenOnTheShopsNewBuildingsBadge()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			User user = GVar.Instance.user;
+			BuildingBase hq = GVar.Instance.playerBase.GetHQ();
+			user.coins += hq.GetUpgradeCost().amount;
+			Assert.Equal(ActionResult.Ok, hq.Upgrade());
+			hq.upgradeCompletedTime = GVar.Instance.timestamp;
+			game.Run("wait 0.5");
+			Assert.Contains("New buildings available: 8", game.Screen("UIRoot/Panel - LevelUp"));
+			game.Run("click \"UIRoot/Panel - LevelUp/Button - OK\"", "wait 0.5");
+			UILabel badge = Player.Find("UIRoot/GUIController/newBuildingsBadgeNumber").GetComponent<UILabel>();
+			Assert.Equal("8", badge.text);
+
+			user.GiveXp(GVar.Instance.GetExperienceLevelAmount(3));
+			game.Run("wait 0.5");
+			Assert.Equal("34", badge.text);
+		}
+	}
+
+	[Fact]
 	public void TheShopBuysCoinsAndAShieldWithMedalsAndRefusesPastTheStorageAndTheCooldown()
 	{
 		using (Game game = new Game(withServer: false))
