@@ -178,8 +178,8 @@ public partial class InGameGUIController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Back at the own base: reopen what a visit left, tell about attacks while away, remind of
-	/// the month card and of an expired one.
+	/// Back at the own base: reopen what a visit left, show the day's in-game tip, tell about
+	/// attacks while away, remind of the month card and of an expired one.
 	/// </summary>
 	private void DoStartAtHome()
 	{
@@ -199,6 +199,7 @@ public partial class InGameGUIController : MonoBehaviour
 		{
 			return;
 		}
+		GVar.Instance.user.CheckAdditionalIngameTipsAndShowIfNeeded();
 		if (CountUncheckedDefences() > 0)
 		{
 			ShowMessageDialog();

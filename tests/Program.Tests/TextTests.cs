@@ -253,6 +253,27 @@ public class TextTests
 	}
 
 	[Fact]
+	public void AnInGameTipShowsAtTheStartAtHomeFromHqLevelThreeOnceADay()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			Assert.Empty(GVar.Instance.user.alreadyShownInGameTips);
+			GVar.Instance.playerBase.GetHQ().level = 3;
+			GVar.Instance.saveSystem.Save(false);
+			game.Start("Main");
+			game.Run("gui Continue local game", "wait 3");
+			Assert.Equal(new[] { AdditionalInGameTip.NotInAlliance }, GVar.Instance.user.alreadyShownInGameTips);
+			Assert.Contains("TutorialText: Join an [cc4c0d]alliance[333333] in the Alliance Center.", game.Screen("UIRoot/Panel - TutorialGUI"));
+
+			GVar.Instance.saveSystem.Save(false);
+			game.Start("Main");
+			game.Run("gui Continue local game", "wait 3");
+			Assert.Single(GVar.Instance.user.alreadyShownInGameTips);
+		}
+	}
+
+	[Fact]
 	public void FinishingABuildingGivesXpThatTheHudShowsAsBarAndLevel()
 	{
 		using (Game game = new Game(withServer: false))
