@@ -85,7 +85,8 @@ public static class GameStart
 		guiCamera.gameObject.AddComponent<UICamera>();
 		Add<ResourceGUI>("ResourceGUI", null, "ResourceGUI").guiCamera = guiCamera;
 		Add<SceneChangeCircleAnimation>("SceneChange", root).speed = 2f;
-		Add<UIPanel>("BuildingSprites", root, "BuildingSpritesPanel");
+		// The hint bubbles' template holds its text: a bubble hides by hiding its children.
+		Add<UILabel>("BuildingText", Child("Building bubble", Add<UIPanel>("BuildingSprites", root, "BuildingSpritesPanel").transform));
 		// The task guide finds its label under its parent, the UI root.
 		Add<ShowInfo>("TaskGuide", root);
 

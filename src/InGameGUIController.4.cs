@@ -1884,6 +1884,11 @@ public partial class InGameGUIController : MonoBehaviour
 		{
 			ControllerHelper.soundManager.PlaySFX(building.buildingType, SoundManager.SoundType.BuildBuilding);
 		}
+		if (building.buildingType == BuildingType.Reserve)
+		{
+			// Its bubble asks once for the defence unit to pick.
+			GVar.Instance.user.AddIdForOneTimeBubbleList(building.id);
+		}
 		GVar.Instance.user.RemoveNewBuildingAmount(building.buildingType);
 		SetNewBuildingsBadge(GVar.Instance.user.GetTotalNewBuildingsAvailable());
 		startNoActionTimer();

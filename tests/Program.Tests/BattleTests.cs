@@ -277,6 +277,28 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ABuiltReservesBubbleAsksForItsDefenceUnitUntilItsScreenIsOpened()
+	{
+		using (Game game = LocalGame())
+		{
+			GVar.Instance.playerBase.GetHQ().level = 2;
+			GVar.Instance.user.lastHqLevelUpLevel = 2;
+			game.Run("click UIRoot/GUIController/shopButton", "wait 1", "click " + Shop + "tabletCategoriesScroll/UIGrid/Category 2/Bot/Select 4", "wait 1",
+				"click " + Shop + "Scroll - Tablet items/UIGrid/Shop 02/Bot/front/Buy 15", "wait 1", "send TouchClicker TouchMapCell 14,14", Ok, "wait 1");
+			BuildingBase reserve = GVar.Instance.playerBase.GetLatestAddedBuilding();
+			Assert.Equal(BuildingType.Reserve, reserve.buildingType);
+			string bubble = "UIRoot/BuildingSprites/Building bubble " + reserve.id;
+			reserve.buildingCompletedTime = GVar.Instance.timestamp;
+			game.Run("wait 1");
+			Assert.Contains("BuildingText: Pick a defender!", game.Screen(bubble));
+
+			game.Run("send TouchClicker TouchMapCell 13,13", "wait 1", "click \"UIRoot/GUIController/ContextMenu/Button - Context 2\"", "wait 1",
+				"click \"" + Defence + "Button - Close\"", "wait 1", "send TouchClicker TouchMapCell 40,40", "wait 1");
+			Assert.Equal(string.Empty, game.Screen(bubble));
+		}
+	}
+
+	[Fact]
 	public void TheRandomOpponentSearchWantsItsPriceAndWithNoOtherPlayerFindsNoneAndCostsNothing()
 	{
 		using (Game game = new Game())
