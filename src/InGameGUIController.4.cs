@@ -145,6 +145,9 @@ public partial class InGameGUIController : MonoBehaviour
 		updateVipIcon();
 		SetNewBuildingsBadge(GVar.Instance.user.GetTotalNewBuildingsAvailable());
 		SetEditorBadgeNumber(GVar.Instance.user.CountEditorBadgeNumber());
+		// The battle log keeps the latest attacks and defences.
+		GVar.Instance.user.ForceCleanBattleLogAttackMessagesIfNeeded();
+		GVar.Instance.user.ForceCleanBattleLogDefenceMessagesIfNeeded();
 		SetBadge(logBadge, logBadgeNumber, CountUncheckedDefences());
 		if (GVar.Instance.user.lastLevelUpLevel <= 0)
 		{

@@ -500,4 +500,26 @@ public class ScreenTests
 			Assert.Contains("Entries/Entry 1/Label - Loot: 300[coins]", game.Screen("UIRoot/Panel - AttackDefenceLog"));
 		}
 	}
+
+	[Fact]
+	public void TheBattleLogKeepsTheLatestTenAttacksAndTenDefencesWhenTheGameStarts()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			User user = GVar.Instance.user;
+			for (int i = 0; i < 12; i++)
+			{
+				user.battleLog.Add(new BattleLogEntry { attackerName = "Raid " + i, defenderId = user.userID, attackerId = 50, isCheckedInMessageLog = true });
+				user.battleLog.Add(new BattleLogEntry { defenderName = "Target " + i, attackerId = user.userID, defenderId = 50 });
+			}
+			GVar.Instance.saveSystem.Save(false);
+
+			game.Start("Main");
+			game.Run("gui Continue local game", "wait 3");
+			Assert.Equal(20, GVar.Instance.user.battleLog.Count);
+			Assert.Equal("Raid 2", GVar.Instance.user.battleLog[0].attackerName);
+			Assert.Equal("Target 2", GVar.Instance.user.battleLog[1].defenderName);
+		}
+	}
 }
