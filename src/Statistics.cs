@@ -196,18 +196,14 @@ public static class Statistics {
 	                if (t!= Base.BuildingType.NONE)
 	                {
 	                    sendSuc(MainID_BuildingState, t.ToString(), strState);
-	                    // Keyed by the type of the run that just ended, while the value comes from
-	                    // the first building of the next type. A type appearing twice would make
-	                    // Add throw.
-	                    state.Add(t.ToString(),GVar.Instance.playerBase.baseBuildings[i].level+ "-" +GVar.Instance.playerBase.baseBuildings[i].level);
+	                    // Keyed by the type of the run that just ended, with that run's lowest and
+	                    // highest levels, e.g. "1-4". A type appearing twice would make Add throw.
+	                    state.Add(t.ToString(),strState.Split('|')[0]+ "-" +GVar.Instance.playerBase.baseBuildings[i - 1].level);
 	                }
 	                t = GVar.Instance.playerBase.baseBuildings[i].buildingType;
 	                strState = string.Empty + GVar.Instance.playerBase.baseBuildings[i].level;
 	            }
 	        }
-            // The dictionary never gets the last type, because entries are only added when the
-            // type changes.
-            TalkingDataGA.OnEvent(MainID_BuildingState, state);
 	        
 	        
 	        // Flushes the final run, which no type change inside the loop reaches. An empty
@@ -215,7 +211,9 @@ public static class Statistics {
 	        if (t != Base.BuildingType.NONE)
 	        {
 	            sendSuc(MainID_BuildingState, t.ToString(), strState);
+	            state.Add(t.ToString(),strState.Split('|')[0]+ "-" +GVar.Instance.playerBase.baseBuildings[count - 1].level);
 	        }
+	        TalkingDataGA.OnEvent(MainID_BuildingState, state);
 	
 	
 	        int LoginCount = PlayerPrefs.GetInt(PlayerPrefsKeys.LoginCount, 0);

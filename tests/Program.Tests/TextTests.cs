@@ -216,6 +216,19 @@ public class TextTests
 	}
 
 	[Fact]
+	public void TheDailyReportGivesTalkingDataEveryBuildingTypeWithItsLevels()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			GVar.Instance.playerBase.GetHQ().level = 2;
+			int from = PluginLog.entries.Count;
+			Statistics.sendStateEveryday();
+			Assert.Contains("TalkingDataGA.OnEvent MainID_BuildingState {ConstructionYard=1-1,HQ=2-2,AllianceBuilding=1-1}", PluginLog.entries.Skip(from));
+		}
+	}
+
+	[Fact]
 	public void TheIdleTipSuggestsTheCheapestBuildingAndItsButtonStartsIt()
 	{
 		using (Game game = new Game(withServer: false))
