@@ -278,7 +278,7 @@ public partial class GVar
 		{
 			num = 2;
 			GVar.Instance.user.currentSpecialOfferId = 1;
-			GVar.Instance.user.alreadyUsedSpecialOffer = false;
+			GVar.Instance.user.alreadyUsedSpecialOffer = true;
 			flag = false;
 		}
 		switch (iapBundleId)

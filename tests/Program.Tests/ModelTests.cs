@@ -541,6 +541,22 @@ public class ModelTests
 	}
 
 	[Fact]
+	public void TheOneTimeOfferDoublesOnlyTheFirstMedalPack()
+	{
+		using (Game game = DevGame())
+		{
+			DateTime now = GVar.Instance.timestamp;
+			Me.currentSpecialOfferId = 1;
+			Me.currentSpecialOfferStartTime = now;
+			Me.currentSpecialOfferLengthHours = 24;
+			GVar.Instance.AddMedalsToPlayer("Medal1", Me.IsOneTimeOfferOn(now));
+			Assert.Equal(420, Me.medals);
+			GVar.Instance.AddMedalsToPlayer("Medal1", Me.IsOneTimeOfferOn(now));
+			Assert.Equal(480, Me.medals);
+		}
+	}
+
+	[Fact]
 	public void ContinueLocalGameLoadsTheSavedBaseBack()
 	{
 		using (Game game = DevGame())
