@@ -966,9 +966,8 @@ public class FinishWithMedalsPopup : SubMenuBase
 
     /// <summary>
     /// Picks the smallest medal bundle that covers the shortfall. It returns the first index whose
-    /// medal amount is strictly greater than MedalsNeed, and falls back to the largest bundle. With
-    /// bundles of 100, 500 and 1200 medals, a need of 300 picks index 1, and a need of exactly 500
-    /// picks index 2 because the test is strict.
+    /// medal amount is at least MedalsNeed, and falls back to the largest bundle. With bundles of
+    /// 100, 500 and 1200 medals, a need of 300 or of exactly 500 picks index 1.
     /// </summary>
     private int getBuyId() {
 
@@ -976,7 +975,7 @@ public class FinishWithMedalsPopup : SubMenuBase
         
         for(int i=0;i<count;i++) {
             
-            if(MedalsNeed < GVar.Instance.medalsInIAP[i]) {
+            if(MedalsNeed <= GVar.Instance.medalsInIAP[i]) {
 
                 return i;
             }

@@ -160,6 +160,26 @@ public class ScreenTests
 	}
 
 	[Fact]
+	public void TooFewMedalsOfferTheSmallestMedalPackThatCoversWhatIsMissing()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			StartDevGame(game);
+			PluginLog.entries.Clear();
+			GVar.Instance.user.medals = 39;
+			OpenShop(game, "3/Bot/Select 6");
+			game.Run("click \"" + Cards + "Shop 02 03/Bot/front/Buy 3\"", "wait 0.5");
+			Assert.Contains("bodyTextLabel: For 30.00 you get 330[medals]. Visit the shop?", game.Screen(Popup));
+
+			GVar.Instance.user.medals = 40;
+			game.Run("click \"" + Cards + "Shop 02 03/Bot/front/Buy 3\"", "wait 0.5");
+			Assert.Contains("bodyTextLabel: For 6.00 you get 60[medals]. Visit the shop?", game.Screen(Popup));
+			game.Run(PopupOk, "wait 0.5");
+			Assert.Contains("PaySDK.Pay Medal1", PluginLog.entries);
+		}
+	}
+
+	[Fact]
 	public void AMedalPackTheBillingAnswersUnpaidAddsNoMedalsAndEndsTheWait()
 	{
 		using (Game game = new Game(withServer: false))
