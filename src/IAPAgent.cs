@@ -212,6 +212,7 @@ public static class IAPAgent {
 			shouldWeShowIapValidationFailed = true;	
 		}
 		isPurchaseHappening = false;
+		ResetNetclientWaiting();
 	}
 	
 	public static void StartConsume() 

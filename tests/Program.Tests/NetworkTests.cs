@@ -186,6 +186,24 @@ public class NetworkTests
 	}
 
 	[Fact]
+	public void AfterAMedalPackTheServerRefusesTheGameKeepsSavingItsState()
+	{
+		using (Game game = new Game())
+		{
+			SignInPastTheTutorial(game);
+			PaySDK.testPurchasesSucceed = true;
+			game.Run("click UIRoot/GUIController/shopButton", "wait 0.5", "click \"UIRoot/Panel - Shop/tabletCategoriesScroll/UIGrid/Category 1/Top/Select 1\"", "wait 0.5",
+				"click \"UIRoot/Panel - Shop/Scroll - Tablet items/UIGrid/Shop 03 04/Top/front/Buy 3\"");
+			Assert.True(game.ServerLogged("(Medal1): not validated"));
+			game.Run("wait 0.5");
+			int saves = game.ServerLog.Count(line => line.Contains("state of user 1 kept"));
+			GVar.Instance.user.coins -= 1;
+			game.Run("quit");
+			Until(game, () => game.ServerLog.Count(line => line.Contains("state of user 1 kept")) > saves, 2f);
+		}
+	}
+
+	[Fact]
 	public void TheMainMenuSignsInWithTheSavedIdsOnceTheServerIsUpAndSavesTheIdsItGives()
 	{
 		using (Game game = new Game())
