@@ -105,7 +105,7 @@ public static class LocalizationHelper
 		return string.Format(TextManager.GetText("SHOP_SHIELD_NAME"), GVar.Instance.GetBuyableShieldDuration(itemNumber));
 	}
 
-	/// <summary>The shop's speed-up item (0 build, 1 gold, 2 steel).</summary>
+	/// <summary>The shop's speed-up item (0 build, 1 steel, 2 gold, as ShopSubMenu orders them).</summary>
 	public static string GetLocaliszedBuyableSpeedName(int itemNumber)
 	{
 		return TextManager.GetText("SHOP_SPEED_NAME_" + itemNumber);

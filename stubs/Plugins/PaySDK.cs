@@ -43,7 +43,7 @@ public static class PaySDK
 	/// </summary>
 	public static bool testPurchasesSucceed;
 
-	private static readonly string[] speedItems = { "BuildSpeedUp", "GoldSpeedUp", "SteelSpeedUp" };
+	private static readonly string[] speedItems = { "BuildSpeedUp", "SteelSpeedUp", "GoldSpeedUp" };
 	private static readonly Dictionary<string, double> prices = new Dictionary<string, double>
 	{
 		{ "Medal1", 6 }, { "Medal2", 30 }, { "Medal3", 68 }, { "Medal4", 128 }, { "Medal5", 328 }, { "Medal6", 648 },
