@@ -70,6 +70,17 @@ public sealed class Game : IDisposable
 		return output.GetStringBuilder().ToString(from, output.GetStringBuilder().Length - from);
 	}
 
+	/// <summary>Runs frames until done, for up to ten seconds of game time (the server answers in wall-clock time); fails when not done.</summary>
+	public void Until(Func<bool> done)
+	{
+		for (int i = 0; i < 100 && !done(); i++)
+		{
+			Thread.Sleep(30);
+			Run("wait 0.1");
+		}
+		Assert.True(done());
+	}
+
 	/// <summary>What the screen shows under the path (or all of it), one "path: text" line each.</summary>
 	public string Screen(string path = null)
 	{

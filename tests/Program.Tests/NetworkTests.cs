@@ -71,14 +71,14 @@ public class NetworkTests
 			NetClient.SendCommand("InGameTipShowed", 1);
 			NetClient.SendCommand("InGameTipShowed", 2);
 			Assert.Equal(new[] { first, first + 1 }, NetClient.backupContainerOrderNumbers);
-			Until(game, () => NetClient.backupContainerOrderNumbers.Count == 0);
+			game.Until(() => NetClient.backupContainerOrderNumbers.Count == 0);
 			Assert.True(game.ServerLogged("#" + first + " InGameTipShowed 1"));
 			Assert.True(game.ServerLogged("#" + (first + 1) + " InGameTipShowed 2"));
 
 			link.Cut(() => NetClient.SendCommand("InGameTipShowed", 3));
 			Assert.Equal(new[] { first + 2 }, NetClient.backupContainerOrderNumbers);
 			string resent = "#" + (first + 2) + " InGameTipShowed 3";
-			Until(game, () => game.ServerLog.Any(line => line.Contains(resent)) && NetClient.backupContainerOrderNumbers.Count == 0, 3f);
+			game.Until(() => game.ServerLog.Any(line => line.Contains(resent)) && NetClient.backupContainerOrderNumbers.Count == 0);
 
 			List<string> log = game.ServerLog.ToList();
 			Assert.InRange(log.FindIndex(line => line.EndsWith("login of user 1 (reconnect)")), 0, log.FindIndex(line => line.Contains(resent)));
@@ -99,10 +99,10 @@ public class NetworkTests
 				ChatMessage line = bea.Next(PacketType.Chat).chat;
 				Assert.Equal(GVar.Instance.userId, line.id);
 				Assert.Equal("Hello Bea", line.message);
-				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Message 00001 1/Label - Message: Hello Bea"));
+				game.Until(() => game.Screen("UIRoot/Panel - Chat").Contains("Message 00001 1/Label - Message: Hello Bea"));
 
 				bea.Send(new Packet { type = PacketType.Chat, chat = new ChatMessage("Bea", 0, string.Empty, 0, "Hi there") });
-				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Message 00002 2/Label - Message: Hi there"));
+				game.Until(() => game.Screen("UIRoot/Panel - Chat").Contains("Message 00002 2/Label - Message: Hi there"));
 				Assert.Contains("Message 00002 2/Label - PlayerName: [ff991a]Bea", game.Screen("UIRoot/Panel - Chat"));
 
 				game.Run("wait 0.5", "click UIRoot/Panel - Chat/Message 00002 2/InfoButton", "wait 0.5", "click UIRoot/Panel - Chat/playerContextMenu/Button - Report", "wait 0.5");
@@ -113,7 +113,7 @@ public class NetworkTests
 				bea.Send(new Packet { type = PacketType.Chat, chat = new ChatMessage("Bea", 0, string.Empty, 0, "Still here") });
 				Assert.True(game.ServerLogged("Still here"));
 				game.Run("type \"UIRoot/Panel - Chat/Chat Input\" Bye");
-				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Label - Message: Bye"));
+				game.Until(() => game.Screen("UIRoot/Panel - Chat").Contains("Label - Message: Bye"));
 				Assert.DoesNotContain("Still here", game.Screen("UIRoot/Panel - Chat"));
 			}
 		}
@@ -126,7 +126,7 @@ public class NetworkTests
 		{
 			SignInPastTheTutorial(game);
 			NetClient.SendCreateAllianceCommand("Testers", 1, 1);
-			Until(game, () => GVar.Instance.user.allianceId > 0);
+			game.Until(() => GVar.Instance.user.allianceId > 0);
 			long alliance = GVar.Instance.user.allianceId;
 			using (OtherPlayer bea = new OtherPlayer("Bea"))
 			using (OtherPlayer cid = new OtherPlayer("Cid"))
@@ -134,7 +134,7 @@ public class NetworkTests
 				bea.Command("AllianceAction", alliance + ",1,0");
 				cid.Command("AllianceAction", alliance + ",1,0");
 				game.Run("click UIRoot/GUIController/chatButton");
-				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Message 00001 1/Label - PlayerName: [ff991a]Cid"));
+				game.Until(() => game.Screen("UIRoot/Panel - Chat").Contains("Message 00001 1/Label - PlayerName: [ff991a]Cid"));
 				Assert.Contains("Message 00000 0/SeparateLine/Button - Donate/Label: Accept", game.Screen("UIRoot/Panel - Chat"));
 
 				game.Run("click UIRoot/Panel - Chat/Message 00000 0/SeparateLine/Button - Donate", "wait 0.5",
@@ -150,12 +150,12 @@ public class NetworkTests
 
 				GVar.Instance.playerBase.addUnitSlot(1, UnitBase.UnitType.Rifleman, 5, GVar.Instance.playerBase.GetHQ().id);
 				bea.Send(new Packet { type = PacketType.AllianceChat, chat = new ChatMessage("Bea", 0, string.Empty, 0, string.Empty) { specialMessageType = 1 } });
-				Until(game, () => game.Screen("UIRoot/Panel - Chat").Contains("Message 00003 3/SeparateLine/Button - Donate/Label: Donate"));
+				game.Until(() => game.Screen("UIRoot/Panel - Chat").Contains("Message 00003 3/SeparateLine/Button - Donate/Label: Donate"));
 				game.Run("click UIRoot/Panel - Chat/Message 00003 3/SeparateLine/Button - Donate", "wait 0.5",
 					"click UIRoot/Panel - Chat/donateParent/UnitSlot 1/Button - Select", "wait 0.5", "click UIRoot/Panel - Chat/donateParent/actualDonateButton");
 
 				Assert.True(game.ServerLogged("donation of user " + GVar.Instance.userId + " (slot 1, unit " + (int)UnitBase.UnitType.Rifleman + ") to user " + bea.userId + ": done"));
-				Until(game, () => GVar.Instance.playerBase.GetUnitTypeInSlot(1) == UnitBase.UnitType.NONE);
+				game.Until(() => GVar.Instance.playerBase.GetUnitTypeInSlot(1) == UnitBase.UnitType.NONE);
 				Assert.Equal(GVar.Instance.GetDonateAllianceMoneyAmount(UnitBase.UnitType.Rifleman), GVar.Instance.user.allianceMoney);
 			}
 		}
@@ -172,12 +172,13 @@ public class NetworkTests
 				bea.Send(new Packet { type = PacketType.CreateAlliance, text = "Bees", banner = 1, frame = 1 });
 				bea.Next(PacketType.AllianceChanged);
 				game.Run("click UIRoot/GUIController/allianceParent");
-				Until(game, () => game.Screen("UIRoot/Panel - Alliance").Contains("Alliance 0/Label - Name: Bees"));
+				game.Until(() => game.Screen("UIRoot/Panel - Alliance").Contains("Alliance 0/Label - Name: Bees"));
 				game.Run("click \"UIRoot/Panel - Alliance/NoAlliance/Alliances/Alliance 0/Button - Join\"", "wait 0.5");
+				Assert.True(game.ServerLogged("AllianceAction "));
 				Assert.Equal(0, GVar.Instance.user.allianceMoney);
 
 				bea.Command("AllianceAction", GVar.Instance.userId + ",3,0");
-				Until(game, () => GVar.Instance.user.allianceId > 0);
+				game.Until(() => GVar.Instance.user.allianceId > 0);
 				Assert.Equal(GVar.Instance.joinAllianceRewardAllianceMoney, GVar.Instance.user.allianceMoney);
 				Assert.Contains("You received " + GVar.Instance.joinAllianceRewardAllianceMoney + " alliance tokens!", game.Screen("UIRoot/GUIController/notificationParent"));
 				Assert.True(game.ServerLogged("ClaimAllianceJoinBonus 0"));
@@ -199,7 +200,7 @@ public class NetworkTests
 			int saves = game.ServerLog.Count(line => line.Contains("state of user 1 kept"));
 			GVar.Instance.user.coins -= 1;
 			game.Run("quit");
-			Until(game, () => game.ServerLog.Count(line => line.Contains("state of user 1 kept")) > saves, 2f);
+			game.Until(() => game.ServerLog.Count(line => line.Contains("state of user 1 kept")) > saves);
 		}
 	}
 
@@ -222,7 +223,7 @@ public class NetworkTests
 			Assert.False(ControllerHelper.resourceGUI.isDelayedStartRun());
 
 			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", up);
-			Until(game, () => ControllerHelper.resourceGUI.isDelayedStartRun(), 5f);
+			game.Until(() => ControllerHelper.resourceGUI.isDelayedStartRun());
 			Assert.True(game.ServerLogged("new account 1"));
 			Assert.Equal(1, GVar.Instance.userId);
 			Assert.Equal("1", PlayerPrefs.GetString(PlayerPrefsKeys.userId));
@@ -299,19 +300,6 @@ public class NetworkTests
 		SignIn(game);
 		GVar.Instance.user.tutorial.tutorialStatus = TutorialStatus.Finished;
 		game.Run("wait 1.5");
-	}
-
-	/// <summary>
-	/// Runs frames until done, for up to that much game time (the server answers in wall-clock time); fails when not done.
-	/// </summary>
-	private static void Until(Game game, Func<bool> done, float seconds = 10f)
-	{
-		for (int i = 0; i < seconds * 10 && !done(); i++)
-		{
-			Thread.Sleep(30);
-			game.Run("wait 0.1");
-		}
-		Assert.True(done());
 	}
 
 	/// <summary>

@@ -208,9 +208,8 @@ public class ScreenTests
 			game.Run("click \"" + Cards + "Shop 03 04/Top/front/Buy 3\"", "wait 0.5");
 
 			Assert.True(game.ServerLogged("(Medal1): not validated"));
-			game.Run("wait 0.5");
+			game.Until(() => !IAPAgent.IsPurchaseHappening());
 			Assert.Equal(300, GVar.Instance.user.medals);
-			Assert.False(IAPAgent.IsPurchaseHappening());
 		}
 	}
 
