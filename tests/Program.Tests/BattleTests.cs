@@ -189,7 +189,7 @@ public class BattleTests
 			NetClient.SendCreateAllianceCommand("Raiders", 1, 1);
 			game.Run("click UIRoot/Panel - Alliance/Button - Close");
 			User user = GVar.Instance.user;
-			Until(game, () => user.allianceId > 0);
+			game.Until(() => user.allianceId > 0);
 			user.allianceWarId = 1;
 			user.currentWarEndTime = GVar.Instance.timestamp.AddHours(1);
 			game.Run("click UIRoot/GUIController/battleButton", "wait 1", "click " + FindMatch + "allianceAttackButton", "wait 3");
