@@ -99,6 +99,7 @@ public static class GameStart
 			Child("Sprite", button.transform);
 		}
 		ScreensIn(gui, root);
+		ExitDialog(root, gui).name = "Panel - Exit Confirmation";
 	}
 
 	/// <summary>
@@ -187,6 +188,8 @@ public static class GameStart
 			WidgetsIn(menu, menu.targetParent.transform);
 		}
 		spItem.slider_Time.foregroundWidget = Add<UISprite>("Foreground", spItem.slider_Time.transform);
+		// The bag's quantity dialog opens on its use button.
+		bag.dlg_useItem.SetActive(false);
 		ButtonsOfScreens(gui);
 	}
 
@@ -279,7 +282,7 @@ public static class GameStart
 		Buttons(gui, gui.GetComponent<AnnouncementSubMenu>().targetParent, "Button - X=CloseAndClaimIfNeeded", "Outside - X=CloseAndClaimIfNeeded",
 			"GiftParent/Button - Claim=CloseAndClaimIfNeeded");
 		Buttons(gui, gui.GetComponent<NoActionTipsSubMenu>().targetParent, "NoActionTips/Button - Claim=BuildOnNoActionTips",
-			"NoActionTips/Button - No more=NoMoreShowNoActionTips");
+			"NoActionTips/Button - No more=NoMoreShowNoActionTips", "NoActionTips/Button - Close=closeNoActionTips");
 		Buttons(gui, gui.GetComponent<TutorialGUI>().nameInputPopup, "ConfirmButton=NameConfirmClicked", "ChangeButton=NameChangeClicked");
 	}
 
@@ -363,7 +366,7 @@ public static class GameStart
 		return root;
 	}
 
-	/// <summary>The quit dialog of the menus: "Button - Claim" quits, "Button - Cancel" closes it.</summary>
+	/// <summary>The quit dialog of the menus and the game scene: "Button - Claim" quits, "Button - Cancel" closes it.</summary>
 	static GameObject ExitDialog(Transform parent, Component logic)
 	{
 		GameObject dialog = Child("Panel - Exit", parent).gameObject;

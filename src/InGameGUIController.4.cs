@@ -620,6 +620,101 @@ public partial class InGameGUIController : MonoBehaviour
 	}
 	#endregion
 
+	#region Back key and exit
+	/// <summary>
+	/// The back key: the tutorial's tip, the chat, the shop, the bag and the idle tip go back or close as their own
+	/// handlers do, another screen as its close button does; the basic HUD opens or closes the exit confirmation.
+	/// </summary>
+	private void BackButtonPressed()
+	{
+		if (tutorialSubMenu != null && tutorialSubMenu.targetParent.activeSelf)
+		{
+			tutorialSubMenu.HandleAndroidBackButton();
+		}
+		else if (chatMenuVisible)
+		{
+			chatSubMenu.CloseChatSubMenu();
+		}
+		else if (currentState == InGameGUIState.Shop)
+		{
+			shopSubMenu.HandleAndroidBackButton();
+		}
+		else if (currentState == InGameGUIState.BagMenu)
+		{
+			BagMenu.BackButton();
+		}
+		else if (currentState == InGameGUIState.NoActionTips)
+		{
+			NoActionTips.closeNoActionTips();
+		}
+		else if (currentState == InGameGUIState.Basic)
+		{
+			if (bShowSpExit)
+			{
+				HideExit();
+			}
+			else
+			{
+				ShowExit();
+			}
+		}
+		else if (IsModalState(currentState) && GetSubMenuOfState(currentState) != null)
+		{
+			foreach (Transform child in GetSubMenuOfState(currentState).targetParent.transform)
+			{
+				if (child.name == "Button - Close" || child.name == "Button - X" || child.name == "Button - OK")
+				{
+					child.SendMessage("OnClick");
+					return;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// The exit confirmation, its texts set the first time; the channel SDK's own exit dialog, when it has one,
+	/// stands in for it.
+	/// </summary>
+	private void ShowExit()
+	{
+		bShowSpExit = true;
+		if (!PaySDK.showExit() && androidExitDialog != null)
+		{
+			if (!isQuitDialogSetupDone)
+			{
+				string[] texts = { "Label - Topic", TextManager.GetText("CONFIRM_EXIT_TOPIC").ToUpper(), "Label - Body", TextManager.GetText("CONFIRM_EXIT_DESCRIPTION"),
+					"Button - Claim/Label", TextManager.GetText("BUTTON_EXIT") };
+				for (int i = 0; i < texts.Length; i += 2)
+				{
+					UILabel label = androidExitDialog.transform.Find(texts[i]).GetComponent<UILabel>();
+					GUIHelper.ChangeToAsianFontIfNeeded(label, asianFontLoader.LoadCorrectAsianFont());
+					label.text = texts[i + 1];
+				}
+				isQuitDialogSetupDone = true;
+			}
+			androidExitDialog.SetActive(true);
+		}
+	}
+
+	public void HideExit()
+	{
+		bShowSpExit = false;
+		if (androidExitDialog != null)
+		{
+			androidExitDialog.SetActive(false);
+		}
+	}
+
+	/// <summary>
+	/// Exit on the confirmation: the analytics session ends before the game quits.
+	/// </summary>
+	public void onExit()
+	{
+		TalkingDataGA.OnEnd();
+		Application.Quit();
+	}
+	#endregion
+
 	#region Popups and notices
 	public void ShowFinishWithMedalsPopup(bool withAnimation)
 	{
@@ -805,6 +900,10 @@ public partial class InGameGUIController : MonoBehaviour
 		if (!isDelayedStartDone)
 		{
 			return;
+		}
+		if (Input.GetKeyDown(KeyCode.Escape) && GUIHelper.IsGoodClickTimeFor(ref lastBackButtonClickTime))
+		{
+			BackButtonPressed();
 		}
 
 		UpdateHudResources();

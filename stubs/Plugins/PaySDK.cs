@@ -1,4 +1,5 @@
-// Stands in for the channel's sign-in and billing SDK: signs in a local player; every payment answers unpaid.
+// Stands in for the channel's sign-in and billing SDK: signs in a local player; every payment answers unpaid; the version
+// check answers from the GAME_LATEST_VERSION setting.
 using System;
 using System.Collections.Generic;
 
@@ -16,6 +17,9 @@ public static class PaySDK
 	/// The redeem reply the stand-in gives, as User.pauchaseRedeem parses it: an unknown item, so a failed redeem.
 	/// </summary>
 	public const string RedeemFailed = "Fail|0";
+
+	// The game's version, as the SDK gives it.
+	public const string Version = "1.0";
 
 	public const int SpeedItemCount = 3;
 	public const int MedalItemCount = 6;
@@ -59,11 +63,14 @@ public static class PaySDK
 		case MSG_ID_GetChannelID:
 			return "1000";
 		case MSG_ID_CheckVersion:
-			return "0";
+			// The channel's latest version (GAME_LATEST_VERSION, "forced" after it for a forced update): another than
+			// this game's asks for an update, "1" forced, "2" optional; no setting, no update.
+			string[] latest = (Environment.GetEnvironmentVariable("GAME_LATEST_VERSION") ?? string.Empty).Split(' ');
+			return latest[0].Length == 0 || latest[0] == Version ? "0" : latest.Length > 1 && latest[1] == "forced" ? "1" : "2";
 		case MSG_ID_GetPackageName:
 			return "local.game";
 		case MSG_ID_GetVer:
-			return "1.0";
+			return Version;
 		case MSG_ID_GetAccessID:
 			return "0";
 		case MSG_ID_Exchange:

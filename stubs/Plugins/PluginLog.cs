@@ -1,4 +1,5 @@
-// Record shared by the SDK stand-ins: each call an analytics, ads, age-gate, offers or pay SDK gets, one entry a call.
+// Record shared by the SDK stand-ins: each call an analytics, ads, age-gate, offers or pay SDK gets, one entry a call,
+// also written to the game's log (standard error), one line each.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -21,7 +22,9 @@ public static class PluginLog
 			else
 				parts.Add("" + arg);
 		}
+		string line = string.Join(" ", parts);
 		lock (entries)
-			entries.Add(string.Join(" ", parts));
+			entries.Add(line);
+		UnityEngine.Debug.Log(line.Replace('\n', ' '));
 	}
 }

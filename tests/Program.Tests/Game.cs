@@ -32,6 +32,7 @@ public sealed class Game : IDisposable
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder + Path.DirectorySeparatorChar);
 		int port = FreePort();
 		Environment.SetEnvironmentVariable("GAME_SERVER_PORT", port.ToString());
+		Environment.SetEnvironmentVariable("GAME_LATEST_VERSION", null);
 		if (withServer)
 		{
 			server = StartServer(port);

@@ -236,16 +236,16 @@ public class NetworkTests
 	{
 		using (Game game = new Game(withServer: false))
 		{
+			// The channel's latest version, given to the SDK stand-in, makes MainNew.CheckVersion open the dialog.
+			Environment.SetEnvironmentVariable("GAME_LATEST_VERSION", "1.1");
 			game.Start("MainMenuNew");
-			// The SDK stand-in answers the version check "0"; the dialog opens as MainNew.CheckVersion opens it for "2" and "1".
 			VersionUpdateDialog dialog = Player.Find("MenuRoot/MainLogic/VersionUpdate").GetComponent<VersionUpdateDialog>();
-
-			dialog.OpenDlg(false);
 			Assert.Contains("Label - Body: A new version of the game is out. Update now?", game.Screen("MenuRoot/MainLogic/VersionUpdate"));
 			game.Run("click MenuRoot/MainLogic/VersionUpdate/Button - Later");
 			Assert.False(dialog.gameObject.activeSelf);
 
-			dialog.OpenDlg(true);
+			Environment.SetEnvironmentVariable("GAME_LATEST_VERSION", "1.1 forced");
+			game.Start("MainMenuNew");
 			Assert.False(Player.Find("MenuRoot/MainLogic/VersionUpdate/Button - Later").activeSelf);
 			game.Run("click MenuRoot/MainLogic/VersionUpdate/Button - Update");
 			Assert.True(Player.Quitting);

@@ -71,6 +71,30 @@ public class ScreenTests
 	}
 
 	[Fact]
+	public void TheBackKeyGoesBackOrClosesTheOpenScreenAndInTheHudTogglesTheExitConfirmation()
+	{
+		using (Game game = new Game(withServer: false))
+		{
+			InGameGUIController gui = StartDevGame(game);
+			const string exit = "UIRoot/Panel - Exit Confirmation";
+			OpenShop(game, "2/Top/Select 3");
+			game.Run("key Escape", "wait 0.5");
+			Assert.Contains("shopTopic: Shop", game.Screen(Shop));
+			game.Run("key Escape", "wait 0.5", "click UIRoot/GUIController/settingsButton", "wait 0.5", "key Escape", "wait 0.5");
+			Assert.Equal(State.Basic, gui.GetCurrentState());
+			Assert.False(Shown("Shop") || Shown("Settings"));
+
+			game.Run("key Escape", "wait 0.5");
+			Assert.Contains("Label - Body: Do you really want to leave the game?", game.Screen(exit));
+			game.Run("click \"" + exit + "/Button - Cancel\"", "wait 0.5", "key Escape", "wait 0.5", "key Escape", "wait 0.5");
+			Assert.False(Player.Find(exit).activeSelf);
+			game.Run("key Escape", "wait 0.5", "click \"" + exit + "/Button - Claim\"");
+			Assert.True(Player.Quitting);
+			Assert.Equal("TalkingDataGA.OnEnd", PluginLog.entries[PluginLog.entries.Count - 1]);
+		}
+	}
+
+	[Fact]
 	public void TheShopSellsADecorationFromItsXpLevelOnAndBuysTheMissingCoinsWithMedals()
 	{
 		using (Game game = new Game(withServer: false))

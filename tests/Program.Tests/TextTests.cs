@@ -239,6 +239,9 @@ public class TextTests
 			string tips = game.Screen("UIRoot/Panel - NoActionTips");
 			Assert.Contains("TipText0: Your engineers are free to work on a [ffcc33]Gold Mine[ffffff].", tips);
 			Assert.Contains("TipText1: It costs [steel][ffcc33]150[ffffff]. Tap Build Now to do it.", tips);
+			game.Run("click UIRoot/Panel - NoActionTips/NoActionTips/Button - Close", "wait 1");
+			Assert.DoesNotContain("TipText0", game.Screen("UIRoot/Panel - NoActionTips"));
+			IdleTimeRunsOut(game);
 			game.Run("click UIRoot/Panel - NoActionTips/NoActionTips/Button - Claim", "wait 1", "send TouchClicker TouchMapCell 20,20",
 				"click UIRoot/BuildingSprites/OkAndCancel/Button - OK", "wait 1");
 			Assert.Equal(1, GVar.Instance.playerBase.CountBuildingsOfType(Base.BuildingType.OilWell));
