@@ -208,6 +208,7 @@ public static class GameStart
 		Buttons(gui, battle.targetParent, "nextEnemyButton=BattleNextEnemyClicked", "clonableBattleSlotItem/Button=BattleUnitSlotClicked",
 			"clonableCardSlotItem/Button=BattleCardSlotClicked");
 		battle.clonableBattleSlotItem.transform.Find("Button").gameObject.AddComponent<DragDropUnitSlot>();
+		battle.clonableCardSlotItem.transform.Find("Button").gameObject.AddComponent<DragDropBattleCard>();
 		FindMatchSubMenu findMatch = gui.GetComponent<FindMatchSubMenu>();
 		Buttons(gui, findMatch.targetParent, "Button - X=FindMatchCloseButtonClicked", "BackButton=FindMatchBackButtonClicked",
 			"campaignMissionButton=SinglePlayerEnemyButtonClicked", "randomOpponentButton=RandomEnemyButtonClicked",

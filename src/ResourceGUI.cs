@@ -338,7 +338,7 @@ public class ResourceGUI : MonoBehaviour
 
 		GVar gv = GVar.Instance;
 		User enemy = new User();
-		enemy.name = levelName;
+		enemy.name = LocalizationHelper.GetShortCampaignName(gv.currentSinglePlayerCampaign);
 		enemy.level = gv.currentSinglePlayerLevel + 1;
 		Base.Core.Base b = new Base.Core.Base();
 		int destroyableId = 1;

@@ -523,6 +523,31 @@ public class TouchClicker : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Drops the battle card of a slot on a map cell, as a drag of the card ending there ("slot x,y"): the touch is
+	/// lifted at the cell's screen point, and the card's drag handle (while the slot holds one) gets the press, the drag and the release.
+	/// </summary>
+	public void DropBattleCardAtCell(string slotAndCell)
+	{
+		string[] parts = slotAndCell.Trim().Split(new char[] { ' ' }, 2);
+		int slot;
+		Vector2i pos;
+		if (ControllerHelper.battleSubMenu == null || parts.Length != 2 || !int.TryParse(parts[0], out slot) || !ParseCell(parts[1], out pos))
+		{
+			return;
+		}
+		foreach (DragDropBattleCard card in ControllerHelper.battleSubMenu.slotsParent.GetComponentsInChildren<DragDropBattleCard>())
+		{
+			if (card.transform.parent.name == "CardSlot " + slot)
+			{
+				UnityEngine.Headless.Player.Touch(ControllerHelper.mainCamera.WorldToScreenPoint(Positioner.GetWorldCoordinateFromMapPosition(pos)));
+				card.SendMessage("OnPress", true);
+				card.SendMessage("OnDrag", Vector2.zero);
+				card.SendMessage("OnPress", false);
+			}
+		}
+	}
+
 	/// <summary>The first slot (request slot last) with trained units that are not deployed yet.</summary>
 	private int FindFirstUndeployedSlot()
 	{

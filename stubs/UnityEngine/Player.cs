@@ -67,6 +67,9 @@ namespace UnityEngine.Headless
 				Engine.Frame();
 		}
 
+		/// <summary>A touch lifted at a screen point in this frame, as a drag ends there (the game's commands that drop on a map cell).</summary>
+		public static void Touch(Vector3 screenPoint) => Input.Tap(screenPoint);
+
 		/// <summary>Runs frames for that much game time.</summary>
 		public static void Wait(float seconds) => Frames(Math.Max(1, (int)Math.Ceiling(seconds / Time.Frame - 1e-4)));
 

@@ -98,6 +98,31 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ABattleCardDroppedOnAMapCellLeavesItsSlotStrikesThereAndIsSpentAtHome()
+	{
+		using (Game game = LocalGame())
+		{
+			Troops(1, 6);
+			GVar.Instance.playerBase.addCardSlot(BattleCardBase.CardType.ArtilleryStrike);
+			game.Run("click UIRoot/GUIController/battleButton", "wait 1", "click " + FindMatch + "campaignMissionButton", "wait 1",
+				"click " + FindMatch + "singlePlayerMapItem/Mission 1/AttackButton", "wait 3");
+			Assert.Contains(Battle + "enemyNameLabel: Dawn", game.Screen());
+			BuildingBase tower = GVar.Instance.enemyBase.baseBuildings.First(b => b.buildingType == BuildingType.SniperTower);
+			BuildingBase hq = GVar.Instance.enemyBase.GetHQ();
+
+			// The artillery strike on the tower (cells 26..29, 16..19) harms it and not the HQ ten cells away.
+			game.Run("send TouchClicker DropBattleCardAtCell \"1 27,17\"", "wait 1");
+			Assert.False(Player.Find(Battle + "slotsParent/CardSlot 1/Button").activeSelf);
+			Assert.True(tower.battleStats.health < tower.battleStats.maxHealth);
+			Assert.Equal(hq.battleStats.maxHealth, hq.battleStats.health);
+
+			game.Run("click \"" + Battle + "Button - End battle\"", "wait 3");
+			Assert.Equal(SceneHelper.ownBaseScene, Application.loadedLevelName);
+			Assert.Equal(BattleCardBase.CardType.NONE, GVar.Instance.playerBase.GetBattleCardTypeInSlot(1));
+		}
+	}
+
+	[Fact]
 	public void ABattleEndsWhenNoTroopsAreLeftWhenItsTimeRunsOutOrWhenEveryBuildingIsDestroyed()
 	{
 		using (Game game = new Game())

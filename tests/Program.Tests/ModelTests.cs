@@ -85,7 +85,7 @@ public class ModelTests
 			Assert.Equal(4, Home.baseBuildings.Count);
 
 			TimeIsOver(game, mine);
-			Place(game, GoldMine, "40,20");
+			Place(game, "4|Shop 02/Bot|15", "40,20");
 			Assert.Contains("Upgrade your Headquarters first!", game.Screen(Notices));
 			Assert.Equal(4, Home.baseBuildings.Count);
 			Assert.Equal(600, Me.supplies);

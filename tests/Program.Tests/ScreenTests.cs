@@ -109,14 +109,14 @@ public class ScreenTests
 			Assert.Equal(ActionResult.Ok, hq.Upgrade());
 			hq.upgradeCompletedTime = GVar.Instance.timestamp;
 			game.Run("wait 0.5");
-			Assert.Contains("New buildings available: 8", game.Screen("UIRoot/Panel - LevelUp"));
+			Assert.Contains("New buildings available: 5", game.Screen("UIRoot/Panel - LevelUp"));
 			game.Run("click \"UIRoot/Panel - LevelUp/Button - OK\"", "wait 0.5");
 			UILabel badge = Player.Find("UIRoot/GUIController/newBuildingsBadgeNumber").GetComponent<UILabel>();
-			Assert.Equal("8", badge.text);
+			Assert.Equal("5", badge.text);
 
 			user.GiveXp(GVar.Instance.GetExperienceLevelAmount(3));
 			game.Run("wait 0.5");
-			Assert.Equal("34", badge.text);
+			Assert.Equal("31", badge.text);
 		}
 	}
 

@@ -12,7 +12,7 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void TheFirstStepsLeadThroughBuildingAndFinishingTheGoldMineAndStepBackWhenTheShopCloses()
+	public void TheFirstStepsLeadThroughTheGoldMineAndTheSteelMillToTheMachineGunTowerAndStepBackWhenTheShopCloses()
 	{
 		using (Game game = new Game(withServer: false))
 		{
@@ -43,6 +43,24 @@ public class TutorialTests
 			Assert.False(GVar.Instance.playerBase.GetBuildingWithId(103).IsBuildingUnderWork());
 			game.Run("click UIRoot", "wait 1");
 			Assert.Contains("Build a [cc4c0d]Steel Mill", game.Screen(Text));
+
+			// The steel mill is built and finished as the gold mine was; then the enemy comes, and the machine gun tower is built at HQ level 1.
+			game.Run("wait 1", "click UIRoot", "wait 2", "click UIRoot/GUIController/shopButton", "wait 1", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 2/Top/Select 3\"",
+				"wait 1", "click \"" + Shop + "Scroll - Tablet items/UIGrid/Shop 01/Bot/front/Buy 3\"", "wait 1", "send TouchClicker TouchMapCell 20,40",
+				"click \"UIRoot/BuildingSprites/OkAndCancel/Button - OK\"", "wait 2", "click UIRoot", "wait 2", "click UIRoot", "wait 1", "send TouchClicker TouchMapCell 20,40",
+				"wait 1", "click \"UIRoot/GUIController/ContextMenu/Button - Context 2\"", "wait 1", "click \"UIRoot/Panel - SpItem/item_0\"",
+				"click \"UIRoot/Panel - SpItem/BtnUseItem\"", "wait 1", "click \"UIRoot/Panel - FinishWithMedalsPopup/buttonTextLabel\"");
+			for (int i = 0; i < 6; i++)
+			{
+				game.Run("wait 2", "click UIRoot");
+			}
+			Assert.Equal(TutorialStep.MgTower1, Step);
+			game.Run("wait 2", "click UIRoot/GUIController/shopButton", "wait 1", "click \"" + Shop + "tabletCategoriesScroll/UIGrid/Category 2/Bot/Select 4\"", "wait 1");
+			Assert.Contains("Shop 01/Top/front/Amount: (0/1 built)", game.Screen(Shop));
+			game.Run("click \"" + Shop + "Scroll - Tablet items/UIGrid/Shop 01/Top/front/Buy 18\"", "wait 1", "send TouchClicker TouchMapCell 32,18",
+				"click \"UIRoot/BuildingSprites/OkAndCancel/Button - OK\"", "wait 1");
+			Assert.Equal(TutorialStep.MgTower5, Step);
+			Assert.Contains("Finish the [cc4c0d]Machine Gun Tower", game.Screen(Text));
 		}
 	}
 
