@@ -577,13 +577,27 @@ public static class NetClient
 		QueueCommand("EnterName", name);
 	}
 
+	/// <summary>
+	/// Donates the units of the player's slot to a member's request, at the player's levels of the unit.
+	/// </summary>
 	public static void SendDonateTroopsCommand(byte slot, UnitBase.UnitType unitType, long donorId, long receiverId)
 	{
+		Base.Core.Base playerBase = GVar.Instance.playerBase;
 		if (EnsureSession())
 		{
 			Send(new Packet { type = PacketType.DonateTroops,
-				donation = new DonateTroopsAction { slot = slot, unitType = (int)unitType, donorId = donorId, receiverId = receiverId } });
+				donation = new DonateTroopsAction { slot = slot, unitType = (int)unitType, donorId = donorId, receiverId = receiverId, amount = playerBase.UnitAmountInSlot(slot),
+					damageLevel = playerBase.GetDamageLevelOfUnit(unitType, slot), healthLevel = playerBase.GetHealthLevelOfUnit(unitType, slot),
+					sizeLevel = playerBase.GetUnitSizeLevelOfUnit(unitType, slot) } });
 		}
+	}
+
+	/// <summary>
+	/// Asks the player's alliance for units until endTime: the server puts the request in the alliance's chat.
+	/// </summary>
+	public static void SendRequestUnitsCommand(DateTime endTime)
+	{
+		QueueCommand("RequestUnits", endTime.Ticks.ToString());
 	}
 
 	/// <summary>
@@ -810,6 +824,11 @@ public static class NetClient
 			pendingCalls.Add(ServerGUIBridge.CallWarInfoReceived);
 			break;
 		case PacketType.DonateTroops:
+			if (packet.donation.receiverId == GVar.Instance.userId)
+			{
+				ReceiveDonation(packet.donation);
+				break;
+			}
 			ServerGUIBridge.troopDonationData = packet.donation;
 			if (packet.ok)
 			{
@@ -871,6 +890,18 @@ public static class NetClient
 			}
 			break;
 		}
+	}
+
+	/// <summary>
+	/// A member's donation to the player's request fills the request slot; its units stand in the alliance building.
+	/// </summary>
+	private static void ReceiveDonation(DonateTroopsAction donation)
+	{
+		Base.Core.Base playerBase = GVar.Instance.playerBase;
+		playerBase.SetUnitsToRequestSlot(new List<int>(playerBase.GetNextXUnitIdsAndIncreaseAfter(donation.amount)), (UnitBase.UnitType)donation.unitType,
+			donation.damageLevel, donation.healthLevel, donation.sizeLevel);
+		playerBase.requestUnitSlot.SetRequestState(Base.RequestUnitSlot.RequestState.RequestReceived);
+		playerBase.AddDonatedTroopsToBase();
 	}
 
 	private static void SetServerTime(Packet packet)

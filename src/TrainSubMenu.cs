@@ -47,6 +47,7 @@ public class TrainSubMenu : ScreenSubMenu
 		Wire("Units/Unit/Button - Train", "TrainUnitButtonClicked");
 		Wire("Units/Unit/Button - Upgrade", "TrainUpgradeUnitButtonClicked");
 		Wire("Slots/Slot/Button - Remove", "TrainRemoveSlotButtonClicked");
+		Wire("Button - Request", "TrainRequestButtonClicked");
 		Wire("Upgrade/Button - Back", "TrainUpgradeBackButtonClicked");
 		for (int i = 0; i < researchTypes.Length; i++)
 		{
@@ -276,6 +277,33 @@ public class TrainSubMenu : ScreenSubMenu
 		GVar.Instance.playerBase.FinishTrainingOfSlotsRelatedToBuilding(building.id);
 		SetupUnitSlots();
 		ShowFinishNowButtonIfNeeded();
+	}
+
+	/// <summary>
+	/// Asks the alliance for units, unless a request stands or its donation waits in the request slot: the request
+	/// stands as long as the alliance's chat offers it for donation.
+	/// </summary>
+	public void TrainRequestButtonClicked()
+	{
+		Base.Core.Base playerBase = GVar.Instance.playerBase;
+		if (!IsGoodClick())
+		{
+			return;
+		}
+		if (GVar.Instance.user.allianceId <= 0)
+		{
+			parentScript.ShowRedNotificationText(TextManager.GetText("REQUEST_NO_ALLIANCE"), typeof(TrainSubMenu).Name);
+			return;
+		}
+		if (!playerBase.IsRequestSlotEmpty() || playerBase.GetRequestSlotRequestEndTime() > GVar.Instance.timestamp)
+		{
+			return;
+		}
+		playerBase.SetRequestSlotRequestEndTime(GVar.Instance.timestamp.AddHours(GVar.Instance.requestUnitsVisibilityInChatInHours));
+		if (GVar.Instance.loadFromNet)
+		{
+			NetClient.SendRequestUnitsCommand(playerBase.GetRequestSlotRequestEndTime());
+		}
 	}
 
 	public void TrainCloseButtonClicked()

@@ -166,7 +166,8 @@ namespace MyProtoBuffer
 	}
 
 	/// <summary>
-	/// A unit donation: the donor's unit slot (1-based) and unit type go to the receiver.
+	/// A unit donation: the donor's unit slot (1-based) and unit type go to the receiver, with the slot's amount and
+	/// the donor's levels of the unit.
 	/// </summary>
 	[ProtoContract]
 	public class DonateTroopsAction
@@ -179,6 +180,14 @@ namespace MyProtoBuffer
 		public long donorId;
 		[ProtoMember(4)]
 		public long receiverId;
+		[ProtoMember(5)]
+		public byte amount;
+		[ProtoMember(6)]
+		public byte damageLevel;
+		[ProtoMember(7)]
+		public byte healthLevel;
+		[ProtoMember(8)]
+		public byte sizeLevel;
 	}
 
 	[ProtoContract]

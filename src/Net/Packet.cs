@@ -32,7 +32,7 @@ namespace MyProtoBuffer
 		AllianceChatRequest,
 		/// <summary>War orderNumber's info. Reply: warInfo.</summary>
 		WarInfo,
-		/// <summary>A unit donation. Reply: donation, ok.</summary>
+		/// <summary>A unit donation. Reply: donation, ok. The receiver gets it pushed (at its next sign-in when away).</summary>
 		DonateTroops,
 		/// <summary>A store purchase to validate. Reply: purchase, ok.</summary>
 		Purchase,

@@ -27,6 +27,10 @@ class Account
 	public byte[] playerBase;
 	public int lastOrder;
 	public Session session;
+	/// <summary>Until when (UTC ticks) the player's request for units stands; 0 when none stands.</summary>
+	public long unitsAskedUntil;
+	/// <summary>A donation made while the player was away, handed over at its next sign-in.</summary>
+	public DonateTroopsAction donation;
 
 	public string Label
 	{
@@ -209,6 +213,11 @@ static class GameServerMain
 		case PacketType.PlayerData:
 			Log("player data of " + account.Label + (account.playerBase == null ? ": none yet (new game)" : string.Empty));
 			Reply(session, packet, new Packet { info = Info(account), user = account.user, playerBase = account.playerBase });
+			if (account.donation != null)
+			{
+				Write(session, new Packet { type = PacketType.DonateTroops, donation = account.donation, ok = true });
+				account.donation = null;
+			}
 			break;
 		case PacketType.EnemyData:
 			Account enemy = FindEnemy(session, packet);
@@ -280,11 +289,20 @@ static class GameServerMain
 		case PacketType.DonateTroops:
 			DonateTroopsAction donation = packet.donation;
 			Account receiver = accounts.Find(a => a.userId == donation.receiverId);
-			bool ok = receiver != null && receiver.alliance != null && receiver.alliance == account.alliance;
+			bool ok = receiver != null && receiver.alliance != null && receiver.alliance == account.alliance && receiver.unitsAskedUntil > DateTime.UtcNow.Ticks;
 			Log("donation of " + account.Label + " (slot " + donation.slot + ", unit " + donation.unitType + ") to user " + donation.receiverId + ": " + (ok ? "done" : "refused"));
 			if (ok)
 			{
+				receiver.unitsAskedUntil = 0;
 				AddAllianceChat(receiver.alliance, new ChatMessage(receiver.name, receiver.userId, string.Empty, receiver.alliance.id, account.name) { specialMessageType = 3 });
+				if (receiver.session != null)
+				{
+					Write(receiver.session, new Packet { type = PacketType.DonateTroops, donation = donation, ok = true });
+				}
+				else
+				{
+					receiver.donation = donation;
+				}
 			}
 			Reply(session, packet, new Packet { donation = donation, ok = ok });
 			break;
@@ -381,6 +399,14 @@ static class GameServerMain
 				users.statuses = own.members.Select(m => (int)m.allianceStatus).ToArray();
 			}
 			Write(session, new Packet { type = PacketType.AllianceUsers, allianceUsers = users });
+			break;
+		case "RequestUnits":
+			long until;
+			if (own != null && long.TryParse(command.data, out until))
+			{
+				account.unitsAskedUntil = until;
+				AddAllianceChat(own, new ChatMessage(account.name, account.userId, string.Empty, own.id, string.Empty) { specialMessageType = 1 });
+			}
 			break;
 		case "GetAllianceBoard":
 			Write(session, new Packet { type = PacketType.AllianceBoard, board = own != null ? own.board.ToList() : new List<AllianceBoardMessageItem>() });

@@ -354,24 +354,27 @@ public class ModelTests
 	}
 
 	[Fact]
-	public void ATerrainIsUnlockedForMedalsAndTheBaseChangesToIt()
+	public void TheMapEditorListsTheTerrainsAsViewedAndUnlocksTheChosenOneForMedals()
 	{
 		using (Game game = DevGame())
 		{
+			Assert.Contains("editorBadgeNumber: 3", game.Screen("UIRoot/GUIController"));
 			Me.medals = 199;
-			Assert.Equal(ActionResult.NotEnoughMedals, Home.UnlockTerrain(TerrainType.Grass));
+			Clicks(game, "UIRoot/GUIController/editorButton");
+			Assert.DoesNotContain("editorBadgeNumber", game.Screen("UIRoot/GUIController"));
+			Assert.Contains("Terrain 1/Label - Price: 200[medals]", game.Screen("MapEditor"));
+			Clicks(game, "MapEditor/Terrains/Terrain 1");
+			Assert.Contains("NOT ENOUGH MEDALS", game.Screen(Popup));
 			Assert.DoesNotContain(TerrainType.Grass, Me.unlockedTerrains);
 
 			Me.medals = 300;
-			Assert.Equal(ActionResult.Ok, Home.UnlockTerrain(TerrainType.Grass));
+			Clicks(game, Popup + "Button - Close", "MapEditor/Terrains/Terrain 1");
 			Assert.Contains(TerrainType.Grass, Me.unlockedTerrains);
 			Assert.Equal(100, Me.medals);
-
-			Home.ChangeTerrain(TerrainType.Grass, true);
-			game.Run("wait 0.1");
 			Assert.Equal(TerrainType.Grass, Home.terrainType);
 			Assert.NotNull(Player.Find("WorldGround/Ground_Grass"));
 			Assert.Null(Player.Find("WorldGround/Ground_Sand"));
+			Assert.DoesNotContain("Terrain 1/Label - Price", game.Screen("MapEditor"));
 		}
 	}
 

@@ -149,7 +149,7 @@ public class NetworkTests
 				Assert.Contains(bea.Next(PacketType.AllianceChatRequest).allianceChat, item => item.message.message == "Welcome Bea");
 
 				GVar.Instance.playerBase.addUnitSlot(1, UnitBase.UnitType.Rifleman, 5, GVar.Instance.playerBase.GetHQ().id);
-				bea.Send(new Packet { type = PacketType.AllianceChat, chat = new ChatMessage("Bea", 0, string.Empty, 0, string.Empty) { specialMessageType = 1 } });
+				bea.Command("RequestUnits", DateTime.UtcNow.AddHours(1).Ticks.ToString());
 				game.Until(() => game.Screen("UIRoot/Panel - Chat").Contains("Message 00003 3/SeparateLine/Button - Donate/Label: Donate"));
 				game.Run("click UIRoot/Panel - Chat/Message 00003 3/SeparateLine/Button - Donate", "wait 0.5",
 					"click UIRoot/Panel - Chat/donateParent/UnitSlot 1/Button - Select", "wait 0.5", "click UIRoot/Panel - Chat/donateParent/actualDonateButton");
@@ -157,6 +157,47 @@ public class NetworkTests
 				Assert.True(game.ServerLogged("donation of user " + GVar.Instance.userId + " (slot 1, unit " + (int)UnitBase.UnitType.Rifleman + ") to user " + bea.userId + ": done"));
 				game.Until(() => GVar.Instance.playerBase.GetUnitTypeInSlot(1) == UnitBase.UnitType.NONE);
 				Assert.Equal(GVar.Instance.GetDonateAllianceMoneyAmount(UnitBase.UnitType.Rifleman), GVar.Instance.user.allianceMoney);
+			}
+		}
+	}
+
+	[Fact]
+	public void AMemberAsksForUnitsOnTheTrainScreenAndDeploysTheDonatedTroopsInBattle()
+	{
+		using (Game game = new Game())
+		{
+			SignInPastTheTutorial(game);
+			Base.Core.Base home = GVar.Instance.playerBase;
+			ControllerHelper.inGameGUIController.ChangeStateTo(InGameGUIController.InGameGUIState.TrainInfantry);
+			game.Run("click UIRoot/Panel - Train/Button - Request");
+			Assert.Contains("Join an alliance to request units!", game.Screen("UIRoot/GUIController/notificationParent"));
+			using (OtherPlayer bea = new OtherPlayer("Bea"))
+			{
+				bea.Send(new Packet { type = PacketType.CreateAlliance, text = "Bees", banner = 1, frame = 1 });
+				long alliance = bea.Next(PacketType.AllianceChanged).info.allianceId;
+				NetClient.SendAllianceAction(alliance, 1, GVar.Instance.timestamp);
+				Assert.True(game.ServerLogged("AllianceAction " + alliance + ",1,"));
+				bea.Command("AllianceAction", GVar.Instance.userId + ",3,0");
+				game.Until(() => GVar.Instance.user.allianceId == alliance);
+
+				game.Run("wait 0.5", "click UIRoot/Panel - Train/Button - Request");
+				Assert.True(game.ServerLogged("RequestUnits "));
+				bea.Send(new Packet { type = PacketType.AllianceChatRequest, allianceId = alliance });
+				ChatMessage request = bea.Next(PacketType.AllianceChatRequest).allianceChat.Last().message;
+				Assert.Equal(1, request.specialMessageType);
+				Assert.Equal(GVar.Instance.userId, request.id);
+				bea.Send(new Packet { type = PacketType.DonateTroops, donation = new DonateTroopsAction { slot = 1, unitType = (int)UnitBase.UnitType.Rifleman,
+					donorId = bea.userId, receiverId = GVar.Instance.userId, amount = 6, damageLevel = 2, healthLevel = 1, sizeLevel = 1 } });
+				Assert.True(bea.Next(PacketType.DonateTroops).ok);
+				game.Until(() => home.UnitAmountInSlot(home.GetRequestSlotNumber()) == 6);
+				Assert.All(home.GetUnitIdsFromSlot(home.GetRequestSlotNumber()), id => Assert.Equal(home.GetAllianceBuilding().id, home.GetUnitWithId(id).buildingId));
+				Assert.Equal(2, home.GetDamageLevelOfUnit(UnitBase.UnitType.Rifleman, home.GetRequestSlotNumber()));
+
+				game.Run("click UIRoot/GUIController/battleButton", "wait 1", "click UIRoot/Panel - FindMatch/campaignMissionButton", "wait 1",
+					"click UIRoot/Panel - FindMatch/singlePlayerMapItem/Mission 1/AttackButton", "wait 3");
+				Assert.Contains("BattleSlot 8/Amount: 6", game.Screen("UIRoot/Panel - Battle"));
+				game.Run("send TouchClicker DeployUnitSlotAtCell \"8 30,47\"", "wait 1");
+				Assert.True(home.IsRequestUnitSlotDeployed());
 			}
 		}
 	}
