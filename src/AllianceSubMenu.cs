@@ -84,14 +84,14 @@ public class AllianceSubMenu : ScreenSubMenu
 		ServerGUIBridge.RemoveListenerFromJoinableAllianceListUpdated(ShowContents);
 		ServerGUIBridge.RemoveListenerFromSearchAllianceListUpdated(ShowContents);
 		ServerGUIBridge.RemoveListenerFromAlliancePlayersListUpdated(ShowContents);
-		ServerGUIBridge.RemoveListenerFromPlayerAllianceChanged(ShowContents);
+		ServerGUIBridge.RemoveListenerFromPlayerAllianceChanged(PopulateSubMenu);
 		ServerGUIBridge.RemoveListenerFromBoardMessagesReceived(ShowContents);
 		if (add)
 		{
 			ServerGUIBridge.AddListenerToJoinableAllianceListUpdated(ShowContents);
 			ServerGUIBridge.AddListenerToSearchAllianceListUpdated(ShowContents);
 			ServerGUIBridge.AddListenerToAlliancePlayersListUpdated(ShowContents);
-			ServerGUIBridge.AddListenerToPlayerAllianceChanged(ShowContents);
+			ServerGUIBridge.AddListenerToPlayerAllianceChanged(PopulateSubMenu);
 			ServerGUIBridge.AddListenerToBoardMessagesReceived(ShowContents);
 		}
 	}
@@ -174,12 +174,12 @@ public class AllianceSubMenu : ScreenSubMenu
 	{
 		User user = GVar.Instance.user;
 		SetText("Label - Title", user.allianceName);
-		SetText("InAlliance/Label - Members", TextManager.GetText("MEMBERS_COLON") + user.allianceMemberCount);
 		GUIHelper.SetBannerAndFrame(Find("InAlliance/Banner").GetComponent<UISprite>(), Find("InAlliance/Frame").GetComponent<UISprite>(), user.allianceBannerNumber, user.allianceFrameNumber);
 		Find("InAlliance/Members").gameObject.SetActive(!showBoard);
 		Find("InAlliance/Board").gameObject.SetActive(showBoard);
 		AllianceUsersUpdate7 members = ServerGUIBridge.allianceUsers;
 		int count = members == null || members.userIds == null ? 0 : members.userIds.Length;
+		SetText("InAlliance/Label - Members", TextManager.GetText("MEMBERS_COLON") + (members == null ? user.allianceMemberCount : count));
 		for (int i = 0; i < count; i++)
 		{
 			Transform row = Row("InAlliance/Members/Member", memberRows, i);

@@ -357,7 +357,6 @@ public class BagSubMenu : SubMenuBase
 			{
 				Item.Find("timenum").GetComponent<UILabel>().text = string.Empty + itemInfoByType.Param;
 			}
-			return;
 		}
 		if (itemInfoByType.MainType == BagManager.ItemMainType.SpeedUp)
 		{

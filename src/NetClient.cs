@@ -787,6 +787,7 @@ public static class NetClient
 			newChatMessages.Add(packet.chat);
 			break;
 		case PacketType.AllianceChatRequest:
+			packet.allianceChat.RemoveAll(item => item.timeStamp <= lastAllianceChatTime);
 			if (packet.allianceChat.Count > 0)
 			{
 				if (allianceChatMessagesList == null)

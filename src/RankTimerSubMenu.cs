@@ -23,12 +23,16 @@ public class RankTimerSubMenu : ScreenSubMenu
 	protected override void PopulateSubMenu()
 	{
 		SetText("Label - Rank", TextManager.GetText("SCORE_COLON") + " " + GVar.Instance.user.battleRank);
-		SetText("Label - Position", ServerGUIBridge.myPosition > 0 ? TextManager.GetText("POSITION_COLON") + " " + ServerGUIBridge.myPosition : string.Empty);
+		if (GVar.Instance.loadFromNet)
+		{
+			NetClient.SendCommand("GetPlayersTopList", 0);
+		}
 		RefreshWhileShown();
 	}
 
 	protected override void RefreshWhileShown()
 	{
+		SetText("Label - Position", ServerGUIBridge.myPosition > 0 ? TextManager.GetText("POSITION_COLON") + " " + ServerGUIBridge.myPosition : string.Empty);
 		User user = GVar.Instance.user;
 		string war = TextManager.GetText("NO_SCHEDULED_WARS");
 		if (user.currentWarEndTime > GVar.Instance.timestamp)

@@ -490,6 +490,10 @@ public class ModelTests
 			Assert.False(Me.ActivateBlueprintBoost(BlueprintBonusType.AttackBoost, now));
 
 			Home.AddBuildingImmediately(BuildingType.ResearchCenter);
+			ControllerHelper.inGameGUIController.ChangeStateTo(InGameGUIController.InGameGUIState.Research);
+			game.Run("wait 0.5");
+			Assert.Contains("Boost 0/Label - Bonus: x2", game.Screen("UIRoot/Panel - ResearchCenter"));
+			Assert.Contains("Boost 2/Label - Bonus: +30s", game.Screen("UIRoot/Panel - ResearchCenter"));
 			Assert.True(Me.ActivateBlueprintBoost(BlueprintBonusType.AttackBoost, now));
 			Assert.Equal(0, Me.GetAmountOfBlueprints(BlueprintType.Red));
 			Assert.True(Me.IsBlueprintBoostActive(BlueprintBonusType.AttackBoost, now.AddHours(23)));

@@ -133,6 +133,9 @@ public class NetworkTests
 			{
 				bea.Command("AllianceAction", alliance + ",1,0");
 				cid.Command("AllianceAction", alliance + ",1,0");
+				// Asked again before the first answer, as the timed poll and the tab do: each line shows once.
+				NetClient.RequestAllianceChatMessages(alliance);
+				NetClient.RequestAllianceChatMessages(alliance);
 				game.Run("click UIRoot/GUIController/chatButton");
 				game.Until(() => game.Screen("UIRoot/Panel - Chat").Contains("Message 00001 1/Label - PlayerName: [ff991a]Cid"));
 				Assert.Contains("Message 00000 0/SeparateLine/Button - Donate/Label: Accept", game.Screen("UIRoot/Panel - Chat"));
@@ -157,6 +160,10 @@ public class NetworkTests
 				Assert.True(game.ServerLogged("donation of user " + GVar.Instance.userId + " (slot 1, unit " + (int)UnitBase.UnitType.Rifleman + ") to user " + bea.userId + ": done"));
 				game.Until(() => GVar.Instance.playerBase.GetUnitTypeInSlot(1) == UnitBase.UnitType.NONE);
 				Assert.Equal(GVar.Instance.GetDonateAllianceMoneyAmount(UnitBase.UnitType.Rifleman), GVar.Instance.user.allianceMoney);
+
+				game.Run("click \"UIRoot/Panel - Chat/Button - Close\"", "wait 0.5", "click UIRoot/GUIController/allianceParent");
+				game.Until(() => game.Screen("UIRoot/Panel - Alliance").Contains("Member 1/Label - Name: Bea"));
+				Assert.Contains("InAlliance/Label - Members: Members: 2", game.Screen("UIRoot/Panel - Alliance"));
 			}
 		}
 	}
@@ -182,7 +189,19 @@ public class NetworkTests
 				Assert.Equal(GVar.Instance.joinAllianceRewardAllianceMoney, GVar.Instance.user.allianceMoney);
 				Assert.Contains("You received " + GVar.Instance.joinAllianceRewardAllianceMoney + " alliance tokens!", game.Screen("UIRoot/GUIController/notificationParent"));
 				Assert.True(game.ServerLogged("ClaimAllianceJoinBonus 0"));
+				game.Until(() => game.Screen("UIRoot/Panel - Alliance").Contains("Member 0/Label - Name: Bea"));
 			}
+		}
+	}
+
+	[Fact]
+	public void TheRankScreenShowsThePlayersTopListPositionFromItsFirstOpening()
+	{
+		using (Game game = new Game())
+		{
+			SignInPastTheTutorial(game);
+			game.Run("click UIRoot/GUIController/battleRankParent");
+			game.Until(() => game.Screen("UIRoot/Panel - RankTimer").Contains("Label - Position: Position: 1"));
 		}
 	}
 

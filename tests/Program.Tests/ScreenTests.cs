@@ -228,10 +228,11 @@ public class ScreenTests
 			Assert.False(user.avalableVip());
 			Assert.False(IAPAgent.IsPurchaseHappening());
 			Assert.Contains("labelVipTime: VIP for 30 days", game.Screen(MonthCard));
+			Assert.Contains("VIP/Label_1: Coins, steel, build speed-ups and gold and steel boosts every day", game.Screen(MonthCard));
 
 			user.BuyVip();
 			game.Run("wait 0.5");
-			Assert.Contains("Btn_Reward_Right/Label: Claim today", game.Screen(MonthCard));
+			Assert.Contains("Btn_Reward_Right/Label: Claim today's reward", game.Screen(MonthCard));
 			game.Run("click \"" + MonthCard + "Btn_Reward_Right\"", "wait 0.5", "click \"" + MonthCard + "Btn_Reward_Right\"", "wait 0.5");
 			Assert.Equal(12, user.GetBagItemAmount(BagManager.BagItemType.BuildSpeed_5m));
 			Assert.Equal(1, user.GetBagItemAmount(BagManager.BagItemType.Res_Coins_2k));
@@ -257,6 +258,7 @@ public class ScreenTests
 			User user = GVar.Instance.user;
 			user.addBagItem(BagManager.BagItemType.Res_Coins_2k, 3);
 			game.Run("click UIRoot/GUIController/bagButton", "wait 0.5", "click \"" + Bag + "Item_0\"", "click \"" + Bag + "btnUseItem\"", "wait 0.5");
+			Assert.Contains("Item_0/amount: x3", game.Screen(Bag));
 			Assert.Contains("curItemName: 2000 Coins", game.Screen(Bag));
 			Assert.Contains("ItemNumText: [ffd940]1 / 3", game.Screen(Bag));
 			Assert.True(Player.Find(Bag + "warningObj").activeSelf);
@@ -265,6 +267,7 @@ public class ScreenTests
 			Assert.Equal(2750, user.coins);
 			Assert.Equal(2, user.GetBagItemAmount(BagManager.BagItemType.Res_Coins_2k));
 			Assert.Contains("curItemAmount: Owned: 2", game.Screen(Bag));
+			Assert.Contains("Item_0/amount: x2", game.Screen(Bag));
 			Assert.False(Player.Find(Bag + "dlg_useItem").activeSelf);
 		}
 	}
