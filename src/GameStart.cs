@@ -211,6 +211,7 @@ public static class GameStart
 		Buttons(gui, battle.targetParent, "nextEnemyButton=BattleNextEnemyClicked", "clonableBattleSlotItem/Button=BattleUnitSlotClicked",
 			"clonableCardSlotItem/Button=BattleCardSlotClicked");
 		battle.clonableBattleSlotItem.transform.Find("Button").gameObject.AddComponent<DragDropUnitSlot>();
+		Wire(battle.clonableBattleSlotItem.transform.Find("Button").gameObject, gui, "BattleUnitSlotDoubleClicked", UIButtonMessage.Trigger.OnDoubleClick);
 		battle.clonableCardSlotItem.transform.Find("Button").gameObject.AddComponent<DragDropBattleCard>();
 		FindMatchSubMenu findMatch = gui.GetComponent<FindMatchSubMenu>();
 		Buttons(gui, findMatch.targetParent, "Button - X=FindMatchCloseButtonClicked", "BackButton=FindMatchBackButtonClicked",
@@ -332,9 +333,10 @@ public static class GameStart
 		}
 	}
 
-	static GameObject Wire(GameObject button, Component target, string functionName)
+	static GameObject Wire(GameObject button, Component target, string functionName, UIButtonMessage.Trigger trigger = UIButtonMessage.Trigger.OnClick)
 	{
 		UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+		message.trigger = trigger;
 		message.target = target.gameObject;
 		message.functionName = functionName;
 		return button;

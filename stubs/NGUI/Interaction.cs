@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The UI's event camera: the touch being handled and the object under it. Once one is awake,
 /// the headless player's clicks come through it: the clicked object becomes the hovered one and
-/// gets OnPress(true), OnPress(false) and OnClick, as from the left mouse button.
+/// gets OnPress(true), OnPress(false) and OnClick, as from the left mouse button; a second click on
+/// it within a quarter second also gets OnDoubleClick.
 /// </summary>
 public class UICamera : MonoBehaviour
 {
@@ -13,6 +14,10 @@ public class UICamera : MonoBehaviour
 	public static int currentTouchID = -1;
 
 	public static GameObject hoveredObject;
+
+	private static GameObject lastClicked;
+
+	private static float lastClickTime = float.MinValue;
 
 	protected void Awake()
 	{
@@ -26,6 +31,12 @@ public class UICamera : MonoBehaviour
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		if (Time.unscaledTime - lastClickTime < 0.25f && go == lastClicked)
+		{
+			go.SendMessage("OnDoubleClick", SendMessageOptions.DontRequireReceiver);
+		}
+		lastClicked = go;
+		lastClickTime = Time.unscaledTime;
 	}
 }
 
@@ -100,11 +111,19 @@ public class UIButton : MonoBehaviour
 }
 
 /// <summary>
-/// On a click, sends functionName with this object as its argument to target (this object when
-/// none), or with includeChildren to target and every object under it.
+/// On a click (or, by its trigger, a double click), sends functionName with this object as its argument
+/// to target (this object when none), or with includeChildren to target and every object under it.
 /// </summary>
 public class UIButtonMessage : MonoBehaviour
 {
+	public enum Trigger
+	{
+		OnClick,
+		OnDoubleClick
+	}
+
+	public Trigger trigger;
+
 	public string functionName;
 
 	public bool includeChildren;
@@ -113,8 +132,18 @@ public class UIButtonMessage : MonoBehaviour
 
 	public void OnClick()
 	{
+		Send(Trigger.OnClick);
+	}
+
+	public void OnDoubleClick()
+	{
+		Send(Trigger.OnDoubleClick);
+	}
+
+	private void Send(Trigger on)
+	{
 		UIButton button = NGUITools.Find<UIButton>(gameObject);
-		if (!enabled || string.IsNullOrEmpty(functionName) || (button != null && !button.isEnabled))
+		if (on != trigger || !enabled || string.IsNullOrEmpty(functionName) || (button != null && !button.isEnabled))
 		{
 			return;
 		}

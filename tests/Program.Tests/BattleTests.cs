@@ -67,6 +67,9 @@ public class BattleTests
 			Assert.Equal(BattleController.BattleState.Planning, GVar.Instance.battleController.currentBattleState);
 			Assert.False(GVar.Instance.playerBase.IsUnitSlotDeployed(1));
 			game.Run("send TouchClicker TouchMapCell 34,34");
+			// A double tap on the landed squad's slot selects every squad of its kind.
+			game.Run("click \"" + Battle + "slotsParent/BattleSlot 1/Button\"", "click \"" + Battle + "slotsParent/BattleSlot 1/Button\"");
+			Assert.True(ControllerHelper.touchClicker.IsUnitSlotSelectedByDoubleClick());
 			Until(game, () => GVar.Instance.battleController.currentBattleState == BattleController.BattleState.Ended);
 			game.Run("wait 6");
 
