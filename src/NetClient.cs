@@ -457,6 +457,32 @@ public static class NetClient
 		}
 	}
 
+	/// <summary>
+	/// The news of a war of the player's alliance: its start gives the player the war (id, league, end time), its end
+	/// takes it away; the game scene shows the news (warStarted, warEnded).
+	/// </summary>
+	private static void ApplyWar(GetWarInfo info, bool started)
+	{
+		User user = GVar.Instance.user;
+		if (user == null)
+		{
+			return;
+		}
+		user.allianceWarId = started ? info.warId : 0;
+		if (started)
+		{
+			user.currentWarLeague = info.league;
+			user.currentWarEndTime = new DateTime(info.endTime, DateTimeKind.Utc);
+			ServerGUIBridge.warStartedInfo = info;
+			pendingCalls.Add(ServerGUIBridge.CallWarStarted);
+		}
+		else
+		{
+			ServerGUIBridge.warEndedInfo = info;
+			pendingCalls.Add(ServerGUIBridge.CallWarEnded);
+		}
+	}
+
 	// ---- commands ----
 
 	public static void SendCommand(string name, int value)
@@ -469,7 +495,7 @@ public static class NetClient
 		QueueCommand(name, time.Ticks + "," + value);
 	}
 
-	private static void QueueCommand(string name, string data)
+	private static void QueueCommand(string name, string data, bool now = true)
 	{
 		if (!GVar.Instance.loadFromNet)
 		{
@@ -479,7 +505,10 @@ public static class NetClient
 		containerNames.Add(name);
 		containerDatas.Add(data);
 		containerOrderNumbers.Add(currentOrderNumber);
-		FlushCommands();
+		if (now)
+		{
+			FlushCommands();
+		}
 	}
 
 	/// <summary>
@@ -550,11 +579,15 @@ public static class NetClient
 
 	/// <summary>
 	/// Ends an attack on another player: the defender's user and base, as the battle left them, go to the server.
+	/// A war battle's command adds the defender's alliance, the war bullets won and the player's HQ level; it goes with
+	/// the next poll, after the war info request that follows it, whose standings the battle's end adds the bullets to.
 	/// </summary>
 	public static void SendBattleEndCommand()
 	{
 		GVar gVar = GVar.Instance;
-		QueueCommand("BattleEnd", enemyAccountId.ToString());
+		BattleController battle = gVar.battleController;
+		string war = gVar.warBattle ? "," + battle.warAttackEnemyAllianceId + "," + battle.warBattleBullets + "," + gVar.playerBase.GetHQ().level : string.Empty;
+		QueueCommand("BattleEnd", enemyAccountId + war, !gVar.warBattle);
 		if (enemyAccountId > 0 && gVar.enemyUser != null && gVar.enemyBase != null && EnsureSession())
 		{
 			Send(new Packet { type = PacketType.BattleEnd, userId = enemyAccountId,
@@ -808,6 +841,13 @@ public static class NetClient
 		case PacketType.WarInfo:
 			ServerGUIBridge.warInfo = packet.warInfo;
 			pendingCalls.Add(ServerGUIBridge.CallWarInfoReceived);
+			break;
+		case PacketType.Announcement:
+			ServerGUIBridge.announcementsMessage = packet.announcements;
+			break;
+		case PacketType.WarStarted:
+		case PacketType.WarEnded:
+			ApplyWar(packet.warInfo, packet.type == PacketType.WarStarted);
 			break;
 		case PacketType.DonateTroops:
 			ServerGUIBridge.troopDonationData = packet.donation;

@@ -37,7 +37,7 @@ namespace MyProtoBuffer
 
 	/// <summary>
 	/// An alliance war: per alliance (same index) its id, name, score, banner and frame; lastAttacks
-	/// "allianceId,ticks"; playerScores "userId,hqLevel,lastAttackTicks,score,name".
+	/// "allianceId,ticks"; playerScores "userId,hqLevel,lastAttackTicks,score,name"; endTime in UTC ticks.
 	/// </summary>
 	[ProtoContract]
 	public class GetWarInfo
@@ -60,6 +60,8 @@ namespace MyProtoBuffer
 		public string[] lastAttacks = new string[0];
 		[ProtoMember(9)]
 		public string[] playerScores = new string[0];
+		[ProtoMember(10)]
+		public long endTime;
 	}
 
 	[ProtoContract]

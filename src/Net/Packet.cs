@@ -17,7 +17,7 @@ namespace MyProtoBuffer
 		Login,
 		/// <summary>The player's own data. Reply: info, user, playerBase (empty for a new account), serverTime.</summary>
 		PlayerData,
-		/// <summary>An enemy to attack or visit: userId (0 any, except allianceId's members). Reply: info, user, playerBase (empty: none found), serverTime.</summary>
+		/// <summary>An enemy to attack or visit: userId (0 any, except allianceId's members; one of the other side in a war of allianceId). Reply: info, user, playerBase (empty: none found), serverTime.</summary>
 		EnemyData,
 		/// <summary>The player's info, user and base for the server to keep. Reply: serverTime.</summary>
 		SaveState,
@@ -54,7 +54,12 @@ namespace MyProtoBuffer
 		AllianceBoard,
 		TopList,
 		/// <summary>The player's alliance as the server keeps it (info); pushed when it changed.</summary>
-		AllianceChanged
+		AllianceChanged,
+		/// <summary>The latest announcement (announcements), pushed while the player has not sent AnnouncementSeen for it.</summary>
+		Announcement,
+		/// <summary>A war of the player's alliance started (warInfo) or ended (warInfo, the final scores); pushed once each.</summary>
+		WarStarted,
+		WarEnded
 	}
 
 	[ProtoContract]
@@ -124,6 +129,8 @@ namespace MyProtoBuffer
 		public GetAllianceData allianceData;
 		[ProtoMember(30)]
 		public List<TopListItem> topList = new List<TopListItem>();
+		[ProtoMember(31)]
+		public AnnouncementsMessage announcements;
 
 		public void WriteTo(Stream stream)
 		{

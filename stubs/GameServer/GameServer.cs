@@ -3,7 +3,9 @@
 // name; new ids for new accounts), the users and bases the games send it (opaque bytes), the alliances the
 // players found and join (members, board, chat), the global chat, and answers sign-in, the player's and an
 // enemy's data, alliance and top lists, war info and chat from what the games sent. It keeps no canned content, validates no purchase (there is no store to ask), and logs every request
-// and command it gets, one line each, on standard output.
+// and command it gets, one line each, on standard output. Its operator gives it, on standard input, one command a
+// line: an announcement (announce MEDALS TOPIC|TEXT[|SECOND TEXT]) and a war between two alliances for a time
+// (war ALLIANCE ALLIANCE MINUTES [LEAGUE]); the war's scores are those the games report from their war battles.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +29,9 @@ class Account
 	public byte[] playerBase;
 	public int lastOrder;
 	public Session session;
+	public int announcementSeen;
+	/// <summary>The last war news the player was told: twice the war's id, less one for its start.</summary>
+	public int toldWar;
 
 	public string Label
 	{
@@ -50,6 +55,27 @@ class Alliance
 	{
 		get { return members.Sum(m => m.battleRank); }
 	}
+}
+
+class War
+{
+	public int id;
+	public int league;
+	public Alliance[] sides;
+	public DateTime end;
+	public bool ended;
+	public Timer timer;
+	public readonly List<WarScore> scores = new List<WarScore>();
+}
+
+/// <summary>A player's war bullets for the alliance it attacked for.</summary>
+class WarScore
+{
+	public Account account;
+	public Alliance alliance;
+	public int hqLevel;
+	public long lastAttack;
+	public int score;
 }
 
 class Session
@@ -77,6 +103,9 @@ static class GameServerMain
 	static long lastAllianceId;
 	static readonly Random random = new Random();
 	static long lastChatTicks;
+	static readonly List<War> wars = new List<War>();
+	static AnnouncementsMessage announcement;
+	static int announcementId;
 
 	static int Main()
 	{
@@ -93,6 +122,9 @@ static class GameServerMain
 		TcpListener listener = new TcpListener(address, port);
 		listener.Start();
 		Log("listening on " + address + ":" + port);
+		Thread console = new Thread(ReadConsole);
+		console.IsBackground = true;
+		console.Start();
 		while (true)
 		{
 			TcpClient client = listener.AcceptTcpClient();
@@ -105,6 +137,142 @@ static class GameServerMain
 	static void Log(string text)
 	{
 		Console.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + text);
+	}
+
+	/// <summary>
+	/// The operator's commands, one a line: announce MEDALS TOPIC|TEXT[|SECOND TEXT], war ALLIANCE ALLIANCE MINUTES [LEAGUE].
+	/// </summary>
+	static void ReadConsole()
+	{
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(' ');
+			string[] texts = words.Length > 2 ? string.Join(" ", words.Skip(2)).Split('|') : new string[0];
+			int medals, league = 0;
+			long first, second;
+			double minutes;
+			lock (gate)
+			{
+				if (words[0] == "announce" && texts.Length >= 2 && int.TryParse(words[1], out medals))
+				{
+					announcement = new AnnouncementsMessage { mainTopics = new[] { texts[0] }, mainContents = new[] { texts[1] },
+						secondaryContents = new[] { texts.Length > 2 ? texts[2] : string.Empty }, giftMedalsForLatest = medals };
+					Log("announcement " + ++announcementId + ": " + texts[0] + " (" + medals + " medals), for each player's next start");
+				}
+				else if (words[0] == "war" && words.Length >= 4 && long.TryParse(words[1], out first) && long.TryParse(words[2], out second) &&
+					double.TryParse(words[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out minutes) && minutes > 0 &&
+					(words.Length == 4 || int.TryParse(words[4], out league)))
+				{
+					StartWar(alliances.Find(a => a.id == first), alliances.Find(a => a.id == second), minutes, league);
+				}
+				else if (line.Trim().Length > 0)
+				{
+					Log("unknown console command: " + line + " (announce MEDALS TOPIC|TEXT[|SECOND TEXT], war ALLIANCE ALLIANCE MINUTES [LEAGUE])");
+				}
+			}
+		}
+	}
+
+	static void StartWar(Alliance first, Alliance second, double minutes, int league)
+	{
+		if (first == null || second == null || first == second || wars.Any(w => !w.ended && (w.sides.Contains(first) || w.sides.Contains(second))))
+		{
+			Log("war not started: " + (first == null || second == null || first == second ? "two alliances are needed" : "an alliance is at war already"));
+			return;
+		}
+		War war = new War { id = wars.Count + 1, league = league, sides = new[] { first, second }, end = DateTime.UtcNow.AddMinutes(minutes) };
+		wars.Add(war);
+		war.timer = new Timer(_ => EndWar(war), null, TimeSpan.FromMinutes(minutes), Timeout.InfiniteTimeSpan);
+		Log("war " + war.id + " (league " + league + ") started: alliance " + first.id + " (" + first.name + ") against alliance " + second.id + " (" + second.name + "), until " + war.end.ToLocalTime().ToString("HH:mm:ss"));
+		TellWar(war);
+	}
+
+	static void EndWar(War war)
+	{
+		lock (gate)
+		{
+			war.ended = true;
+			GetWarInfo info = Info(war);
+			Log("war " + war.id + " ended: " + string.Join(", ", info.allianceNames.Select((name, i) => name + " " + info.allianceScores[i])));
+			TellWar(war);
+		}
+	}
+
+	/// <summary>
+	/// The members of the war's alliances who play now hear of its start or end; the others at their next start.
+	/// </summary>
+	static void TellWar(War war)
+	{
+		foreach (Account member in war.sides.SelectMany(a => a.members))
+		{
+			TellNews(member, false);
+		}
+	}
+
+	/// <summary>
+	/// The war news of the player's alliance not told yet and, as a game scene starts, the latest announcement not seen.
+	/// </summary>
+	static void TellNews(Account account, bool start)
+	{
+		if (account.session == null)
+		{
+			return;
+		}
+		if (start && announcement != null && account.announcementSeen < announcementId)
+		{
+			Log("announcement " + announcementId + " to " + account.Label);
+			Write(account.session, new Packet { type = PacketType.Announcement, announcements = announcement });
+		}
+		War war = wars.LastOrDefault(w => account.alliance != null && w.sides.Contains(account.alliance));
+		if (war != null && account.toldWar < war.id * 2 - (war.ended ? 0 : 1))
+		{
+			account.toldWar = war.id * 2 - (war.ended ? 0 : 1);
+			Log("war " + war.id + (war.ended ? " end" : " start") + " told to " + account.Label);
+			Write(account.session, new Packet { type = war.ended ? PacketType.WarEnded : PacketType.WarStarted, warInfo = Info(war) });
+		}
+	}
+
+	static GetWarInfo Info(War war)
+	{
+		return new GetWarInfo
+		{
+			warId = war.id,
+			league = war.league,
+			endTime = war.end.Ticks,
+			allianceIds = war.sides.Select(a => a.id).ToArray(),
+			allianceNames = war.sides.Select(a => a.name).ToArray(),
+			allianceScores = war.sides.Select(a => war.scores.Where(p => p.alliance == a).Sum(p => p.score)).ToArray(),
+			allianceFlagBanners = war.sides.Select(a => a.banner).ToArray(),
+			allianceFlagFrames = war.sides.Select(a => a.frame).ToArray(),
+			lastAttacks = war.scores.GroupBy(p => p.alliance).Select(g => g.Key.id + "," + g.Max(p => p.lastAttack)).ToArray(),
+			playerScores = war.scores.Select(p => p.account.userId + "," + p.hqLevel + "," + p.lastAttack + "," + p.score + "," + p.account.name).ToArray()
+		};
+	}
+
+	/// <summary>
+	/// A war battle's bullets count for the attacker's alliance when it attacked the other side of its war before the end.
+	/// </summary>
+	static void ScoreWarBattle(Account account, string[] report)
+	{
+		long enemyAlliance;
+		int bullets, hqLevel;
+		War war = wars.Find(w => !w.ended && account.alliance != null && w.sides.Contains(account.alliance));
+		if (war == null || report.Length < 4 || !long.TryParse(report[1], out enemyAlliance) || !int.TryParse(report[2], out bullets) ||
+			!int.TryParse(report[3], out hqLevel) || enemyAlliance == account.alliance.id || !war.sides.Any(a => a.id == enemyAlliance) || bullets <= 0)
+		{
+			return;
+		}
+		WarScore score = war.scores.Find(p => p.account == account && p.alliance == account.alliance);
+		if (score == null)
+		{
+			score = new WarScore { account = account, alliance = account.alliance };
+			war.scores.Add(score);
+		}
+		score.hqLevel = hqLevel;
+		score.lastAttack = DateTime.UtcNow.Ticks;
+		score.score += bullets;
+		Log("war " + war.id + ": " + bullets + " bullets for " + account.Label + " (" + score.score + " in all)");
 	}
 
 	static void Serve(TcpClient client)
@@ -209,6 +377,7 @@ static class GameServerMain
 		case PacketType.PlayerData:
 			Log("player data of " + account.Label + (account.playerBase == null ? ": none yet (new game)" : string.Empty));
 			Reply(session, packet, new Packet { info = Info(account), user = account.user, playerBase = account.playerBase });
+			TellNews(account, true);
 			break;
 		case PacketType.EnemyData:
 			Account enemy = FindEnemy(session, packet);
@@ -274,8 +443,9 @@ static class GameServerMain
 			Reply(session, packet, linesReply);
 			break;
 		case PacketType.WarInfo:
-			Log("war info " + packet.orderNumber + " for " + account.Label + ": no war known");
-			Reply(session, packet, new Packet { warInfo = new GetWarInfo { warId = packet.orderNumber } });
+			War asked = wars.Find(w => w.id == packet.orderNumber);
+			Log("war info " + packet.orderNumber + " for " + account.Label + (asked == null ? ": no war known" : string.Empty));
+			Reply(session, packet, new Packet { warInfo = asked != null ? Info(asked) : new GetWarInfo { warId = packet.orderNumber } });
 			break;
 		case PacketType.DonateTroops:
 			DonateTroopsAction donation = packet.donation;
@@ -367,6 +537,12 @@ static class GameServerMain
 		{
 		case "EnterName":
 			account.name = command.data;
+			break;
+		case "AnnouncementSeen":
+			account.announcementSeen = announcementId;
+			break;
+		case "BattleEnd":
+			ScoreWarBattle(account, (command.data ?? string.Empty).Split(','));
 			break;
 		case "GetJoinableAlliances":
 			Write(session, new Packet { type = PacketType.AllianceList, allianceList = ListOf(alliances) });
@@ -571,8 +747,10 @@ static class GameServerMain
 		{
 			return accounts.Find(a => a.userId == packet.userId && a.playerBase != null && a.user != null);
 		}
-		List<Account> candidates = accounts.Where(a => a != session.account && a.playerBase != null && a.user != null &&
-			(packet.allianceId == 0 || a.alliance == null || a.alliance.id != packet.allianceId)).OrderBy(a => a.userId).ToList();
+		War war = wars.Find(w => !w.ended && w.sides.Any(a => a.id == packet.allianceId));
+		List<Account> candidates = accounts.Where(a => a != session.account && a.playerBase != null && a.user != null && (war != null ?
+			a.alliance != null && a.alliance.id != packet.allianceId && war.sides.Contains(a.alliance) :
+			packet.allianceId == 0 || a.alliance == null || a.alliance.id != packet.allianceId)).OrderBy(a => a.userId).ToList();
 		if (candidates.Count == 0)
 		{
 			return null;

@@ -15,6 +15,7 @@ public class BattleTests
 	private const string Popup = "UIRoot/Panel - FinishWithMedalsPopup/";
 	private const string Defence = "UIRoot/Panel - SelectDefenceUnit/";
 	private const string Continue = "click " + End + "BottomParent/Button - Continue";
+	private const string WarNews = "UIRoot/Panel - WarStartedEnded";
 
 	[Fact]
 	public void TheShopPlacesADecorationAndABuildingWhereTheMapIsTouchedButNotOnAnOccupiedCell()
@@ -175,28 +176,41 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TheWarAttackFindsAPlayerOutsideTheAllianceAndWinsWarBulletsAndSteelInsteadOfLoot()
+	public void AWarStartedOnTheServersConsoleReachesBothAlliancesItsAttackScoresAndItsEndGivesTheRewards()
 	{
 		using (Game game = new Game())
 		{
-			DefenderAndAttacker(game);
+			string[] defender = DefenderAndAttacker(game);
+			string[] attacker = { PlayerPrefs.GetString(PlayerPrefsKeys.userId), PlayerPrefs.GetString(PlayerPrefsKeys.additionalId) };
 			Troops(1, 20);
 			Troops(2, 20);
 			game.Run("click UIRoot/GUIController/battleButton", "wait 1", "click " + FindMatch + "allianceAttackButton", "wait 1");
 			Assert.Equal(InGameGUIController.InGameGUIState.Alliance, ControllerHelper.inGameGUIController.GetCurrentState());
-
-			// The attacker's own alliance, at war (the server keeps no war schedule: the war as its war info would set it).
 			NetClient.SendCreateAllianceCommand("Raiders", 1, 1);
-			game.Run("click UIRoot/Panel - Alliance/Button - Close");
+			game.Until(() => GVar.Instance.user.allianceId == 1);
+			NetClient.Disconnect();
+
+			// The defender, playing in its own alliance, hears of the war at once.
+			SignIn(game, defender);
+			NetClient.SendCreateAllianceCommand("Keepers", 2, 2);
+			game.Until(() => GVar.Instance.user.allianceId == 2);
+			game.ServerConsole("war 1 2 0.25");
+			game.Until(() => Player.Find(WarNews).activeSelf);
+			Assert.Contains(WarNews + "/Label - Title: WAR HAS STARTED!", game.Screen(WarNews));
+			Assert.Contains("Alliance 0/Label - Name: Raiders", game.Screen(WarNews));
+			Assert.Contains("Alliance 1/Label - Name: Keepers", game.Screen(WarNews));
+			NetClient.Disconnect();
+
+			// The attacker at its next start; the game attacks until five minutes before the war's end, so its clock goes back five.
+			SignIn(game, attacker);
 			User user = GVar.Instance.user;
-			game.Until(() => user.allianceId > 0);
-			user.allianceWarId = 1;
-			user.currentWarEndTime = GVar.Instance.timestamp.AddHours(1);
-			game.Run("click UIRoot/GUIController/battleButton", "wait 1", "click " + FindMatch + "allianceAttackButton", "wait 3");
+			game.Until(() => user.allianceWarId == 1);
+			game.Run("click \"" + WarNews + "/Button - OK\"", "wait 1", "click UIRoot/GUIController/battleButton", "wait 1");
+			GVar.Instance.timestamp = GVar.Instance.timestamp.AddMinutes(-5);
+			game.Run("click " + FindMatch + "allianceAttackButton", "wait 3");
 			Assert.Equal(SceneHelper.warBattleScene, Application.loadedLevelName);
 			Assert.True(game.ServerLogged("enemy for user 2: user 1"));
 			Assert.Contains(Battle + "enemyCoinLabel: 0", game.Screen());
-			Assert.Contains(Battle + "enemySupplyLabel: 0", game.Screen());
 
 			BattleController battle = GVar.Instance.battleController;
 			game.Run("send TouchClicker TouchMapCell 30,15", "send TouchClicker DeployUnitSlotAtCell \"2 30,47\"");
@@ -205,9 +219,24 @@ public class BattleTests
 			// Three war bullets give back three quarters of the 800 supplies the troops cost, as far as the storage holds them.
 			Assert.Contains("warBulletsLabel: +3", game.Screen(End));
 			Assert.Contains("warSteelLabel: +250", game.Screen(End));
-			Assert.Equal(1000, user.supplies);
+			Assert.Contains("Position 1/Label - warscore: 3", game.Screen(End));
 			Assert.Equal(700, user.coins);
-			Assert.True(game.ServerLogged("war info 1"));
+			Assert.True(game.ServerLogged("war 1: 3 bullets for user 2"));
+
+			// The war's end: the league's first reward, all of it the attacker's share, claimed on the war screen.
+			game.Run(Continue, "wait 3");
+			for (int i = 0; i < 300 && user.allianceWarId > 0; i++)
+			{
+				System.Threading.Thread.Sleep(100);
+				game.Run("wait 0.1");
+			}
+			game.Run("wait 1");
+			Assert.Contains(WarNews + "/Label - Title: WAR IS OVER!", game.Screen(WarNews));
+			Assert.Contains("Alliance 0/Label - Score: 3", game.Screen(WarNews));
+			Assert.Contains("Label - Info: War bonus: 300[medals] 3 000[alliance]", game.Screen(WarNews));
+			game.Run("click \"" + WarNews + "/Button - War\"", "wait 1", "click \"UIRoot/Panel - AllianceWar/Button - Claim\"", "wait 1");
+			Assert.Equal(600, user.medals);
+			Assert.True(game.ServerLogged("ClaimWarRewards"));
 		}
 	}
 

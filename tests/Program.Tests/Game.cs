@@ -99,6 +99,12 @@ public sealed class Game : IDisposable
 		}
 	}
 
+	/// <summary>A line on the server's console: its operator's command (README).</summary>
+	public void ServerConsole(string line)
+	{
+		server.StandardInput.WriteLine(line);
+	}
+
 	/// <summary>Waits (up to 5 s) for a server log line that contains the text.</summary>
 	public bool ServerLogged(string text)
 	{
@@ -140,6 +146,7 @@ public sealed class Game : IDisposable
 		ProcessStartInfo info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GameServer.dll"))
 		{
 			RedirectStandardOutput = true,
+			RedirectStandardInput = true,
 			UseShellExecute = false
 		};
 		info.Environment["GAME_SERVER_PORT"] = port.ToString();

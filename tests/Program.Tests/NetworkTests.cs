@@ -42,6 +42,37 @@ public class NetworkTests
 	}
 
 	[Fact]
+	public void AnAnnouncementGivenOnTheServersConsoleShowsAtTheNextStartAndItsGiftIsClaimedOnce()
+	{
+		using (Game game = new Game())
+		{
+			const string popup = "UIRoot/Panel - Announcement";
+			game.ServerConsole("announce 25 New season|The wars begin.");
+			Assert.True(game.ServerLogged("announcement 1"));
+			SignInPastTheTutorial(game);
+			Assert.Contains(popup + "/Topic: NEW SEASON", game.Screen(popup));
+			Assert.Contains(popup + "/MainText: The wars begin.", game.Screen(popup));
+			Assert.Contains("GiftParent/Button - Claim/Label: 25 [medals]", game.Screen(popup));
+			Assert.False(Player.Find(popup + "/Button - X").activeSelf);
+			game.Run("click \"" + popup + "/GiftParent/Button - Claim\"", "wait 0.5");
+			Assert.Equal(325, GVar.Instance.user.medals);
+			Assert.True(game.ServerLogged("AnnouncementSeen"));
+
+			// The next start shows it no more; the gift stays.
+			NetClient.Disconnect();
+			PlayerPrefs.Save();
+			Player.Reset();
+			NetClient.Reset();
+			GVar.Clean();
+			PaySDK.canUcLogin = true;
+			SignIn(game);
+			game.Run("wait 1");
+			Assert.False(Player.Find(popup).activeSelf);
+			Assert.Equal(325, GVar.Instance.user.medals);
+		}
+	}
+
+	[Fact]
 	public void ALoginTapWhileTheServerIsDownCanBeTriedAgainOnceItIsUp()
 	{
 		using (Game game = new Game())

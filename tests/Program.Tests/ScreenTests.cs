@@ -344,31 +344,6 @@ public class ScreenTests
 		}
 	}
 
-	[Fact]
-	public void AnAnnouncementWithAGiftShowsAtTheBasicHudAndClosesOnlyByClaimingIt()
-	{
-		using (Game game = new Game(withServer: false))
-		{
-			InGameGUIController gui = StartDevGame(game);
-			ServerGUIBridge.announcementsMessage = new AnnouncementsMessage { mainTopics = new[] { "New season" }, mainContents = new[] { "The wars begin." },
-				secondaryContents = new[] { string.Empty }, giftMedalsForLatest = 25 };
-			game.Run("wait 0.5");
-			Assert.Equal(State.Announcement, gui.GetCurrentState());
-			string screen = game.Screen("UIRoot/Panel - Announcement");
-			Assert.Contains("Topic: NEW SEASON", screen);
-			Assert.Contains("MainText: The wars begin.", screen);
-			Assert.Contains("GiftParent/Button - Claim/Label: 25 [medals]", screen);
-			Assert.False(Player.Find("UIRoot/Panel - Announcement/Button - X").activeSelf);
-
-			game.Run("click \"UIRoot/Panel - Announcement/GiftParent/Button - Claim\"", "wait 0.5");
-			Assert.Equal(325, GVar.Instance.user.medals);
-			Assert.Null(ServerGUIBridge.announcementsMessage);
-			Assert.Equal(State.Basic, gui.GetCurrentState());
-			game.Run("wait 0.5");
-			Assert.Equal(State.Basic, gui.GetCurrentState());
-		}
-	}
-
 	private const string Missions = "UIRoot/Panel - MissionsCombine/";
 
 	[Fact]
