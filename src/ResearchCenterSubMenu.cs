@@ -71,7 +71,7 @@ public class ResearchCenterSubMenu : ScreenSubMenu
 			SetText(row, "Label - Name", TextManager.GetText("BLUEPRINT_BOOST_" + type));
 			SetText(row, "Label - Level", TextManager.GetText("LEVEL") + " " + level + "/" + props.GetMaxLevel());
 			int bonus = props.GetIncreaseValue(level);
-			SetText(row, "Label - Bonus", type == BlueprintBonusType.DoubleBattleRank ? "x" + bonus : type == BlueprintBonusType.AttackTimeIncrease ? "+" + TimerHandler.GetStringFromSecondsInt(bonus, 2) : "+" + bonus + "%");
+			SetText(row, "Label - Bonus", type == BlueprintBonusType.DoubleBattleRank || type == BlueprintBonusType.BlueprintFind ? "x" + bonus : type == BlueprintBonusType.AttackTimeIncrease ? "+" + TimerHandler.GetStringFromSecondsInt(bonus, 2) : "+" + bonus + "%");
 			SetText(row, "Label - Price", priceColor + props.GetPrice() + " " + TextManager.GetText("BLUEPRINT_" + props.GetCostType()));
 			SetText(row, "Label - State", active ? TimerHandler.GetStringFromTimeSpan(user.GetBlueprintBoostEndTime(type) - GVar.Instance.timestamp, 2) : TimerHandler.GetStringFromSecondsInt(props.GetDurationInHours() * 3600, 1));
 			row.Find("Button - Activate").GetComponent<UIButton>().isEnabled = !active;

@@ -1,5 +1,4 @@
 using Base;
-using MyProtoBuffer;
 using UnityEngine.Headless;
 using Xunit;
 using State = InGameGUIController.InGameGUIState;
