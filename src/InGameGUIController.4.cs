@@ -964,7 +964,8 @@ public partial class InGameGUIController : MonoBehaviour
 			UpdateBuildingBubbles();
 			UpdateHarvestButtons();
 		}
-		if (currentState == InGameGUIState.Basic && !finishWithMedalsVisible && !messageDialogVisible && !chatMenuVisible)
+		// An idle tip about to open goes first; the waiting screens follow once it is closed.
+		if (currentState == InGameGUIState.Basic && !finishWithMedalsVisible && !messageDialogVisible && !chatMenuVisible && (NoActionTips == null || !NoActionTips.setToShow))
 		{
 			ShowWaitingScreens();
 		}
