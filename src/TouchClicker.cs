@@ -298,6 +298,15 @@ public class TouchClicker : MonoBehaviour
 		pos = new Vector2i(x, y);
 		return true;
 	}
+
+	/// <summary>A slot and a map cell: "slot x,y".</summary>
+	private static bool ParseSlotAndCell(string slotAndCell, out int slot, out Vector2i pos)
+	{
+		string[] parts = slotAndCell.Trim().Split(new char[] { ' ' }, 2);
+		pos = new Vector2i(-1, -1);
+		slot = 0;
+		return parts.Length == 2 && int.TryParse(parts[0], out slot) && ParseCell(parts[1], out pos);
+	}
 	#endregion
 
 	#region last clicked
@@ -514,10 +523,9 @@ public class TouchClicker : MonoBehaviour
 	/// <summary>Deploys a slot on a map cell: "slot x,y".</summary>
 	public void DeployUnitSlotAtCell(string slotAndCell)
 	{
-		string[] parts = slotAndCell.Trim().Split(new char[] { ' ' }, 2);
 		int slot;
 		Vector2i pos;
-		if (parts.Length == 2 && int.TryParse(parts[0], out slot) && ParseCell(parts[1], out pos))
+		if (ParseSlotAndCell(slotAndCell, out slot, out pos))
 		{
 			DeployUnitSlot(slot, Positioner.GetWorldCoordinateFromMapPosition(pos));
 		}
@@ -529,10 +537,9 @@ public class TouchClicker : MonoBehaviour
 	/// </summary>
 	public void DropBattleCardAtCell(string slotAndCell)
 	{
-		string[] parts = slotAndCell.Trim().Split(new char[] { ' ' }, 2);
 		int slot;
 		Vector2i pos;
-		if (ControllerHelper.battleSubMenu == null || parts.Length != 2 || !int.TryParse(parts[0], out slot) || !ParseCell(parts[1], out pos))
+		if (ControllerHelper.battleSubMenu == null || !ParseSlotAndCell(slotAndCell, out slot, out pos))
 		{
 			return;
 		}
