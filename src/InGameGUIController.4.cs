@@ -622,7 +622,7 @@ public partial class InGameGUIController : MonoBehaviour
 
 	#region Back key and exit
 	/// <summary>
-	/// The back key: the tutorial's tip, the chat, the shop, the bag and the idle tip go back or close as their own
+	/// The back key: the tutorial's tip, the popup, the chat, the shop, the bag and the idle tip go back or close as their own
 	/// handlers do, another screen as its close button does; the basic HUD opens or closes the exit confirmation.
 	/// </summary>
 	private void BackButtonPressed()
@@ -630,6 +630,10 @@ public partial class InGameGUIController : MonoBehaviour
 		if (tutorialSubMenu != null && tutorialSubMenu.targetParent.activeSelf)
 		{
 			tutorialSubMenu.HandleAndroidBackButton();
+		}
+		else if (finishWithMedalsVisible)
+		{
+			finishWithMedalsPopup.FinishWithMedalsCloseButtonClicked();
 		}
 		else if (chatMenuVisible)
 		{

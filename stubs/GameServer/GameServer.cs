@@ -610,7 +610,7 @@ static class GameServerMain
 
 	/// <summary>
 	/// 1 join request (id: the alliance), 2 leave, 3 accept and 5 reject a join request (id: the player; leaders only),
-	/// 4 kick (id: the member; leaders only). A player whose alliance changed hears of it.
+	/// 4 kick (id: the member; leaders only). A player whose alliance changed hears of it, the leader of its new count.
 	/// </summary>
 	static void AllianceAction(Account account, long id, int action)
 	{
@@ -640,6 +640,7 @@ static class GameServerMain
 				if (action == 3 && player.alliance == null)
 				{
 					Join(player, own, memberStatus);
+					PushAlliance(account);
 				}
 				PushAlliance(player);
 			}
@@ -649,6 +650,7 @@ static class GameServerMain
 			{
 				Leave(player);
 				PushAlliance(player);
+				PushAlliance(account);
 			}
 			break;
 		}

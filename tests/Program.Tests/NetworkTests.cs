@@ -176,6 +176,7 @@ public class NetworkTests
 				UserInfo joined = bea.Next(PacketType.AllianceChanged).info;
 				Assert.Equal(alliance, joined.allianceId);
 				Assert.Equal(0, cid.Next(PacketType.AllianceChanged).info.allianceId);
+				game.Until(() => GVar.Instance.user.allianceMemberCount == 2);
 
 				game.Run("type \"UIRoot/Panel - Chat/Chat Input\" Welcome Bea");
 				Assert.True(game.ServerLogged("Welcome Bea"));

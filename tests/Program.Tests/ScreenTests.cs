@@ -82,6 +82,8 @@ public class ScreenTests
 			game.Run("key Escape", "wait 0.5", "click UIRoot/GUIController/settingsButton", "wait 0.5", "key Escape", "wait 0.5");
 			Assert.Equal(State.Basic, gui.GetCurrentState());
 			Assert.False(Shown("Shop") || Shown("Settings"));
+			game.Run("click UIRoot/GUIController/battleButton", "wait 0.5", "key Escape", "wait 0.5");
+			Assert.False(gui.IsFinishWithMedalsVisible() || Player.Find(exit).activeSelf);
 
 			game.Run("key Escape", "wait 0.5");
 			Assert.Contains("Label - Body: Do you really want to leave the game?", game.Screen(exit));
