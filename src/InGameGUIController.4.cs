@@ -54,6 +54,7 @@ public partial class InGameGUIController : MonoBehaviour
 		ServerGUIBridge.RemoveListenerFromWarStarted(WarStarted);
 		ServerGUIBridge.RemoveListenerFromWarEnded(WarEnded);
 		ServerGUIBridge.RemoveListenerFromPlayerAllianceDataReceived(PlayerAllianceInfoUpdated);
+		ServerGUIBridge.RemoveListenerFromPlayerAllianceChanged(PlayerAllianceInfoUpdated);
 		ServerGUIBridge.RemoveListenerFromDailyMissionsReceived(NewDailyMissionsReceived);
 		if (NoActionTimer != null)
 		{

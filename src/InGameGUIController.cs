@@ -422,6 +422,7 @@ public partial class InGameGUIController : MonoBehaviour
         ServerGUIBridge.AddListenerToWarStarted(WarStarted);
         ServerGUIBridge.AddListenerToWarEnded(WarEnded);
         ServerGUIBridge.AddListenerToPlayerAllianceDataReceived(PlayerAllianceInfoUpdated);
+        ServerGUIBridge.AddListenerToPlayerAllianceChanged(PlayerAllianceInfoUpdated);
 
         ServerGUIBridge.AddListenerToDailyMissionsReceived(NewDailyMissionsReceived);
 
