@@ -982,7 +982,8 @@ public partial class InGameGUIController : MonoBehaviour
 		{
 			return;
 		}
-		if (warSituationChanged && warStartedEndedSubMenu != null)
+		// The news of a war's end that came while its start was shown waits until that panel has faded out.
+		if (warSituationChanged && warStartedEndedSubMenu != null && !warStartedEndedSubMenu.targetParent.activeSelf)
 		{
 			warSituationChanged = false;
 			warStartedEndedSubMenu.SetWarStarted(lastWarMessageWasStart);
