@@ -157,7 +157,7 @@ public class NetworkTests
 		{
 			SignInPastTheTutorial(game);
 			NetClient.SendCreateAllianceCommand("Testers", 1, 1);
-			game.Until(() => GVar.Instance.user.allianceId > 0);
+			game.Until(() => game.Screen("UIRoot/GUIController").Contains("allianceName: Testers"));
 			long alliance = GVar.Instance.user.allianceId;
 			using (OtherPlayer bea = new OtherPlayer("Bea"))
 			using (OtherPlayer cid = new OtherPlayer("Cid"))
