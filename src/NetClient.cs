@@ -384,6 +384,10 @@ public static class NetClient
 		}
 		enemyAccountId = battle ? enemy.info.userId : 0;
 		gVar.enemyUser = SaveSystem.FromBytes<User>(enemy.user);
+		gVar.enemyUser.allianceId = enemy.info.allianceId;
+		gVar.enemyUser.allianceName = enemy.info.allianceName ?? string.Empty;
+		gVar.enemyUser.allianceBannerNumber = enemy.info.allianceBanner;
+		gVar.enemyUser.allianceFrameNumber = enemy.info.allianceFrame;
 		gVar.enemyBase = SaveSystem.FromBytes<Base.Core.Base>(enemy.playerBase);
 		gVar.initEnemyTime = new DateTime(enemy.serverTime, DateTimeKind.Utc);
 		ServerGUIBridge.enemyOrVisitPlayerInfo = enemy.info;

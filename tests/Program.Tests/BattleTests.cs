@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Base;
+using MyProtoBuffer;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
@@ -218,21 +219,27 @@ public class BattleTests
 			game.Until(() => GVar.Instance.user.allianceId == 1);
 			NetClient.Disconnect();
 
-			// The defender, playing in its own alliance, hears of the war at once.
-			SignIn(game, defender);
-			NetClient.SendCreateAllianceCommand("Keepers", 2, 2);
-			game.Until(() => GVar.Instance.user.allianceId == 2);
-			game.ServerConsole("war 1 2 0.25");
-			game.Until(() => Player.Find(WarNews).activeSelf);
+			// The defender asks to join Keepers and leaves; its leader accepts him while he is away, so his saved game predates his alliance.
+			using (NetworkTests.OtherPlayer leader = new NetworkTests.OtherPlayer("Kim"))
+			{
+				leader.Send(new Packet { type = PacketType.CreateAlliance, text = "Keepers", banner = 2, frame = 2 });
+				Assert.Equal(2, leader.Next(PacketType.AllianceChanged).info.allianceId);
+				SignIn(game, defender);
+				NetClient.SendAllianceAction(2, 1, GVar.Instance.timestamp);
+				NetClient.Disconnect();
+				leader.Command("AllianceAction", defender[0] + ",3,0");
+
+				// The Keepers' leader, online, hears of the war at once; the attacker at its next start.
+				game.ServerConsole("war 1 2 0.25");
+				leader.Next(PacketType.WarStarted);
+			}
+			SignIn(game, attacker);
+			User user = GVar.Instance.user;
+			game.Until(() => user.allianceWarId == 1 && Player.Find(WarNews).activeSelf);
 			Assert.Contains(WarNews + "/Label - Title: WAR HAS STARTED!", game.Screen(WarNews));
 			Assert.Contains("Alliance 0/Label - Name: Raiders", game.Screen(WarNews));
 			Assert.Contains("Alliance 1/Label - Name: Keepers", game.Screen(WarNews));
-			NetClient.Disconnect();
-
-			// The attacker at its next start; the game attacks until five minutes before the war's end, so its clock goes back five.
-			SignIn(game, attacker);
-			User user = GVar.Instance.user;
-			game.Until(() => user.allianceWarId == 1);
+			// The game attacks until five minutes before the war's end, so its clock goes back five.
 			game.Run("click \"" + WarNews + "/Button - OK\"", "wait 1", "click UIRoot/GUIController/battleButton", "wait 1");
 			GVar.Instance.timestamp = GVar.Instance.timestamp.AddMinutes(-5);
 			game.Run("click " + FindMatch + "allianceAttackButton", "wait 3");

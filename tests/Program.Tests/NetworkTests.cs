@@ -397,7 +397,7 @@ public class NetworkTests
 	/// <summary>
 	/// A second player on the game server: a raw client of the game's protocol, signed in by name.
 	/// </summary>
-	private sealed class OtherPlayer : IDisposable
+	internal sealed class OtherPlayer : IDisposable
 	{
 		private readonly TcpClient client = new TcpClient();
 		private readonly NetworkStream stream;
