@@ -384,10 +384,7 @@ public static class NetClient
 		}
 		enemyAccountId = battle ? enemy.info.userId : 0;
 		gVar.enemyUser = SaveSystem.FromBytes<User>(enemy.user);
-		gVar.enemyUser.allianceId = enemy.info.allianceId;
-		gVar.enemyUser.allianceName = enemy.info.allianceName ?? string.Empty;
-		gVar.enemyUser.allianceBannerNumber = enemy.info.allianceBanner;
-		gVar.enemyUser.allianceFrameNumber = enemy.info.allianceFrame;
+		SetAlliance(gVar.enemyUser, enemy.info);
 		gVar.enemyBase = SaveSystem.FromBytes<Base.Core.Base>(enemy.playerBase);
 		gVar.initEnemyTime = new DateTime(enemy.serverTime, DateTimeKind.Utc);
 		ServerGUIBridge.enemyOrVisitPlayerInfo = enemy.info;
@@ -434,6 +431,19 @@ public static class NetClient
 	}
 
 	/// <summary>
+	/// A user's alliance as the server keeps it (the player's own, or an enemy's whose saved game may predate it).
+	/// </summary>
+	private static void SetAlliance(User user, UserInfo info)
+	{
+		user.allianceId = info.allianceId;
+		user.allianceName = info.allianceName ?? string.Empty;
+		user.allianceStatus = info.allianceStatus;
+		user.allianceMemberCount = info.allianceMemberCount;
+		user.allianceBannerNumber = info.allianceBanner;
+		user.allianceFrameNumber = info.allianceFrame;
+	}
+
+	/// <summary>
 	/// The player's alliance as the server keeps it. An answer to a join request (joined, rejected) or a kick ends
 	/// the pending request; a request accepted gives the alliance join bonus.
 	/// </summary>
@@ -445,12 +455,7 @@ public static class NetClient
 			return;
 		}
 		bool joined = user.hasActiveAllianceJoinRequest && info.allianceId > 0;
-		user.allianceId = info.allianceId;
-		user.allianceName = info.allianceName ?? string.Empty;
-		user.allianceStatus = info.allianceStatus;
-		user.allianceMemberCount = info.allianceMemberCount;
-		user.allianceBannerNumber = info.allianceBanner;
-		user.allianceFrameNumber = info.allianceFrame;
+		SetAlliance(user, info);
 		if (answered || info.allianceId > 0)
 		{
 			user.hasActiveAllianceJoinRequest = false;
