@@ -42,7 +42,10 @@ public static class AspectRatioHelper
             {
                 isTabletOrHighResPhone = true;
             }
-            isTabletOrHighResPhone = false;
+            else
+            {
+                isTabletOrHighResPhone = false;
+            }
             isTabletOrHighResPhoneChecked = true;
         }
         return isTabletOrHighResPhone;
