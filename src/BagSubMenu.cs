@@ -218,8 +218,8 @@ public class BagSubMenu : SubMenuBase
 	}
 
 	/// <summary>
-	/// Rebuilds the visible slots for curPage and updates the page buttons. curPage is not clamped
-	/// here, so a page beyond MaxPage after items shrink shows empty slots.
+	/// Rebuilds the visible slots for curPage and updates the page buttons. curPage is clamped to
+	/// MaxPage here, so shrinking the list moves back to the last page that still exists.
 	/// </summary>
 	private void resetPageItems(bool resetSelect = true)
 	{
@@ -232,6 +232,10 @@ public class BagSubMenu : SubMenuBase
 		{
 			// Ceiling division. Example: 23 groups with 10 slots per page gives 3 pages.
 			MaxPage = ((count % PageItemCount != 0) ? (count / PageItemCount + 1) : (count / PageItemCount));
+		}
+		if (curPage > MaxPage)
+		{
+			curPage = MaxPage;
 		}
 		int num = (curPage - 1) * PageItemCount;
 		int num2 = 0;

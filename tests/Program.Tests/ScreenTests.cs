@@ -294,6 +294,17 @@ public class ScreenTests
 			Assert.Contains("curItemAmount: Owned: 2", game.Screen(Bag));
 			Assert.Contains("Item_0/amount: x2", game.Screen(Bag));
 			Assert.False(Player.Find(Bag + "dlg_useItem").activeSelf);
+
+			// The only item of the second page used up, the bag goes back to the one page left.
+			for (int type = 0; type < 7; type++)
+			{
+				user.addBagItem((BagManager.BagItemType)type, 1);
+			}
+			user.addBagItem(BagManager.BagItemType.Res_Supplies_2k, 1);
+			game.Run("click \"" + Bag + "Button - Close\"", "wait 0.5", "click UIRoot/GUIController/bagButton", "wait 0.5", "click \"" + Bag + "btnNextpage\"", "click \"" + Bag + "Item_0\"",
+				"click \"" + Bag + "btnUseItem\"", "wait 0.5", "click \"" + Bag + "dlg_useItem/Button - Use\"", "wait 0.5");
+			Assert.Contains("PageText: 1 / 1", game.Screen(Bag));
+			Assert.Contains("Item_0/amount: x2", game.Screen(Bag));
 		}
 	}
 
