@@ -246,8 +246,9 @@ namespace Base
 				//Завершаем конструирование
 				this.destructEndTime = DateTime.MinValue.AddSeconds(1);
 				
-				// Runs before the reward is picked, so any medals already stored from an earlier
-				// Destruct are paid here, and the newly picked reward is paid again below.
+				// Runs before the reward is picked; any medals stored from an earlier Destruct are
+				// cleared first, so only the reward picked below is paid.
+				this.medalsGotFromDestroyable = 0;
 				CheckIfDestructIsCompleted (GVar.Instance.timestamp, GVar.Instance.GetCurrentBase());
 				
 				//Получаем награду
