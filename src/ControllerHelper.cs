@@ -134,6 +134,7 @@ public static class ControllerHelper
 		{
 			inGameGUIController = guiControllerGameObject.GetComponent<InGameGUIController>();
 			battleSubMenu = guiControllerGameObject.GetComponent<BattleSubMenu>();
+			tutorialGUI = guiControllerGameObject.GetComponent<TutorialGUI>();
 		}
 		
 		GameObject atlasHandlerGO = GameObject.FindGameObjectWithTag("AtlasHandler");
