@@ -92,10 +92,6 @@ public class DragDropBattleCard : MonoBehaviour
 	
 	private void BattleCardUsed()
 	{
-		// If the panel does not accept the slot, the card is not fired, removed or reported.
-		if (!ControllerHelper.battleSubMenu.MarkCardAsUsed(slotNumber))
-			return;
-		
 		ActivateCard((Vector3)Pointer.Position(0));
 		
 		// Read before the slot is emptied on the next line.
@@ -379,7 +375,9 @@ public class DragDropBattleCard : MonoBehaviour
 			if(isPressed == false)
 			{
 				isometricCameraJalvovik.EnableCameraInput();
-				if(DidMoveEnoughToTriggerDrop())
+				// A card the panel does not accept is not fired, removed or reported; its drag
+				// is cancelled as on a short release.
+				if(DidMoveEnoughToTriggerDrop() && ControllerHelper.battleSubMenu.MarkCardAsUsed(slotNumber))
 				{
 					Drop();
 				}
