@@ -394,6 +394,8 @@ public class FinishWithMedalsPopup : SubMenuBase
             if (result == ActionResult.NotEnoughMedals)
             {
                 SetGoToShopAction(completePreviousActionDestroyable.GetFinishDestructNowMedalsNeed() - GVar.Instance.user.GetResourceAmount(GameResource.ResourceType.Medals));
+                // Drops the queued follow-up: the destroyable is still under work.
+                additionalAction = FinishWithMedalsPopup.ActionType.NONE;
                 return true;
             }
         }
