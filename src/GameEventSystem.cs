@@ -67,10 +67,15 @@ public class GameEventSystem
 		}
 		if (this.eventList[this.firstEventToCompleteIndex].completionTime < currentTime)
 		{
-			this.DoCallbackFor(this.eventList[this.firstEventToCompleteIndex].eventType, currentTime, this.eventList[this.firstEventToCompleteIndex].buildingId);
-			// The index is removed after the callback. A callback that adds or removes events
-			// moves the index; the event at the stored index is still the one removed.
-			this.eventList.RemoveAt(this.firstEventToCompleteIndex);
+			GameEvent dueEvent = this.eventList[this.firstEventToCompleteIndex];
+			this.DoCallbackFor(dueEvent.eventType, currentTime, dueEvent.buildingId);
+			// The event is removed after the callback. A callback that adds or removes events
+			// moves the index, so the due event is looked up again by value before removal.
+			int dueIndex = this.eventList.IndexOf(dueEvent);
+			if (dueIndex >= 0)
+			{
+				this.eventList.RemoveAt(dueIndex);
+			}
 			this.UpdateFirstEventToCompleteIndex();
 			this.CheckListAndProcessHappenedEvents(currentTime);
 		}
