@@ -1269,6 +1269,7 @@ public class ShopSubMenu : SubMenuBase
 		// Old cards must be cleared before the next FillOutCategoryMenu, or entries from two
 		// categories would share the grid.
 		RemoveItemsFromShopScroll();
+		treasureTransforms.Clear();
 		ourShopScroll.SetActive(false);
 		ourCategoriesScroll.SetActive(true);
 		isCategoryVisible = true;
