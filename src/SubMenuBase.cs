@@ -24,6 +24,8 @@ public class SubMenuBase : MonoBehaviour
 
 	protected bool isTransitionAnimationOnGoing;
 
+	private Coroutine hideAnimationRoutine;
+
 	protected bool isScrollListOriginalLocalPositionSet;
 
 	protected bool isAutoScrollDoneAfterReturnFromVisit;
@@ -105,7 +107,7 @@ public class SubMenuBase : MonoBehaviour
 			// Stays true until DisableMenu runs from the tween callback, so callers can tell a
 			// panel is still fading out.
 			this.isTransitionAnimationOnGoing = true;
-			base.StartCoroutine(this.DoHideAnimationAfterDelay(this.hideDelay));
+			this.hideAnimationRoutine = base.StartCoroutine(this.DoHideAnimationAfterDelay(this.hideDelay));
 		}
 		else
 		{
@@ -154,6 +156,23 @@ public class SubMenuBase : MonoBehaviour
 		}
 		else
 		{
+			if (this.hideAnimationRoutine != null)
+			{
+				base.StopCoroutine(this.hideAnimationRoutine);
+				this.hideAnimationRoutine = null;
+			}
+			TweenAlpha pendingAlpha = this.targetParent.GetComponent<TweenAlpha>();
+			if (pendingAlpha != null)
+			{
+				EventDelegate.Remove(pendingAlpha.onFinished, new EventDelegate.Callback(this.DisableMenu));
+				pendingAlpha.enabled = false;
+			}
+			TweenScale pendingScale = this.targetParent.GetComponent<TweenScale>();
+			if (pendingScale != null)
+			{
+				pendingScale.enabled = false;
+			}
+			this.isTransitionAnimationOnGoing = false;
 			this.targetParent.GetComponent<UIPanel>().alpha = this.visibleAlpha;
 			this.targetParent.transform.localScale = this.visibleScale;
 			// Sets the visible values a second time 0.05 s later, repeating the values just

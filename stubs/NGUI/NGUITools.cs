@@ -105,6 +105,20 @@ public class EventDelegate
 		return ed;
 	}
 
+	/// <summary>Takes callback out of list; false when it was not there.</summary>
+	public static bool Remove(List<EventDelegate> list, Callback callback)
+	{
+		foreach (EventDelegate d in list)
+		{
+			if (d != null && d.callback == callback)
+			{
+				list.Remove(d);
+				return true;
+			}
+		}
+		return false;
+	}
+
 	/// <summary>
 	/// Runs every callback in list, taking out the one-shot ones first (a copied object's list
 	/// may hold empty entries: the engine does not copy callbacks).
