@@ -84,7 +84,7 @@ public class TaskManager : MonoBehaviour
 		
 		{taskStep.LevelUpBase_3, new MainTask(taskType.LevelUp,"升级主基地","把自己的主基地升级到3级",Base.BuildingType.HQ,3,1100,0,30)},
 		{taskStep.BuildOilWell_3, new MainTask(taskType.Build,"建造黄金矿场","请在空地新建造3个黄金矿场",Base.BuildingType.OilWell,3,0,90,40)},
-		{taskStep.BuildSupplyFactory_3, new MainTask(taskType.Build,"建造炼钢厂","请在空地新建造3个炼钢厂",Base.BuildingType.SupplyFactory,2,90,0,40)},
+		{taskStep.BuildSupplyFactory_3, new MainTask(taskType.Build,"建造炼钢厂","请在空地新建造3个炼钢厂",Base.BuildingType.SupplyFactory,3,90,0,40)},
 		
 		{taskStep.Fight1_5, new MainTask(taskType.Fight,"通关战役关卡1-5","通过关卡1-5",Base.BuildingType.NONE,5,250,250,40)},
 		
