@@ -50,9 +50,9 @@ public partial class GVar
 		}
 		// buildingMaximumAmount[bt] is indexed by HQ level minus one, so index 9 is level 10. A bt
 		// without an entry throws here.
-		int num = (int)this.buildingMaximumAmount[bt][9];
-		int num2 = (int)this.buildingMaximumAmount[bt][(int)(hqLevel - 1)];
-		return num2 < num;
+		int topLevelAmount = this.buildingMaximumAmount[bt][9];
+		int currentAmount = this.buildingMaximumAmount[bt][hqLevel - 1];
+		return currentAmount < topLevelAmount;
 	}
 
 	/// <summary>
@@ -61,9 +61,7 @@ public partial class GVar
 	/// </summary>
 	public int GetNextBuildingAmountIncreaseLevel(Base.BuildingType bt, byte hqLevel)
 	{
-		byte b = 10;
-		byte b2 = hqLevel;
-		if (b2 < 1)
+		if (hqLevel < 1)
 		{
 			return -1;
 		}
@@ -71,14 +69,14 @@ public partial class GVar
 		{
 			return -1;
 		}
-		int num = (int)this.buildingMaximumAmount[bt][(int)(hqLevel - 1)];
-		// b3 starts at hqLevel, which as an index is the next level up; returning b3 + 1 turns the
-		// index back into a level.
-		for (byte b3 = b2; b3 < b; b3 += 1)
+		int currentAmount = this.buildingMaximumAmount[bt][hqLevel - 1];
+		// index starts at hqLevel, which as an index is the next level up; returning index + 1
+		// turns the index back into a level.
+		for (byte index = hqLevel; index < 10; index += 1)
 		{
-			if ((int)this.buildingMaximumAmount[bt][(int)b3] > num)
+			if (this.buildingMaximumAmount[bt][index] > currentAmount)
 			{
-				return (int)(b3 + 1);
+				return index + 1;
 			}
 		}
 		return -1;
@@ -216,10 +214,10 @@ public partial class GVar
 		}
 		Array.Sort<GVar.WarAllianceWithScoreAndLastAttackTime>(array, delegate(GVar.WarAllianceWithScoreAndLastAttackTime x, GVar.WarAllianceWithScoreAndLastAttackTime y)
 		{
-			int num = y.score.CompareTo(x.score);
-			if (num != 0)
+			int byScore = y.score.CompareTo(x.score);
+			if (byScore != 0)
 			{
-				return num;
+				return byScore;
 			}
 			return y.attackTime.CompareTo(x.attackTime);
 		});
@@ -250,14 +248,12 @@ public partial class GVar
 			{
 				// Each entry is "allianceId,ticks". A missing comma or non-numeric text throws.
 				// When an id repeats, the later entry wins.
-				string text = warInfo.lastAttacks[j];
-				int num = text.IndexOf(',');
-				long num2 = long.Parse(text.Substring(0, num));
-				text = text.Substring(num + 1);
-				string s = text;
-				if (num2 == warInfo.allianceIds[i])
+				string lastAttack = warInfo.lastAttacks[j];
+				int commaIndex = lastAttack.IndexOf(',');
+				long allianceId = long.Parse(lastAttack.Substring(0, commaIndex));
+				if (allianceId == warInfo.allianceIds[i])
 				{
-					array[i].attackTime = new DateTime(long.Parse(s));
+					array[i].attackTime = new DateTime(long.Parse(lastAttack.Substring(commaIndex + 1)));
 					GVar.Instance.DebugText("Setting attack time: " + array[i].attackTime);
 				}
 			}
@@ -272,14 +268,12 @@ public partial class GVar
 	public void AddMedalsToPlayer(string iapBundleId, bool SpecialOfferPurchase)
 	{
 		UnityEngine.Debug.Log("+++++++++++++++++++++++++++++++++++++++++1");
-		bool flag = SpecialOfferPurchase;
-		int num = 1;
-		if (flag && !GVar.Instance.user.alreadyUsedSpecialOffer)
+		int medalsMultiplier = 1;
+		if (SpecialOfferPurchase && !GVar.Instance.user.alreadyUsedSpecialOffer)
 		{
-			num = 2;
+			medalsMultiplier = 2;
 			GVar.Instance.user.currentSpecialOfferId = 1;
 			GVar.Instance.user.alreadyUsedSpecialOffer = true;
-			flag = false;
 		}
 		switch (iapBundleId)
 		{
@@ -293,7 +287,7 @@ public partial class GVar
 		case "Medal5":
 		case "Medal6":
 		{
-			GameResource ikv = new GameResource(GVar.Instance.GetMedalsAmountWithIapBundleId(iapBundleId) * num, GameResource.ResourceType.Medals);
+			GameResource ikv = new GameResource(GVar.Instance.GetMedalsAmountWithIapBundleId(iapBundleId) * medalsMultiplier, GameResource.ResourceType.Medals);
 			GVar.Instance.user.GiveResource(ikv);
 			GVar.Instance.NeedToPopUpBuyFinish = true;
 			break;
@@ -340,18 +334,18 @@ public partial class GVar
 	/// </summary>
 	public int GetMedalsAmountWithIapBundleId(string iapId)
 	{
-		int num = -1;
+		int productIndex = -1;
 		for (int i = 0; i < GVar.Products.Length; i++)
 		{
 			if (GVar.Products[i] == iapId)
 			{
-				num = i;
+				productIndex = i;
 				break;
 			}
 		}
-		if (num > -1)
+		if (productIndex > -1)
 		{
-			return this.medalsInIAP[num];
+			return this.medalsInIAP[productIndex];
 		}
 		return 0;
 	}
