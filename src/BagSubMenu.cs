@@ -77,8 +77,8 @@ public class BagSubMenu : SubMenuBase
 		if (dlg_useItem.active)
 		{
 			// Same truncating formula as UpdateSliderText, so the two stay in step.
-			int num = (int)((float)SelectItemAmountMax * slider.value);
-			if (num != ItemToUse)
+			int sliderAmount = (int)(SelectItemAmountMax * slider.value);
+			if (sliderAmount != ItemToUse)
 			{
 				UpdateSliderText();
 			}
@@ -197,12 +197,12 @@ public class BagSubMenu : SubMenuBase
 		// Picking the slot that is already selected does nothing.
 		if (curSelectIndex != index)
 		{
-			int num = index + (curPage - 1) * PageItemCount;
+			int listIndex = index + (curPage - 1) * PageItemCount;
 			// Empty slots past the end of the list clear the details panel but keep the old
 			// highlight and selection index.
-			if (num < ItemGroupList.Count)
+			if (listIndex < ItemGroupList.Count)
 			{
-				setSelectItemInfo(((BagItem)ItemGroupList[num]).type, ((BagItem)ItemGroupList[num]).amount);
+				setSelectItemInfo(((BagItem)ItemGroupList[listIndex]).type, ((BagItem)ItemGroupList[listIndex]).amount);
 				if (curSelectIndex != -1)
 				{
 					ItemList[curSelectIndex].transform.Find("select").gameObject.SetActive(value: false);
@@ -237,16 +237,15 @@ public class BagSubMenu : SubMenuBase
 		{
 			curPage = MaxPage;
 		}
-		int num = (curPage - 1) * PageItemCount;
-		int num2 = 0;
+		int firstIndex = (curPage - 1) * PageItemCount;
 		// Number of filled slots on this page: 0 when the page starts past the end, a full page
 		// when more items follow, otherwise the remainder. Example: 23 items, page 3 gives 3.
-		num2 = ((count >= num) ? ((count <= curPage * PageItemCount) ? (count - num) : PageItemCount) : 0);
-		for (int i = 0; i < num2; i++)
+		int filledSlots = ((count >= firstIndex) ? ((count <= curPage * PageItemCount) ? (count - firstIndex) : PageItemCount) : 0);
+		for (int i = 0; i < filledSlots; i++)
 		{
-			setItemInfo(ItemList[i].transform, ((BagItem)ItemGroupList[num + i]).type, ((BagItem)ItemGroupList[num + i]).amount);
+			setItemInfo(ItemList[i].transform, ((BagItem)ItemGroupList[firstIndex + i]).type, ((BagItem)ItemGroupList[firstIndex + i]).amount);
 		}
-		for (int j = num2; j < PageItemCount; j++)
+		for (int j = filledSlots; j < PageItemCount; j++)
 		{
 			setItemInfo(ItemList[j].transform, BagManager.BagItemType.None, 0);
 		}
@@ -275,7 +274,7 @@ public class BagSubMenu : SubMenuBase
 		PageText.text = string.Empty + curPage + " / " + MaxPage;
 		if (resetSelect)
 		{
-			if (num2 == 0)
+			if (filledSlots == 0)
 			{
 				// Selects the first filled slot, or clears the panel when the page is empty.
 				setItemSelect(-1);
@@ -384,26 +383,26 @@ public class BagSubMenu : SubMenuBase
 			}
 			// Shows only the largest nonzero time unit. Example: 1 day 6 hours shows "1" with the
 			// day text. A zero span leaves 0 and keeps the previous unit text.
-			int num = 0;
+			int timeAmount = 0;
 			if (itemInfoByType.time.Days > 0)
 			{
-				num = itemInfoByType.time.Days;
+				timeAmount = itemInfoByType.time.Days;
 				Item.Find("timeText").GetComponent<UILabel>().text = TextManager.GetText("DAY_ABBREVIATION");
 				Item.Find("timeText").localPosition = new Vector3(-25f, 35f, 0f);
 			}
 			else if (itemInfoByType.time.Hours > 0)
 			{
-				num = itemInfoByType.time.Hours;
+				timeAmount = itemInfoByType.time.Hours;
 				Item.Find("timeText").GetComponent<UILabel>().text = TextManager.GetText("HOUR_ABBREVIATION");
 			}
 			else if (itemInfoByType.time.Minutes > 0)
 			{
-				num = itemInfoByType.time.Minutes;
+				timeAmount = itemInfoByType.time.Minutes;
 				Item.Find("timeText").GetComponent<UILabel>().text = TextManager.GetText("MINUTE_ABBREVIATION");
 			}
-			Item.Find("timenum").GetComponent<UILabel>().text = string.Empty + num;
+			Item.Find("timenum").GetComponent<UILabel>().text = string.Empty + timeAmount;
 			// Two-digit numbers push the unit label right so it does not overlap the number.
-			if (num > 9)
+			if (timeAmount > 9)
 			{
 				Item.Find("timeText").localPosition = new Vector3(-10f, 35f, 0f);
 			}
@@ -560,24 +559,24 @@ public class BagSubMenu : SubMenuBase
 				curItemIcon.spriteName = "BagItem_steelfactory";
 				curItemIcon.SetDimensions(175, 147);
 			}
-			int num = 0;
+			int timeAmount = 0;
 			if (itemInfoByType.time.Days > 0)
 			{
-				num = itemInfoByType.time.Days;
+				timeAmount = itemInfoByType.time.Days;
 				curItemTime1.text = TextManager.GetText("DAY_ABBREVIATION");
 			}
 			else if (itemInfoByType.time.Hours > 0)
 			{
-				num = itemInfoByType.time.Hours;
+				timeAmount = itemInfoByType.time.Hours;
 				curItemTime1.text = TextManager.GetText("HOUR_ABBREVIATION");
 			}
 			else if (itemInfoByType.time.Minutes > 0)
 			{
-				num = itemInfoByType.time.Minutes;
+				timeAmount = itemInfoByType.time.Minutes;
 				curItemTime1.text = TextManager.GetText("MINUTE_ABBREVIATION");
 			}
-			curItemTime0.text = string.Empty + num;
-			if (num > 9)
+			curItemTime0.text = string.Empty + timeAmount;
+			if (timeAmount > 9)
 			{
 				curItemTime1.transform.localPosition = new Vector3(-45f, 125f, 0f);
 			}
@@ -672,13 +671,13 @@ public class BagSubMenu : SubMenuBase
 			BagItem bagItem = GVar.Instance.user.BagItem[i];
 			if (bagItem.type != BagManager.BagItemType.None)
 			{
-				int num2 = bagItem.amount;
-				while (num2 > ItemGroupMax)
+				int amountLeft = bagItem.amount;
+				while (amountLeft > ItemGroupMax)
 				{
 					ItemGroupList.Add(new BagItem(bagItem.type, ItemGroupMax));
-					num2 -= ItemGroupMax;
+					amountLeft -= ItemGroupMax;
 				}
-				ItemGroupList.Add(new BagItem(bagItem.type, num2));
+				ItemGroupList.Add(new BagItem(bagItem.type, amountLeft));
 			}
 		}
 	}
@@ -943,7 +942,7 @@ public class BagSubMenu : SubMenuBase
 		Item_plus.isEnabled = true;
 		// Slider value maps linearly to a count in 0..SelectItemAmountMax, truncated. Example: 999
 		// items at 0.5 gives 499.
-		ItemToUse = (int)((float)SelectItemAmountMax * slider.value);
+		ItemToUse = (int)(SelectItemAmountMax * slider.value);
 		// At least one item is always used, so the reduce button is disabled at the bottom, and
 		// the slider snaps back to the position for exactly one item.
 		if (ItemToUse <= 1)
