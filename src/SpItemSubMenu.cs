@@ -63,12 +63,12 @@ public class SpItemSubMenu : SubMenuBase
     {
         if (this.slider_Item.gameObject.active)
         {
-            // Snaps the free slider to whole steps: with max 4 and value 0.6, num = 2 and the
-            // value is reset to 0.5.
-            int num = (int)((float)this.SelectItemAmountMax * this.slider_Item.value);
-            if (num != this.ItemToUse)
+            // Snaps the free slider to whole steps: with max 4 and value 0.6, sliderAmount = 2 and
+            // the value is reset to 0.5.
+            int sliderAmount = (int)(this.SelectItemAmountMax * this.slider_Item.value);
+            if (sliderAmount != this.ItemToUse)
             {
-                this.slider_Item.value = (float)num / (float)this.SelectItemAmountMax;
+                this.slider_Item.value = (float)sliderAmount / (float)this.SelectItemAmountMax;
                 this.UpdateSliderText(-1);
             }
         }
@@ -125,7 +125,7 @@ public class SpItemSubMenu : SubMenuBase
         if (itemNum == -1)
         {
             // -1 means take the amount from the slider position; any other value is used as given.
-            this.ItemToUse = (int)(this.slider_Item.value * (float)this.SelectItemAmountMax);
+            this.ItemToUse = (int)(this.slider_Item.value * this.SelectItemAmountMax);
         }
         else
         {
@@ -165,19 +165,18 @@ public class SpItemSubMenu : SubMenuBase
             }
             else
             {
-                double num = (double)this.ItemToUse;
                 BagManager.BagItemInfo itemInfoByType = BagManager.GetItemInfoByType(this.ItemList[this.curSelectIndex - 1]);
                 // Share of the remaining time the chosen items cover. Example: 3 × 30 min against
                 // 120 min left gives 0.75, so the bar shows 0.25 still remaining. Above 1 the bar
                 // is empty.
-                float num2 = (float)(num * itemInfoByType.time.TotalMinutes) / (float)timeSpan.TotalMinutes;
-                if (num2 > 1f)
+                float coveredShare = (float)(this.ItemToUse * itemInfoByType.time.TotalMinutes) / (float)timeSpan.TotalMinutes;
+                if (coveredShare > 1f)
                 {
                     this.slider_Time.value = 0f;
                 }
                 else
                 {
-                    this.slider_Time.value = 1f - num2;
+                    this.slider_Time.value = 1f - coveredShare;
                 }
             }
             // A zero-length NGUI foreground can still draw a sliver, so it is hidden when the bar
@@ -209,14 +208,11 @@ public class SpItemSubMenu : SubMenuBase
     public void setItemType(SpItemSubMenu.SpItemType type)
     {
         this.ItemType = type;
-        int num = -1;
         switch (type)
         {
             case SpItemSubMenu.SpItemType.BuildTime:
             case SpItemSubMenu.SpItemType.UpgradeTime:
             case SpItemSubMenu.SpItemType.DestructTime:
-                // num records the type group but is never read after the switch.
-                num = 0;
                 this.ItemList = this.TimeItemList;
                 this.Text0.gameObject.SetActive(true);
                 this.slider_Time.gameObject.SetActive(true);
@@ -224,41 +220,39 @@ public class SpItemSubMenu : SubMenuBase
                 this.ItemObjList[0].transform.Find("timeText").GetComponent<UILabel>().text = TextManager.GetText("SPITEM_FINISHNOW");
                 break;
             case SpItemSubMenu.SpItemType.GoldUp:
-                num = 1;
                 this.ItemList = this.GoldItemList;
                 this.Text0.gameObject.SetActive(false);
                 this.slider_Time.gameObject.SetActive(false);
                 this.TimeText.gameObject.SetActive(false);
                 {
                     GameResource boostCost = ControllerHelper.touchClicker.GetLastClickedBuilding().GetBoostCost();
-                    string text = string.Empty;
+                    string costColour = string.Empty;
                     // Cost text is tinted red when the player cannot afford the boost; the colour
                     // tag goes before the amount.
                     if (!GVar.Instance.user.CanAfford(boostCost))
                     {
-                        text = ColorHelper.ColorToNguiHex(ColorHelper.negativeRed);
+                        costColour = ColorHelper.ColorToNguiHex(ColorHelper.negativeRed);
                     }
-                    TimeSpan timeSpan = TimeSpan.FromSeconds((double)GVar.Instance.GetBuildingBoostTimeInSeconds(ControllerHelper.touchClicker.GetLastClickedBuilding().buildingType));
+                    TimeSpan timeSpan = TimeSpan.FromSeconds(GVar.Instance.GetBuildingBoostTimeInSeconds(ControllerHelper.touchClicker.GetLastClickedBuilding().buildingType));
                     this.ItemObjList[0].transform.Find("timeText").GetComponent<UILabel>().text = TextManager.GetText("CONTEXT_BOOST") + TimerHandler.GetStringFromTimeSpan(timeSpan, 1);
-                    this.ItemObjList[0].transform.Find("timenum").GetComponent<UILabel>().text = text + boostCost.amount + StringHelper.allianceTag;
+                    this.ItemObjList[0].transform.Find("timenum").GetComponent<UILabel>().text = costColour + boostCost.amount + StringHelper.allianceTag;
                     break;
                 }
             case SpItemSubMenu.SpItemType.SteelUp:
-                num = 2;
                 this.ItemList = this.SteelItemList;
                 this.Text0.gameObject.SetActive(false);
                 this.slider_Time.gameObject.SetActive(false);
                 this.TimeText.gameObject.SetActive(false);
                 {
-                    GameResource boostCost2 = ControllerHelper.touchClicker.GetLastClickedBuilding().GetBoostCost();
-                    string text2 = string.Empty;
-                    if (!GVar.Instance.user.CanAfford(boostCost2))
+                    GameResource boostCost = ControllerHelper.touchClicker.GetLastClickedBuilding().GetBoostCost();
+                    string costColour = string.Empty;
+                    if (!GVar.Instance.user.CanAfford(boostCost))
                     {
-                        text2 = ColorHelper.ColorToNguiHex(ColorHelper.negativeRed);
+                        costColour = ColorHelper.ColorToNguiHex(ColorHelper.negativeRed);
                     }
-                    TimeSpan timeSpan2 = TimeSpan.FromSeconds((double)GVar.Instance.GetBuildingBoostTimeInSeconds(ControllerHelper.touchClicker.GetLastClickedBuilding().buildingType));
-                    this.ItemObjList[0].transform.Find("timeText").GetComponent<UILabel>().text = TextManager.GetText("CONTEXT_BOOST") + TimerHandler.GetStringFromTimeSpan(timeSpan2, 1);
-                    this.ItemObjList[0].transform.Find("timenum").GetComponent<UILabel>().text = text2 + boostCost2.amount + StringHelper.allianceTag;
+                    TimeSpan timeSpan = TimeSpan.FromSeconds(GVar.Instance.GetBuildingBoostTimeInSeconds(ControllerHelper.touchClicker.GetLastClickedBuilding().buildingType));
+                    this.ItemObjList[0].transform.Find("timeText").GetComponent<UILabel>().text = TextManager.GetText("CONTEXT_BOOST") + TimerHandler.GetStringFromTimeSpan(timeSpan, 1);
+                    this.ItemObjList[0].transform.Find("timenum").GetComponent<UILabel>().text = costColour + boostCost.amount + StringHelper.allianceTag;
                     break;
                 }
         }
