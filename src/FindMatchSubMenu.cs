@@ -76,30 +76,30 @@ public class FindMatchSubMenu : SubMenuBase
 		{
 			return;
 		}
-		UITexture component = this.targetParent.transform.Find("Texture - BG Left").GetComponent<UITexture>();
-		UITexture component2 = this.targetParent.transform.Find("Texture - BG Right").GetComponent<UITexture>();
+		UITexture leftTexture = this.targetParent.transform.Find("Texture - BG Left").GetComponent<UITexture>();
+		UITexture rightTexture = this.targetParent.transform.Find("Texture - BG Right").GetComponent<UITexture>();
 		// The left and right background textures sit side by side, so together they cover the
 		// screen only while its aspect ratio is at most twice the aspect ratio of one texture.
-		float num = (float)component.width / (float)component.height;
-		float num2 = 2f * num;
+		float textureRatio = (float)leftTexture.width / (float)leftTexture.height;
+		float ratioLimit = 2f * textureRatio;
 		// For example, a 512×640 texture has a ratio of 0.8, which gives a limit of 1.6. A 2.0
 		// screen exceeds that, so both halves are enlarged.
-		if (AspectRatioHelper.GetAr() > num2)
+		if (AspectRatioHelper.GetAr() > ratioLimit)
 		{
 			int manualHeight = GameObject.FindGameObjectWithTag("SecondCamera").transform.parent.GetComponent<UIRoot>().manualHeight;
 			// Each half gets half the UI width, plus 1 pixel so no seam shows in the middle. For
 			// example, 640 × 2.0 / 2 gives 640, so the width is 641.
-			int num3 = Mathf.CeilToInt((float)manualHeight * AspectRatioHelper.GetAr() / 2f) + 1;
+			int halfWidth = Mathf.CeilToInt(manualHeight * AspectRatioHelper.GetAr() / 2f) + 1;
 			// The height keeps the texture's ratio, plus 1. For example, 641 / 0.8 = 801.25, which
 			// rounds up to 802, giving 803.
-			int num4 = Mathf.CeilToInt((float)num3 / num) + 1;
-			component.width = num3;
-			component.height = num4;
-			component2.width = num3;
-			component2.height = num4;
+			int textureHeight = Mathf.CeilToInt(halfWidth / textureRatio) + 1;
+			leftTexture.width = halfWidth;
+			leftTexture.height = textureHeight;
+			rightTexture.width = halfWidth;
+			rightTexture.height = textureHeight;
 			// The colliders are resized along with the textures, so taps anywhere on the enlarged
 			// backgrounds still hit them.
-			Vector3 colliderSize = new Vector3((float)num3, (float)num4, 0f);
+			Vector3 colliderSize = new Vector3(halfWidth, textureHeight, 0f);
 			this.targetParent.transform.Find("Texture - BG Left").GetComponent<BoxCollider>().size = colliderSize;
 			this.targetParent.transform.Find("Texture - BG Right").GetComponent<BoxCollider>().size = colliderSize;
 		}
@@ -137,12 +137,11 @@ public class FindMatchSubMenu : SubMenuBase
 		GUIHelper.ChangeToAsianFontIfNeeded(this.singlePlayerWindow.transform.Find("Label - Current Campaign").GetComponent<UILabel>(), this.parentScript.asianFontLoader.LoadCorrectAsianFont());
 		this.singlePlayerWindow.transform.Find("Label - Current Campaign").GetComponent<UILabel>().text = LocalizationHelper.GetCampaignName(GVar.Instance.currentSinglePlayerCampaign);
 		this.singlePlayerWindow.transform.Find("SinglePlayerPanel/UIGrid/Item/BG").GetComponent<UISprite>().spriteName = "HD_campaignMap_0" + (GVar.Instance.currentSinglePlayerCampaign + 1).ToString() + "_wide";
-		int num = 0;
-		// num always equals i, so mission i is drawn on node i. A campaign with more than ten
-		// missions would index past missionObjectsList.
+		// Mission i is drawn on node i. A campaign with more than ten missions would index past
+		// missionObjectsList.
 		for (int i = 0; i < singlePlayerCampaign.missions.Count; i++)
 		{
-			FindMatchSubMenu.MissionObjects missionObjects = this.missionObjectsList[num];
+			FindMatchSubMenu.MissionObjects missionObjects = this.missionObjectsList[i];
 			GUIHelper.ChangeToAsianFontIfNeeded(missionObjects.attackButton.transform.Find("Label").GetComponent<UILabel>(), this.parentScript.asianFontLoader.LoadCorrectAsianFont());
 			missionObjects.attackButton.transform.Find("Label").GetComponent<UILabel>().text = TextManager.GetText("BUTTON_ATTACK");
 			// Every attack button starts hidden. Only the selected unlocked mission turns its own
@@ -151,7 +150,7 @@ public class FindMatchSubMenu : SubMenuBase
 			if (singlePlayerCampaign.missions[i].unlocked)
 			{
 				missionObjects.lockedSprite.SetActive(false);
-				if (num == this.selectedMission)
+				if (i == this.selectedMission)
 				{
 					missionObjects.unlockedSprite.SetActive(false);
 					missionObjects.selectedSprite.SetActive(true);
@@ -196,7 +195,7 @@ public class FindMatchSubMenu : SubMenuBase
 				missionObjects.bullet3.SetActive(false);
 			}
 			GUIHelper.ChangeToAsianFontIfNeeded(missionObjects.missionName.GetComponent<UILabel>(), this.parentScript.asianFontLoader.LoadCorrectAsianFont());
-			if (num == this.selectedMission)
+			if (i == this.selectedMission)
 			{
 				missionObjects.missionName.GetComponent<UILabel>().color = ColorHelper.upgradeOrange;
 			}
@@ -204,8 +203,7 @@ public class FindMatchSubMenu : SubMenuBase
 			{
 				missionObjects.missionName.GetComponent<UILabel>().color = Color.white;
 			}
-			missionObjects.missionName.GetComponent<UILabel>().text = TextManager.GetText("MISSION") + " " + (num + 1);
-			num++;
+			missionObjects.missionName.GetComponent<UILabel>().text = TextManager.GetText("MISSION") + " " + (i + 1);
 		}
 		// Scrolls the map so the selected node is in view. Ten nodes map indices 0 to 9 onto the
 		// range 0 to 1; mission 5 (index 4) gives 4/9, about 0.44.
@@ -643,10 +641,10 @@ public class FindMatchSubMenu : SubMenuBase
 			{
 				// This is the coin shortfall. For example, a price of 500 with 320 coins gives
 				// 180.
-				int num = gameResource.amount - GVar.Instance.user.coins;
-				int resources = Functions.CalculateResourcesToMedals(num);
-				this.parentScript.finishWithMedalsPopup.SetNotEnoughCoins(num, resources);
-				this.parentScript.finishWithMedalsPopup.SetNewBuyMedalsForRandomBattle(new GameResource(num, GameResource.ResourceType.Coins));
+				int coinsMissing = gameResource.amount - GVar.Instance.user.coins;
+				int resources = Functions.CalculateResourcesToMedals(coinsMissing);
+				this.parentScript.finishWithMedalsPopup.SetNotEnoughCoins(coinsMissing, resources);
+				this.parentScript.finishWithMedalsPopup.SetNewBuyMedalsForRandomBattle(new GameResource(coinsMissing, GameResource.ResourceType.Coins));
 			}
 		}
 		else
@@ -755,8 +753,8 @@ public class FindMatchSubMenu : SubMenuBase
 		}
 		// The clicked button's parent is named "Mission N", so N is parsed from the name.
 		// int.Parse throws if the name has no number.
-		string text = caller.transform.parent.gameObject.name;
-		if (!text.StartsWith("Mission"))
+		string buttonName = caller.transform.parent.gameObject.name;
+		if (!buttonName.StartsWith("Mission"))
 		{
 			return;
 		}
@@ -767,30 +765,30 @@ public class FindMatchSubMenu : SubMenuBase
 		}
 		if (GVar.Instance.user.tutorial != null && GVar.Instance.user.tutorial.tutorialStatus == TutorialStatus.Started)
 		{
-			GameObject gameObject = GameObject.FindGameObjectWithTag("GUIController");
-			if (gameObject != null)
+			GameObject guiControllerObject = GameObject.FindGameObjectWithTag("GUIController");
+			if (guiControllerObject != null)
 			{
-				TutorialGUI component = gameObject.GetComponent<TutorialGUI>();
-				if (component != null)
+				TutorialGUI tutorialGUI = guiControllerObject.GetComponent<TutorialGUI>();
+				if (tutorialGUI != null)
 				{
-					component.HideHand();
-					component.HideArrow();
+					tutorialGUI.HideHand();
+					tutorialGUI.HideArrow();
 				}
 			}
 		}
-		string[] array = text.Split(new char[]
+		string[] nameParts = buttonName.Split(new char[]
 		{
 			' '
 		});
-		int num = int.Parse(array[1]);
+		int missionNumber = int.Parse(nameParts[1]);
 		// The save slot number is changed before the battle flags are set.
 		GVar.Instance.saveSystem.SetCurrentSaveSlotNumber(2);
 		GVar.Instance.goingToBattle = true;
 		GVar.Instance.singlePlayerBattle = true;
 		// Mission names are 1-based and levels are 0-based, so "Mission 3" gives level index 2.
-		GVar.Instance.currentSinglePlayerLevel = num - 1;
+		GVar.Instance.currentSinglePlayerLevel = missionNumber - 1;
 		// The level to load is "bucket/levelName" for the current campaign.
-		GVar.Instance.forceLoadEnemyName = GVar.Instance.user.singlePlayerCampaigns[GVar.Instance.currentSinglePlayerCampaign].bucketName + "/" + GVar.Instance.user.singlePlayerCampaigns[GVar.Instance.currentSinglePlayerCampaign].missions[num - 1].levelName;
+		GVar.Instance.forceLoadEnemyName = GVar.Instance.user.singlePlayerCampaigns[GVar.Instance.currentSinglePlayerCampaign].bucketName + "/" + GVar.Instance.user.singlePlayerCampaigns[GVar.Instance.currentSinglePlayerCampaign].missions[missionNumber - 1].levelName;
 		this.FadeInBlackCloudsAndWaitForCampaignBattleLoad();
 	}
 
@@ -808,8 +806,8 @@ public class FindMatchSubMenu : SubMenuBase
 		{
 			return;
 		}
-		string text = caller.transform.parent.name;
-		if (!text.Contains("Campaign"))
+		string rowName = caller.transform.parent.name;
+		if (!rowName.Contains("Campaign"))
 		{
 			return;
 		}
@@ -828,12 +826,12 @@ public class FindMatchSubMenu : SubMenuBase
 		}
 		this.currentlySelectedCampaignGO = caller.transform.parent.gameObject;
 		this.currentlySelectedCampaignGO.transform.Find("SelectedHighLight").GetComponent<UISprite>().color = Color.white;
-		string[] array = text.Split(new char[]
+		string[] nameParts = rowName.Split(new char[]
 		{
 			' '
 		});
 		// Row names are 1-based, so "Campaign 2" maps to campaign index 1.
-		int campaignNumber = int.Parse(array[1]) - 1;
+		int campaignNumber = int.Parse(nameParts[1]) - 1;
 		this.ChangeCampaign(campaignNumber);
 		GUIHelper.ChangeToAsianFontIfNeeded(this.currentlySelectedCampaignGO.transform.Find("CampaignNameLabel").GetComponent<UILabel>(), this.parentScript.asianFontLoader.LoadCorrectAsianFont());
 		this.currentlySelectedCampaignGO.transform.Find("CampaignNameLabel").GetComponent<UILabel>().text = ColorHelper.ColorToNguiHex(ColorHelper.upgradeOrange) + LocalizationHelper.GetCampaignName(GVar.Instance.currentSinglePlayerCampaign);
@@ -864,24 +862,24 @@ public class FindMatchSubMenu : SubMenuBase
 		{
 			return;
 		}
-		string text = caller.transform.parent.gameObject.name;
-		if (!text.StartsWith("Mission"))
+		string buttonName = caller.transform.parent.gameObject.name;
+		if (!buttonName.StartsWith("Mission"))
 		{
 			return;
 		}
-		string[] array = text.Split(new char[]
+		string[] nameParts = buttonName.Split(new char[]
 		{
 			' '
 		});
-		int num = int.Parse(array[1]) - 1;
+		int missionIndex = int.Parse(nameParts[1]) - 1;
 		// The bounds check runs first, so GetMission is only reached for indices that have a node
 		// on the map.
-		if (num < this.missionObjectsList.Count && GVar.Instance.user.singlePlayerCampaigns[GVar.Instance.currentSinglePlayerCampaign].GetMission(num).unlocked)
+		if (missionIndex < this.missionObjectsList.Count && GVar.Instance.user.singlePlayerCampaigns[GVar.Instance.currentSinglePlayerCampaign].GetMission(missionIndex).unlocked)
 		{
 			// The old highlight is cleared before selectedMission is overwritten, because
 			// ChangeHighlightedMission needs both indices.
-			this.ChangeHighlightedMission(this.selectedMission, num);
-			this.selectedMission = num;
+			this.ChangeHighlightedMission(this.selectedMission, missionIndex);
+			this.selectedMission = missionIndex;
 			this.InitCurrentMission();
 		}
 	}
@@ -904,20 +902,20 @@ public class FindMatchSubMenu : SubMenuBase
 		{
 			return;
 		}
-		string text = caller.transform.parent.gameObject.name;
-		if (!text.StartsWith("Mission"))
+		string buttonName = caller.transform.parent.gameObject.name;
+		if (!buttonName.StartsWith("Mission"))
 		{
 			return;
 		}
-		string[] array = text.Split(new char[]
+		string[] nameParts = buttonName.Split(new char[]
 		{
 			' '
 		});
-		int num = int.Parse(array[1]) - 1;
-		if (num < this.missionObjectsList.Count)
+		int missionIndex = int.Parse(nameParts[1]) - 1;
+		if (missionIndex < this.missionObjectsList.Count)
 		{
-			this.ChangeHighlightedMission(this.selectedMission, num);
-			this.selectedMission = num;
+			this.ChangeHighlightedMission(this.selectedMission, missionIndex);
+			this.selectedMission = missionIndex;
 			this.InitCurrentMission();
 		}
 	}
@@ -925,23 +923,23 @@ public class FindMatchSubMenu : SubMenuBase
 	private void PopulateCampaignMissions(Transform parent, GameObject clonableButton, List<SinglePlayerMission> missions)
 	{
 		// Half the width of the button background sets the spacing between the buttons.
-		float num = (float)clonableButton.transform.Find("Background").GetComponent<UISprite>().width / 2f;
+		float halfButtonWidth = clonableButton.transform.Find("Background").GetComponent<UISprite>().width / 2f;
 		for (int i = 0; i < missions.Count; i++)
 		{
 			if (missions[i].unlocked)
 			{
-				GameObject gameObject = NGUITools.AddChild(parent.gameObject, clonableButton);
-				gameObject.name = "Mission " + (i + 1);
-				gameObject.transform.Find("Label").GetComponent<UILabel>().text = missions[i].levelName;
-				gameObject.transform.parent = parent;
+				GameObject missionButton = NGUITools.AddChild(parent.gameObject, clonableButton);
+				missionButton.name = "Mission " + (i + 1);
+				missionButton.transform.Find("Label").GetComponent<UILabel>().text = missions[i].levelName;
+				missionButton.transform.parent = parent;
 				// Each clone is shrunk to half the template's scale.
-				gameObject.transform.localScale /= 2f;
+				missionButton.transform.localScale /= 2f;
 				// The row is centred with integer division. Five missions give slots -2 to 2, each
 				// half-width plus 20 units apart. Skipped locked missions leave gaps in the row.
-				gameObject.transform.localPosition = new Vector3((float)(-missions.Count / 2 + i) * (num + 20f), 0f, 0f);
+				missionButton.transform.localPosition = new Vector3((-missions.Count / 2 + i) * (halfButtonWidth + 20f), 0f, 0f);
 				if (i == 0)
 				{
-					ControllerHelper.inGameGUIController.tutorialSubMenu.singlePlayerCampaignLevel1Object = gameObject;
+					ControllerHelper.inGameGUIController.tutorialSubMenu.singlePlayerCampaignLevel1Object = missionButton;
 				}
 			}
 		}
@@ -1004,10 +1002,10 @@ public class FindMatchSubMenu : SubMenuBase
 		GameResource gameResource = new GameResource(GVar.Instance.GetPriceOfFindNextEnemy(), GameResource.ResourceType.Coins);
 		if (!GVar.Instance.user.CanAfford(gameResource))
 		{
-			int num = gameResource.amount - GVar.Instance.user.coins;
-			int resources = Functions.CalculateResourcesToMedals(num);
-			this.parentScript.finishWithMedalsPopup.SetNotEnoughCoins(num, resources);
-			this.parentScript.finishWithMedalsPopup.SetNewBuyMedalsForRandomBattle(new GameResource(num, GameResource.ResourceType.Coins));
+			int coinsMissing = gameResource.amount - GVar.Instance.user.coins;
+			int resources = Functions.CalculateResourcesToMedals(coinsMissing);
+			this.parentScript.finishWithMedalsPopup.SetNotEnoughCoins(coinsMissing, resources);
+			this.parentScript.finishWithMedalsPopup.SetNewBuyMedalsForRandomBattle(new GameResource(coinsMissing, GameResource.ResourceType.Coins));
 			return;
 		}
 		// This flag blocks every further click handler in this menu. No code in this class clears
