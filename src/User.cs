@@ -1847,7 +1847,7 @@ public class User
 		}
 		int allAmount=BagItem.Count;
 		//得到type的值
-		bool flag=false;
+		bool found=false;
 		for(int i=0;i<allAmount;i++)
 		{
 			if(BagItem[i].type==type)
@@ -1860,12 +1860,12 @@ public class User
 				{
 				  BagItem[i].amount=Amount;
 				}
-				flag=true;
+				found=true;
 				break;
 			}
 		}
 		//如果没有该type类型时叠加
-		if(!flag)
+		if(!found)
 		{
 			BagItem.Add(new BagItem(type,Amount));
 		}
@@ -1896,7 +1896,7 @@ public class User
 		NetClient.sendAddBagItem((int)type,amount);
 		int allAmount=BagItem.Count;
 		//得到type的值
-		bool flag=false;
+		bool found=false;
 		for(int i=0;i<allAmount;i++)
 		{
 			if(BagItem[i].type==type)
@@ -1906,12 +1906,12 @@ public class User
 				{
 					BagItem.RemoveAt(i);
 				}
-				flag=true;
+				found=true;
 				break;
 			}
 		}
 		//如果没有该type类型时叠加
-		if(!flag)
+		if(!found)
 		{
 			BagItem.Add(new BagItem(type,amount));
 		}
@@ -1926,7 +1926,7 @@ public class User
 		
 		int allAmount=BagItem.Count;
 		//得到type的值
-		bool flag=false;
+		bool found=false;
 		for(int i=0;i<allAmount;i++)
 		{
 			if(BagItem[i].type==type)
@@ -1936,11 +1936,11 @@ public class User
 				{
 					BagItem.RemoveAt(i);
 				}
-				flag=true;
+				found=true;
 				break;
 			}
 		}
-		if(!flag)
+		if(!found)
 		{
 			return;
 		}
