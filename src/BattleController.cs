@@ -1438,14 +1438,14 @@ public class BattleController
 				}
 			}
 			
-			int num = blueprintRandom.Next(0, 100);
+			int roll = blueprintRandom.Next(0, 100);
 			
 			if ( buildingType != Base.BuildingType.HQ)
 			{
-				// num is 0 to 99, so the drop chance is the probability times the multiplier, in
-				// percent. Example: 5 with a multiplier of 2 drops when num is 90 or more, which
+				// roll is 0 to 99, so the drop chance is the probability times the multiplier, in
+				// percent. Example: 5 with a multiplier of 2 drops when roll is 90 or more, which
 				// is 10%. Drops stop once maxBlueprintsInBattle is reached.
-				if( num >= 100f - GVar.Instance.normalBuildingBlueprintProbability * multiplier )
+				if( roll >= 100f - GVar.Instance.normalBuildingBlueprintProbability * multiplier )
 				{
 					BlueprintType newBp = GetRandomBlueprintType(blueprintRandom);
 					GVar.Instance.user.AddBlueprint( newBp, 1, true );
@@ -1465,7 +1465,7 @@ public class BattleController
 			}
 			else
 			{
-				if( num >= 100f - GVar.Instance.hqBlueprintProbability * multiplier )
+				if( roll >= 100f - GVar.Instance.hqBlueprintProbability * multiplier )
 				{
 					BlueprintType newBp = GetRandomBlueprintType(blueprintRandom);
 					GVar.Instance.user.AddBlueprint( newBp, 1, true );
@@ -1488,24 +1488,24 @@ public class BattleController
 
 	public BlueprintType GetRandomBlueprintType( System.Random rand)
 	{
-		int num = rand.Next(0, 100);
+		int roll = rand.Next(0, 100);
 		
 		// Red, green and blue split the non-gold range equally, and gold takes the rest, including
 		// any left over from integer division. Example: gold at 10 gives 30 per color, so 0 to 29
 		// is red, 30 to 59 green, 60 to 89 blue and 90 to 99 gold.
 		int amountOfTypes = ( 100 - GVar.Instance.goldBlueprintProbability ) / 3;
 		
-		if( num >= 0 && num < amountOfTypes )
+		if( roll >= 0 && roll < amountOfTypes )
 		{
 			return BlueprintType.Red;
 		}
 		
-		if( num >= amountOfTypes && num < amountOfTypes*2 )
+		if( roll >= amountOfTypes && roll < amountOfTypes*2 )
 		{
 			return BlueprintType.Green;
 		}
 		
-		if( num >= amountOfTypes*2 && num < amountOfTypes*3 )
+		if( roll >= amountOfTypes*2 && roll < amountOfTypes*3 )
 		{
 			return BlueprintType.Blue;
 		}

@@ -91,18 +91,18 @@ public class GameEventSystem
 
 	public void RemoveEvent(GameEventType typeToRemove, DateTime endTime)
 	{
-		int num = -1;
+		int foundIndex = -1;
 		for (int i = 0; i < this.eventList.Count; i++)
 		{
 			if (this.eventList[i].eventType == typeToRemove && this.eventList[i].completionTime == endTime)
 			{
-				num = i;
+				foundIndex = i;
 				break;
 			}
 		}
-		if (num > -1)
+		if (foundIndex > -1)
 		{
-			this.eventList.RemoveAt(num);
+			this.eventList.RemoveAt(foundIndex);
 			this.UpdateFirstEventToCompleteIndex();
 			return;
 		}

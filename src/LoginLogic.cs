@@ -118,25 +118,25 @@ public class LoginLogic : MonoBehaviour
             }
             if (connectionSuccess)
             {
-                String str = PaySDK.sendMsgToSvr(PaySDK.MSG_ID_GetChannelID, string.Empty);
+                String channelId = PaySDK.sendMsgToSvr(PaySDK.MSG_ID_GetChannelID, string.Empty);
                 // The channel id returned by the SDK selects which login message is sent to the
                 // server.
-                if (str.Equals("9287"))
+                if (channelId.Equals("9287"))
                 {
                     NetClient.sendUcSidToServer(0L, PaySDK.getUcLoginSid(), 0L);
                 }
-                else if (str.Equals("9360"))
+                else if (channelId.Equals("9360"))
                 {
-                    long num = 0L;
+                    long accessId = 0L;
                     try
                     {
                         // If the access id cannot be parsed, 0 is sent in its place.
-                        num = long.Parse(PaySDK.sendMsgToSvr(PaySDK.MSG_ID_GetAccessID, string.Empty));
+                        accessId = long.Parse(PaySDK.sendMsgToSvr(PaySDK.MSG_ID_GetAccessID, string.Empty));
                     }
                     catch
                     {
                     }
-                    NetClient.sendDownjoySidToServer(0L, num, PaySDK.sendMsgToSvr(PaySDK.MSG_ID_GetAccessToken, string.Empty), 0L);
+                    NetClient.sendDownjoySidToServer(0L, accessId, PaySDK.sendMsgToSvr(PaySDK.MSG_ID_GetAccessToken, string.Empty), 0L);
                 }
                 else if (PaySDK.showLogin())
                 {

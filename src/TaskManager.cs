@@ -207,15 +207,15 @@ public class TaskManager : MonoBehaviour
 			case taskType.LevelUp:
 				// With no buildings of the type, the loop never runs and the task counts as
 				// complete. Example: target 2 with levels [2,1] gives false, and [] gives true.
-				bool flag = true;
+				bool allAtTarget = true;
 				for (int i=0;i<count;i++){
 					if(buildLevels[i] < curT.target)
 					{
-						flag = false;
+						allAtTarget = false;
 						break;
 					}
 				}
-				return flag;
+				return allAtTarget;
 			case taskType.Build:
 				// Counts every building of the type, old ones included. BuildSupplyDepot_2 has
 				// target 4, so four depots in total are needed.
