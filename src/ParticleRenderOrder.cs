@@ -8,10 +8,10 @@ public class ParticleRenderOrder : MonoBehaviour
 		Renderer renderer = base.GetComponent<Renderer>();
 		if (renderer == null)
 		{
-			ParticleSystem component = base.GetComponent<ParticleSystem>();
-			if (component != null)
+			ParticleSystem particles = base.GetComponent<ParticleSystem>();
+			if (particles != null)
 			{
-				renderer = component.GetComponent<Renderer>();
+				renderer = particles.GetComponent<Renderer>();
 			}
 		}
 		if (renderer != null)
