@@ -1739,7 +1739,7 @@ namespace Base.Core { public class Base
 				DateTime unitSlotCompletionTime = unitSlots[slot-1].completionTime;
 				DateTime unitSlotTempStartTime = unitSlots[slot-1].startTime;
 				
-				//fix for !83413 and !84139
+				// A slot that has already started frees only the time it has left.
 				if(unitSlotTempStartTime < GVar.Instance.timestamp) unitSlotTempStartTime = GVar.Instance.timestamp;
 				
 				TimeSpan timeSpanToReduce = unitSlotCompletionTime - unitSlotTempStartTime;
@@ -2662,7 +2662,7 @@ namespace Base.Core { public class Base
 				DateTime cardSlotCompletionTime = cardSlots[slot-1].completionTime;
 				DateTime cardSlotTempStartTime = cardSlots[slot-1].startTime;
 				
-				//fix for !83413
+				// A slot that has already started frees only the time it has left.
 				if(cardSlotTempStartTime < GVar.Instance.timestamp) cardSlotTempStartTime = GVar.Instance.timestamp;
 				
 				TimeSpan timeSpanToReduce = cardSlotCompletionTime - cardSlotTempStartTime;
